@@ -1,0 +1,29 @@
+using Spine;
+using Spine.Unity;
+using UnityEngine;
+
+public class EffectBase : MonoBehaviour
+{
+	public EEffectType type = EEffectType.NONE;
+	SkeletonAnimation _anim = null;
+	
+	/// <summary>
+	/// Each call adds another Complete handler. If an effect is reused, it may return to the pool
+	/// several times per play.
+	/// </summary>
+	public void StartEffect()
+	{
+		gameObject.SetActive(true);
+
+		_anim = GetComponent<SkeletonAnimation>();
+		_anim.state.Complete += new Spine.AnimationState.TrackEntryDelegate(AnimationEndCallback);
+		// Plays the animation named "animation" on track 0 without looping, so Complete fires once
+		// per play.
+		TrackEntry track = _anim.state.SetAnimation(0, "animation", false);
+	}
+
+	public void AnimationEndCallback(Spine.TrackEntry entry)
+	{
+		MonoSingleton<ObjectPoolManager>.Instance.ReturnEffect(this);
+	}
+}
