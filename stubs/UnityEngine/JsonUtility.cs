@@ -15,27 +15,22 @@ namespace UnityEngine
 	{
 		const int MaxDepth = 10;
 
-		public static string ToJson(object obj) => ToJson(obj, false);
 		// Only an object has a JSON form: an array, a list or a plain value comes out as {}.
-		public static string ToJson(object obj, bool prettyPrint)
+		public static string ToJson(object obj)
 		{
 			if (obj == null) return "";
 			var t = obj.GetType();
 			var json = t.IsPrimitive || t.IsEnum || obj is string || ElementType(t) != null ? new JObject() : Write(obj, t, 0);
-			return json.ToString(prettyPrint ? Formatting.Indented : Formatting.None);
+			return json.ToString(Formatting.None);
 		}
 
-		public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
-
-		public static object FromJson(string json, Type type)
+		public static T FromJson<T>(string json)
 		{
-			if (string.IsNullOrEmpty(json)) return null;
-			var obj = Create(type);
+			if (string.IsNullOrEmpty(json)) return default;
+			var obj = Create(typeof(T));
 			Overwrite(Parse(json), obj);
-			return obj;
+			return (T)obj;
 		}
-
-		public static void FromJsonOverwrite(string json, object objectToOverwrite) => Overwrite(Parse(json), objectToOverwrite);
 
 		static JObject Parse(string json)
 		{
