@@ -33,6 +33,9 @@ namespace UnityEngine
 		public static void LoadScene(string sceneName) => DoLoad(sceneName);
 		public static void Schedule(Action action) => scheduled.Add(action);
 		public static void SetKey(KeyCode key, bool down) { if (down) keys.Add(key); else keys.Remove(key); }
+		// Live components of a type, in the order they were made (for the host's and tests' taps).
+		public static List<Component> FindAll(Type type) =>
+			world.Where(g => g.Live).SelectMany(g => g.components).Where(c => type.IsInstanceOfType(c) && !c.destroyed).ToList();
 
 		public static void RunFrames(int frames)
 		{
