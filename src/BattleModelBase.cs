@@ -153,7 +153,7 @@ public class BattleModelBase : MonoBehaviour, IBattleModel
                     buf.invokeTimer = buf.invokeTime;
                     switch (buf.type)
                     {
-                        case BufType.HPRecovery:
+                        case BufType.HealPerSeconds:
                             Debug.Log("HP++" + DBNum);
                             break;
                     }

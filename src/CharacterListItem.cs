@@ -779,7 +779,7 @@ public class CharacterListItem : MonoBehaviour
 				this.anim.state.SetAnimation(0, "animation", false);
 				this.animLevelup.gameObject.SetActive(true);
 				this.animLevelup.state.SetAnimation(0, "LEVELUP", false);
-				MonoSingleton<SoundManager>.Instance.PlaySound(SoundType.LevelUp, 1f, false);
+				MonoSingleton<SoundManager>.Instance.PlaySound(SoundType.LevelUp);
 				CHARACTER_DATA characterData = MonoSingleton<DataManager>.Instance.GetCharacterData(this.info.dbNum);
 				// Only the first passive skill whose unlock level, read from "P_Skill" plus a
 				// 1-based index plus "Lv", lies in (old level, new level] shows a popup. A slot
@@ -850,7 +850,7 @@ public class CharacterListItem : MonoBehaviour
 			}
 			break;
 		}
-		MonoSingleton<SoundManager>.Instance.PlaySound(SoundType.Button, 1f, false);
+		MonoSingleton<SoundManager>.Instance.PlaySound(SoundType.Button);
 	}
 
 	/// <summary>
@@ -903,7 +903,7 @@ public class CharacterListItem : MonoBehaviour
 				this.anim10.state.SetAnimation(0, "animation", false);
 				this.animLevelup.gameObject.SetActive(true);
 				this.animLevelup.state.SetAnimation(0, "LEVELUP", false);
-				MonoSingleton<SoundManager>.Instance.PlaySound(SoundType.LevelUp, 1f, false);
+				MonoSingleton<SoundManager>.Instance.PlaySound(SoundType.LevelUp);
 				this.ShowButton10();
 				CHARACTER_DATA characterData = MonoSingleton<DataManager>.Instance.GetCharacterData(this.info.dbNum);
 				for (int j = 0; j < characterData.passiveSkill.Length; j++)
@@ -955,7 +955,7 @@ public class CharacterListItem : MonoBehaviour
 		}
 		else
 		{
-			MonoSingleton<SoundManager>.Instance.PlaySound(SoundType.Fail, 1f, false);
+			MonoSingleton<SoundManager>.Instance.PlaySound(SoundType.Fail);
 		}
 	}
 
@@ -965,7 +965,7 @@ public class CharacterListItem : MonoBehaviour
 	public void OnBtnIcon()
 	{
 		MonoSingleton<BattleManager>.Instance.OnSelectCharacterIcon(this.id);
-		MonoSingleton<SoundManager>.Instance.PlaySound(SoundType.Button, 1f, false);
+		MonoSingleton<SoundManager>.Instance.PlaySound(SoundType.Button);
 	}
 
 	public CharacterInfo GetInfo()

@@ -97,7 +97,7 @@ public class CharacterModel : BattleModelBase
 
     public override double GetDamage(BattleModelBase targetModel)
     {
-        return DataCalculator.Character.GetDamage(this, targetModel);
+        return DataCalculator.Character.GetDamage(this, targetModel, 0);
     }
 
     public override bool GetHiSuccess(BattleModelBase targetModel)

@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class EffectBase : MonoBehaviour
 {
-	public EEffectType type = EEffectType.NONE;
+	public EEffectType type = EEffectType.None;
 	SkeletonAnimation _anim = null;
 	
 	/// <summary>

@@ -121,7 +121,7 @@ public class EnemyModel : BattleModelBase
 						bi = 1.0;
 					}
 					enemyData.currentHP -= bi;
-					MonoSingleton<BattleManager>.Instance._battleUI.EnemyReceiveDamage(bi, EAttackType.Dot);
+					MonoSingleton<BattleManager>.Instance._battleUI.EnemyReceiveDamage(bi, EAttackType.Dot, false, false, -1);
 				}
 			}
 			if (cCData.num == 1)

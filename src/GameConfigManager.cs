@@ -90,9 +90,11 @@ public class GameConfigManager : Singleton<GameConfigManager> {
         SaveCharacterSlot(false);
     }
 
-    public void SaveCharacterSlot(bool saveServer) {
+    public void SaveCharacterSlot(bool saveServer = false) {
 
         UserDataAccessor.currentUser.PrepareSave();
+        if (saveServer)
+            MonoSingleton<PlayfabManager>.Instance.SaveServer(true);
         Debug.Log("GameSparkNotUse This Method");
     }
 

@@ -360,11 +360,11 @@ public class OptionUI : MonoBehaviour
                             // Error values arrive as strings, so the enum is compared through its
                             // integer text. Both coupon rejections show the same message and stay
                             // on the coupon panel.
-                            if (pair.Value.ToString() == ((int)ErrorCode.InvalidCouponNumber).ToString())
+                            if (pair.Value.ToString() == ((int)ErrorCode.CODE_NOT_EXIST_COUPON).ToString())
                             {
                                 textCouponDescription.text = MonoSingleton<TextManager>.Instance.GetText("Ares_117");
                             }
-                            else if (pair.Value.ToString() == ((int)ErrorCode.AlreadyUseCoupon).ToString())
+                            else if (pair.Value.ToString() == ((int)ErrorCode.CODE_ALREADY_USE_COUPON).ToString())
                             {
                                 textCouponDescription.text = MonoSingleton<TextManager>.Instance.GetText("Ares_117");
                             }

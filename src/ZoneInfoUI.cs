@@ -57,7 +57,7 @@ public class ZoneInfoUI : MonoBehaviour
 	/// </summary>
 	public void OnBtnEntrance()
 	{
-		if (Singleton<GameConfigManager>.Instance.currentScene == EScene.Title)
+		if (Singleton<GameConfigManager>.Instance.currentScene == EScene.Town)
 		{
 			Singleton<GameConfigManager>.Instance.gameSetting.fieldNum = _fieldNum;
 			UserDataAccessor.currentUser.currentStageValue = _fieldNum;
