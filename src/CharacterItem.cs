@@ -57,7 +57,7 @@ public class CharacterItem : MonoBehaviour
 		characterInfo = UserDataAccessor.currentUser.GetCharacterInfo(id);
 		CHARACTER_DATA data = MonoSingleton<DataManager>.Instance.GetCharacterData(characterInfo.dbNum);
 		textName.text = data.name;
-		if (data.attackType == AttackType.AD)
+		if (data.attackType == EAttackType.AD)
 			textName.color = Defines.COLOR_AD;
 		else
 			textName.color = Defines.COLOR_MD;

@@ -110,7 +110,7 @@ public class CharacterPromotionUI : MonoBehaviour {
 			}	
 		}
 		
-		if (characterData.attackType == ATTACK_TYPE.AD) {
+		if (characterData.attackType == EAttackType.AD) {
 			textName.color = Defines.COLOR_AD;
 			textName2.color = Defines.COLOR_AD;
 		}else {

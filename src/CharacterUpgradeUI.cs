@@ -161,7 +161,7 @@ public class CharacterUpgradeUI : MonoBehaviour
 
         textHelp.text = MonoSingleton<TextManager>.Instance.GetText("Ares_21");
 
-        if (selectCharacterData.attackType == ATTACK_TYPE.AD)
+        if (selectCharacterData.attackType == EAttackType.AD)
         {
             textPrevName.color = Defines.COLOR_AD;
             textNextName.color = Defines.COLOR_AD;

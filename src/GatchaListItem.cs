@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using DB;
 using System;
 using GameSparks.Api.Requests;
 using GameSparks.Api.Responses;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using DB;
 
 /// <summary>
 /// One card in the ten-draw result grid; tapping it opens that character in the single-character
@@ -28,7 +27,7 @@ public class GatchaResultItem : MonoBehaviour {
 		imageIcon.sprite = MonoSingleton<SpriteManager>.Instance.GetSprite ("UI", cData.cardImage, false);
 		textName.text = cData.name;
 		// Any damage type other than AD gets the MD colour.
-		if (cData.attackType == DB.DamageType.AD) {
+		if (cData.attackType == EAttackType.AD) {
 			textName.color = Defines.COLOR_AD;
 		} else {
 			textName.color = Defines.COLOR_MD;

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using DB;
 using Spine;
 using Spine.Unity;
 
@@ -202,7 +201,7 @@ public class GatchaResultUI : MonoBehaviour
 		textMR.text = ((int)(cData.mrRatio * 10)).ToString ();
 		textHP.text = ((int)cData.hpRatio).ToString ();
 
-		if (cData.attackType == DB.DamageType.AD) {
+		if (cData.attackType == EAttackType.AD) {
 			imageAD.gameObject.SetActive (true);
 			imageMD.gameObject.SetActive (false);
 
