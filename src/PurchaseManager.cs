@@ -2,8 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.Purchasing;
 
-public delegate void PURCHASE_SUCCESS_CALLBACK(Product purchasedProduct);
-public delegate void PURCHASE_FAIL_CALLBACK(Product product, PurchaseFailureReason failureReason);
 
 public class PurchaseManager : MonoSingleton<PurchaseManager>, IStoreListener {
 	private static IStoreController 	storeController;

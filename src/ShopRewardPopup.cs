@@ -148,7 +148,7 @@ public class ShopRewardPopup : MonoBehaviour
 
 		for(int i = 0; i < rewardList.Count; ++i)
 		{
-			ShopData shopData = MonoSingleton<DataManager>.Instance.GetShopData(rewardList[i]);
+			SHOP_DATA shopData = MonoSingleton<DataManager>.Instance.GetShopData(rewardList[i]);
 			ShowRewardPopup(shopData.shopCostType, (int)shopData.count, shopData.num);
 			rewardList.RemoveAt(i);
 			break;
