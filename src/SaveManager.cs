@@ -3,6 +3,7 @@ using UnityEngine.SceneManagement;
 using GooglePlayGames;
 using GooglePlayGames.BasicApi;
 using GooglePlayGames.BasicApi.SavedGame;
+using SavedGame = GooglePlayGames.BasicApi.SavedGame;
 using GooglePlayGames.BasicApi.Multiplayer;
 using System;
 
