@@ -35,22 +35,14 @@ namespace GooglePlayGames.BasicApi.SavedGame
         }
     }
 
+    public enum ConflictResolutionStrategy { UseLongestPlaytime, UseOriginal, UseUnmerged }
+
     public interface ISavedGameClient
     {
-        void OpenWithAutomaticConflictResolution(string filename, DataSource source, GooglePlayGames.SavedGame.ConflictResolutionStrategy resolutionStrategy, Action<SavedGameRequestStatus, ISavedGameMetadata> callback);
+        void OpenWithAutomaticConflictResolution(string filename, DataSource source, ConflictResolutionStrategy resolutionStrategy, Action<SavedGameRequestStatus, ISavedGameMetadata> callback);
         void CommitUpdate(ISavedGameMetadata metadata, SavedGameMetadataUpdate updateForMetadata, byte[] updatedBinaryData, Action<SavedGameRequestStatus, ISavedGameMetadata> callback);
         void ReadBinaryData(ISavedGameMetadata metadata, Action<SavedGameRequestStatus, byte[]> completedCallback);
         void Delete(ISavedGameMetadata metadata);
-    }
-}
-
-namespace GooglePlayGames
-{
-    // SaveManager writes SavedGame.ConflictResolutionStrategy under `using GooglePlayGames.BasicApi`; a using
-    // does not reach the nested namespace BasicApi.SavedGame in C#, so the strategy lives in this type.
-    public static class SavedGame
-    {
-        public enum ConflictResolutionStrategy { UseLongestPlaytime, UseOriginal, UseUnmerged }
     }
 }
 

@@ -49,7 +49,7 @@ namespace GooglePlayGames
 
         internal class SavedGameClient : ISavedGameClient
         {
-            public void OpenWithAutomaticConflictResolution(string filename, DataSource source, SavedGame.ConflictResolutionStrategy resolutionStrategy, Action<SavedGameRequestStatus, ISavedGameMetadata> callback)
+            public void OpenWithAutomaticConflictResolution(string filename, DataSource source, ConflictResolutionStrategy resolutionStrategy, Action<SavedGameRequestStatus, ISavedGameMetadata> callback)
             {
                 Engine.Schedule(() => callback(SavedGameRequestStatus.Success, new Metadata { Filename = filename }));
             }
