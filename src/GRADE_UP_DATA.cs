@@ -1,0 +1,4 @@
+public class GRADE_UP_DATA
+{
+    public int grade;
+}

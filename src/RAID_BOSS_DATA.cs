@@ -1,0 +1,36 @@
+public class RAID_BOSS_DATA
+{
+    public int num;
+    public string name;
+    public string index;
+    public string iconName;
+    public int grade;
+    public int radarExp;
+    public EMonsterType type;
+    public ESex sex;
+    public int level;
+    public EAttackType attackType;
+
+    public int attack;
+    public float attackRatio;
+    public int ac;
+    public float acRatio;
+    public int mr;
+    public float mrRatio;
+    public int hp;
+    public int hpRatio;
+
+    public float attackSpeed;
+    public int critical;
+    public int criticalDamage;
+
+    public string animationTag;
+    public int height;
+
+    public int[] activeSkill = new int[3];
+    public int[] passiveSkill = new int[5];
+
+    public int[] dropDBNum = new int[3];
+    public int[] dropChance = new int[3];
+    public int[] dropValue = new int[3];
+}

@@ -1,0 +1,7 @@
+public class STORY_DATA
+{
+    public int num;
+    public int stage;
+    public string text;
+    public int imageIndex;
+}

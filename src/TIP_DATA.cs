@@ -1,0 +1,5 @@
+public class TIP_DATA
+{
+    public int num;
+    public string description;
+}
