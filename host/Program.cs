@@ -99,6 +99,7 @@ public static class Program
 	public static void Main()
 	{
 		Boot();
+		Report();
 		Run(60);
 		string line;
 		while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
