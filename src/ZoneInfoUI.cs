@@ -52,7 +52,7 @@ public class ZoneInfoUI : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The scene changes only from Title, and the slot is saved first so that the chosen stage
+	/// The scene changes only from Town, and the slot is saved first so that the chosen stage
 	/// persists. From Battle the panel just closes.
 	/// </summary>
 	public void OnBtnEntrance()
