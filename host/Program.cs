@@ -13,19 +13,91 @@ public static class Program
 	static readonly Type[] Title = { typeof(TitleUI), typeof(SystemInitializerGameSpark) };
 	static readonly string[] TitleHidden = { "nodeLoading", "popupUpdate", "popupServerCheck", "alertPopup", "checkSavePopup", "nicknamePopup", "notiPopup", "newServerPopup" };
 
+	static readonly Type[] Battle = { typeof(BattleManager), typeof(GameManager), typeof(ObjectPoolManager), typeof(SoundManager), typeof(ImageManager) };
+	// The battle scene's closed popups and screens, and the tabs other than the hero list.
+	static readonly string[] BattleHidden = {
+		"notiPopup", "popupUpdate", "popupServerCheck", "popupPremium", "_popupToMain", "_popupDead", "nodeStun", "nodeIce", "nodeFire",
+		"nodeSkillDescription", "characterInfoUI", "rebirthUI", "nodeSkillEffectBG", "toast", "nodeRaidCharacterList", "_raidUI",
+		"nodeChallenge", "nodeRelic", "_shopUI", "_nodeGachaList", "gatchaResultUI", "optionUI", "playModeUI", "storyUI",
+		"gatchaConfirmPopup", "raidResultPopup", "forgottenDungeonResultPopup", "popupPassiveOpen", "popupKnightPassiveOpen",
+		"screenChangeUI", "stageSceneUI", "achievementUI", "rewardReceivePopup", "forgottenDungeonUI", "relicUI", "nodeForgottenLimit",
+		"bifAriaUI", "bifResultPopup", "bifFindPopup", "tutorialManager", "nodeToast", "nodeBuffToast", "nodeBuffExplain",
+		"uiPassiveInfo", "nodeExplain", "popupSoulReset", "popupSoulTransition", "upgradeUI", "promotionUI", "equipmentUI", "infoPopup",
+		"popupUpgrade", "resetPopup", "resultPopup", "gatchaLevelUpPopup", "popupBuyItem", "stoneManagementUI", "nodeLanguage",
+		"nodeLanguageRestart", "nodeCoupon", "nodeCouponReward", "autoRebirthUI" };
+
 	/// <summary>What each scene holds, as the engine's scene files would.</summary>
 	public static void RegisterScenes()
 	{
 		Engine.RegisterScene("SplashScene", new[] { typeof(SplashScene) });
 		Engine.RegisterScene("TitleScene", Title, TitleHidden);
 		Engine.RegisterScene("TitleSceneGameSpark", Title, TitleHidden);
+		Engine.RegisterScene("BattleScene", Battle, BattleHidden);
+		// The scene's lists of clips and animations: one clip per sound, one animation per skill.
+		Engine.RegisterList("SoundManager.clip", Enum.GetValues(typeof(SoundType)).Length);
+		foreach (var attack in new[] { "ad", "md", "tap" }) Engine.RegisterList("SoundManager." + attack, 1);
+		Engine.RegisterList("BattleUI.animSkill", 30);
 	}
+
+	/// <summary>
+	/// The server's answers that the start needs: a new player's profile and the version for the sign-in,
+	/// the time, and the next wave of the stage with its gold.
+	/// </summary>
+	public static void SetServerReplies()
+	{
+		// A new player who has named the hero and finished the tutorial.
+		GSStandIn.SetReply("GooglePlayConnectRequest", r => SignInReply(user => { user.nickName = "Player"; user.tutorialIndex = int.MaxValue; }));
+		GSStandIn.SetReply("nickname_setting", r => GSReply.Data("{\"name\":\"" + r.Attributes["Nickname"] + "\"}"));
+		GSStandIn.SetReply("getTime", r => GSReply.Data("{\"time\":" + JsNow + "}"));
+		GSStandIn.SetReply("raid_update_list", r => GSReply.Data("{\"radarInfo\":" + JsonUtility.ToJson(NewDay(UserDataAccessor.currentUser.radarInfo)) + "}"));
+		GSStandIn.SetReply("next_wave", r =>
+		{
+			int stage = System.Convert.ToInt32(r.Attributes["currentStage"]), wave = System.Convert.ToInt32(r.Attributes["currentWave"]);
+			var field = MonoSingleton<DataManager>.Instance.GetFieldData(DataCalculator.Common.GetFieldNum(stage));
+			if (wave < field.waveCount) wave++;
+			else { stage++; wave = 1; }
+			var user = UserDataAccessor.currentUser;
+			return GSReply.Data(JsonConvertNextWave(stage, wave, Math.Max(stage, (int)user.maxStageValue), 10 * stage, user));
+		});
+	}
+
+	/// <summary>The sign-in's answer: a new player's profile, as the game makes one, changed as given, and the app's version.</summary>
+	public static GSReply SignInReply(Action<UserData> change, string version = null)
+	{
+		var user = new UserData();
+		change(user);
+		return GSReply.Data("{\"player_Data\":" + JsonUtility.ToJson(user) + ",\"version\":\"" + (version ?? Application.version) + "\"}");
+	}
+
+	static long JsNow => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+
+	static long ToJs(long ticks) => ticks == 0 ? 0 : new DateTimeOffset(new DateTime(ticks, DateTimeKind.Local)).ToUnixTimeMilliseconds();
+
+	/// <summary>The radar as the server sends it on a new day: the day's raids back, its times in JavaScript milliseconds.</summary>
+	static RadarInfo NewDay(RadarInfo radar)
+	{
+		var day = JsonUtility.FromJson<RadarInfo>(JsonUtility.ToJson(radar));
+		day.raidCount = 0;
+		day.resetCount = 0;
+		day.raidCountResetTime = JsNow;
+		day.raidStartTime = ToJs(radar.raidStartTime);
+		foreach (var stone in day.stoneInventory) stone.startTime = ToJs(stone.startTime);
+		return day;
+	}
+
+	static string JsonConvertNextWave(int stage, int wave, int maxStage, int gold, UserData user) =>
+		JsonUtility.ToJson(new ResponseNextWave
+		{
+			currentStage = stage, currentWave = wave, maxStage = maxStage, gainGold = gold.ToString(), acquireMagi = "0",
+			modeLevel = user.modeLevel, modeStage = user.modeStage, totalAcquireFeather = user.totalAcquireFeatherValue
+		});
 
 	/// <summary>A clean engine with the scene table and the start's server replies, at the splash scene.</summary>
 	public static void Boot()
 	{
 		Engine.Reset();
 		RegisterScenes();
+		SetServerReplies();
 		Engine.LoadScene("SplashScene");
 	}
 
@@ -73,18 +145,25 @@ public static class Program
 		return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
 	}
 
-	static string lastScene;
+	static string lastScene, lastStage, lastSquad, lastMonster;
 
 	/// <summary>Prints what a player would see change since the last call.</summary>
 	public static void Report()
 	{
 		var scene = UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
 		if (scene != lastScene) Console.WriteLine("scene: " + (lastScene = scene));
-		foreach (var e in Engine.Exceptions.Skip(exceptionsShown)) Console.WriteLine("exception: " + e.Split('\n')[0]);
-		exceptionsShown = Engine.Exceptions.Count;
+		var user = UserDataAccessor.currentUser;
+		var battle = scene == "BattleScene" ? (BattleManager)Engine.FindAll(typeof(BattleManager)).FirstOrDefault() : null;
+		if (user != null && battle != null)
+		{
+			var stage = "stage " + user.currentStageValue + " wave " + user.currentWave + ", gold " + user.gold.ToString("0");
+			if (stage != lastStage) Console.WriteLine(lastStage = stage);
+			var squad = "squad HP " + battle.playerData.currentHP.ToString("0") + "/" + battle.playerData.maxHP.ToString("0");
+			if (squad != lastSquad && Engine.FrameCount % 60 == 0) Console.WriteLine(lastSquad = squad);
+			var monster = battle.enemy == null || battle.enemyData.maxHP == 0 ? "no monster" : "monster " + battle._battleUI._monsterUI.textMonsterName.text.Replace("\n", " ") + ", HP " + battle.enemyData.currentHP.ToString("0") + "/" + battle.enemyData.maxHP.ToString("0");
+			if (monster != lastMonster && Engine.FrameCount % 60 == 0) Console.WriteLine(lastMonster = monster);
+		}
 	}
-
-	static int exceptionsShown;
 
 	static void Run(int frames)
 	{
@@ -101,6 +180,9 @@ public static class Program
 		Boot();
 		Report();
 		Run(60);
+		Execute("TitleUI.OnBtnStart");
+		Console.WriteLine("tap: TitleUI.OnBtnStart");
+		Run(60 * 60);
 		string line;
 		while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
 		{

@@ -30,6 +30,9 @@ namespace UnityEngine
 		public static event Action Resetting;
 
 		public static void RegisterScene(string sceneName, Type[] roots, params string[] hidden) => scenes[sceneName] = (roots, hidden ?? new string[0]);
+		// How many entries a scene's list field ("Owner.field") holds; the placeholders fill them as array elements.
+		public static void RegisterList(string ownerField, int count) => lists[ownerField] = count;
+		internal static readonly Dictionary<string, int> lists = new Dictionary<string, int>();
 		public static void LoadScene(string sceneName) => DoLoad(sceneName);
 		public static void Schedule(Action action) => scheduled.Add(action);
 		public static void SetKey(KeyCode key, bool down) { if (down) keys.Add(key); else keys.Remove(key); }
@@ -74,7 +77,7 @@ namespace UnityEngine
 				foreach (var c in go.components) c.destroyed = true;
 			}
 			world.Clear(); behaviours.Clear(); coroutines.Clear(); scheduled.Clear(); destroyQueue.Clear();
-			scenes.Clear(); pendingLoads.Clear(); keys.Clear();
+			scenes.Clear(); lists.Clear(); pendingLoads.Clear(); keys.Clear();
 			sceneName = ""; pendingScene = null; hidden = new string[0]; deferDepth = 0;
 			FrameCount = 0; QuitRequested = false;
 			Exceptions.Clear(); Logs.Clear();

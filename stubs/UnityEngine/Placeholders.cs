@@ -52,6 +52,12 @@ namespace UnityEngine
 					for (int i = 0; array != null && i < array.Length; i++)
 						if (array.GetValue(i) == null) array.SetValue(Make(owner, f.FieldType.GetElementType(), f.Name, f.Name + "_" + i), i);
 				}
+				else if (f.GetValue(owner) is IList list && list.Count == 0 && Engine.lists.TryGetValue(owner.GetType().Name + "." + f.Name, out var count))
+				{
+					var type = f.FieldType.GetGenericArguments()[0];
+					for (int i = 0; i < count; i++) list.Add(typeof(Object).IsAssignableFrom(type) ? Make(owner, type, f.Name, f.Name + "_" + i) : New(type));
+				}
+				else if (f.FieldType == typeof(string) && f.GetValue(owner) == null) f.SetValue(owner, ""); // the engine keeps no null string
 				else if (f.GetValue(owner) == null) f.SetValue(owner, Make(owner, f.FieldType, f.Name, f.Name));
 			}
 		}

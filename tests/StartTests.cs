@@ -1,0 +1,72 @@
+using System.Linq;
+using GameSparks.Core;
+using UnityEngine;
+using Xunit;
+
+public class StartTests
+{
+	[Fact]
+	public void BattleMovesToWaveTwoAndCreditsTheWaveGold()
+	{
+		Play.Start();
+		double gold = Play.User.gold;
+
+		Assert.True(Engine.RunUntil(() => Play.User.currentWave == 2 && Play.User.gold > gold, 60 * 60));
+
+		var sent = Play.Sent("next_wave").First();
+		Assert.Equal(1L, sent.Attributes["currentStage"]);
+		Assert.Equal(1L, sent.Attributes["currentWave"]);
+		Assert.Equal(gold + 10, (double)Play.User.gold);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void NewPlayerNamesTheHeroBeforeLoading()
+	{
+		Program.Boot();
+		GSStandIn.SetReply("GooglePlayConnectRequest", r => Program.SignInReply(user => user.tutorialIndex = int.MaxValue));
+		Engine.RunFrames(2);
+		Program.Execute("TitleUI.OnBtnStart");
+		Assert.True(Engine.RunUntil(() => Engine.FindAll(typeof(PopupNickName)).Count == 1, 600));
+
+		Program.Execute("PopupNickName.OnBtnCreate");
+		Assert.Equal("Please enter a nickname.", Play.Find<PopupNickName>().textDescription.text);
+		Assert.Empty(Play.Sent("nickname_setting"));
+
+		Program.Execute("PopupNickName.OnEditEnd Hero");
+		Program.Execute("PopupNickName.OnBtnCreate");
+		Assert.True(Engine.RunUntil(() => Play.Scene == "BattleScene", 600));
+		Assert.Equal("Hero", Play.Sent("nickname_setting").Single().Attributes["Nickname"]);
+		Assert.Equal("Hero", Play.User.nickName);
+	}
+
+	[Fact]
+	public void SignInErrorsStopAtTheTitle()
+	{
+		Program.Boot();
+		GSStandIn.SetError("GooglePlayConnectRequest", "{\"error\":\"31\"}");
+		Engine.RunFrames(2);
+		Program.Execute("TitleUI.OnBtnStart");
+		Engine.RunFrames(300);
+		Assert.Equal("Login Error : ACCOUNT BANNED", Play.Find<PopupNoti>().textDescription.text);
+
+		GSStandIn.SetError("GooglePlayConnectRequest", "{\"error\":\"27\"}");
+		Play.Find<SystemInitializerGameSpark>().LoginWithGameSparks();
+		Engine.RunFrames(60);
+		Assert.True(Play.Find<SystemInitializerGameSpark>().popupServerCheck.activeSelf);
+		Assert.Equal("TitleScene", Play.Scene);
+	}
+
+	[Fact]
+	public void NewerServerVersionAsksForTheUpdate()
+	{
+		Program.Boot();
+		GSStandIn.SetReply("GooglePlayConnectRequest", r => Program.SignInReply(user => user.nickName = "Player", "9.0.0"));
+		Engine.RunFrames(2);
+		Program.Execute("TitleUI.OnBtnStart");
+		Engine.RunFrames(600);
+
+		Assert.True(Play.Find<SystemInitializerGameSpark>().popupUpdate.activeSelf);
+		Assert.Equal("TitleScene", Play.Scene);
+	}
+}
