@@ -33,6 +33,10 @@ namespace UnityEngine
 		// How many entries a scene's list field ("Owner.field") holds; the placeholders fill them as array elements.
 		public static void RegisterList(string ownerField, int count) => lists[ownerField] = count;
 		internal static readonly Dictionary<string, int> lists = new Dictionary<string, int>();
+		// Content that the scene places under one of its placeholders ("Owner.field"), such as list items with the
+		// values set on them in the scene; made with the scene, before its messages.
+		public static void RegisterContent(string sceneName, string parent, Type type, Action<Component> setup = null) => content.Add((sceneName, parent, type, setup));
+		static readonly List<(string scene, string parent, Type type, Action<Component> setup)> content = new List<(string, string, Type, Action<Component>)>();
 		public static void LoadScene(string sceneName) => DoLoad(sceneName);
 		public static void Schedule(Action action) => scheduled.Add(action);
 		public static void SetKey(KeyCode key, bool down) { if (down) keys.Add(key); else keys.Remove(key); }
@@ -77,7 +81,7 @@ namespace UnityEngine
 				foreach (var c in go.components) c.destroyed = true;
 			}
 			world.Clear(); behaviours.Clear(); coroutines.Clear(); scheduled.Clear(); destroyQueue.Clear();
-			scenes.Clear(); lists.Clear(); pendingLoads.Clear(); keys.Clear();
+			scenes.Clear(); lists.Clear(); content.Clear(); pendingLoads.Clear(); keys.Clear();
 			sceneName = ""; pendingScene = null; hidden = new string[0]; deferDepth = 0;
 			FrameCount = 0; QuitRequested = false;
 			Exceptions.Clear(); Logs.Clear();
@@ -272,6 +276,16 @@ namespace UnityEngine
 					roots.Add(go);
 				}
 				foreach (var go in roots) Placeholders.Fill(go.components[1]);
+				foreach (var item in content.Where(c => c.scene == name))
+				{
+					var owner = item.parent.Split('.');
+					var parent = world.First(g => g.name == owner[1] && g.transform.parent?.gameObject.components.Any(c => c.GetType().Name == owner[0]) == true);
+					var go = new GameObject(item.type.Name) { placeholder = true };
+					go.transform.SetParent(parent.transform, false);
+					var c = go.AddComponent(item.type);
+					Placeholders.Fill(c);
+					item.setup?.Invoke(c);
+				}
 			}
 			finally { deferDepth--; }
 			foreach (var go in roots) Activate(go);
