@@ -59,6 +59,15 @@ public static class Program
 			var user = UserDataAccessor.currentUser;
 			return GSReply.Data(JsonConvertNextWave(stage, wave, Math.Max(stage, (int)user.maxStageValue), 10 * stage, user));
 		});
+		// Hero lock: the server answers with the hero's record, locked as sent.
+		GSStandIn.SetReply("character_lock", r =>
+		{
+			var hero = UserDataAccessor.currentUser.GetCharacterInfo((uint)System.Convert.ToInt64(r.Attributes["characterID"]));
+			hero.PrepareSave();
+			hero = JsonUtility.FromJson<CharacterInfo>(JsonUtility.ToJson(hero));
+			hero.isLock = System.Convert.ToInt64(r.Attributes["lock"]) == 1;
+			return GSReply.Data("{\"Result\":" + JsonUtility.ToJson(hero) + "}");
+		});
 	}
 
 	/// <summary>The sign-in's answer: a new player's profile, as the game makes one, changed as given, and the app's version.</summary>
@@ -145,7 +154,7 @@ public static class Program
 		return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
 	}
 
-	static string lastScene, lastStage, lastSquad, lastMonster;
+	static string lastScene, lastStage, lastSquad, lastMonster, lastHeroes;
 
 	/// <summary>Prints what a player would see change since the last call.</summary>
 	public static void Report()
@@ -162,6 +171,8 @@ public static class Program
 			if (squad != lastSquad && Engine.FrameCount % 60 == 0) Console.WriteLine(lastSquad = squad);
 			var monster = battle.enemy == null || battle.enemyData.maxHP == 0 ? "no monster" : "monster " + battle._battleUI._monsterUI.textMonsterName.text.Replace("\n", " ") + ", HP " + battle.enemyData.currentHP.ToString("0") + "/" + battle.enemyData.maxHP.ToString("0");
 			if (monster != lastMonster && Engine.FrameCount % 60 == 0) Console.WriteLine(lastMonster = monster);
+			var heroes = "heroes " + string.Join(", ", user.characterList.Select(c => "#" + c.id + " Lv." + c.levelValue + (c.isLock ? " locked" : "")));
+			if (heroes != lastHeroes) Console.WriteLine(lastHeroes = heroes);
 		}
 	}
 
