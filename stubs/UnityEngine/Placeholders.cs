@@ -46,6 +46,8 @@ namespace UnityEngine
 		{
 			foreach (var f in SerializedFields(owner.GetType()))
 			{
+				if (f.GetValue(owner) == null && f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>))
+					f.SetValue(owner, Activator.CreateInstance(f.FieldType)); // the engine keeps no null list
 				if (f.FieldType.IsArray)
 				{
 					var array = f.GetValue(owner) as Array;
