@@ -24,7 +24,8 @@ public static class Program
 		"bifAriaUI", "bifResultPopup", "bifFindPopup", "tutorialManager", "nodeToast", "nodeBuffToast", "nodeBuffExplain",
 		"uiPassiveInfo", "nodeExplain", "popupSoulReset", "popupSoulTransition", "upgradeUI", "promotionUI", "equipmentUI", "infoPopup",
 		"popupUpgrade", "resetPopup", "resultPopup", "gatchaLevelUpPopup", "popupBuyItem", "stoneManagementUI", "nodeLanguage",
-		"nodeLanguageRestart", "nodeCoupon", "nodeCouponReward", "autoRebirthUI" };
+		"nodeLanguageRestart", "nodeCoupon", "nodeCouponReward", "autoRebirthUI",
+		"PopupEquipmentUpgrade.nodeResult" };
 
 	/// <summary>What each scene holds, as the engine's scene files would.</summary>
 	public static void RegisterScenes()
@@ -59,6 +60,63 @@ public static class Program
 			var user = UserDataAccessor.currentUser;
 			return GSReply.Data(JsonConvertNextWave(stage, wave, Math.Max(stage, (int)user.maxStageValue), 10 * stage, user));
 		});
+		// Equipment: the item goes into its part's slot (taking off what was there) or comes off the hero; an upgrade
+		// succeeds, spends one stone of the item's grade and the protection's ruby.
+		GSStandIn.SetReply("character_equip", r =>
+		{
+			var user = UserDataAccessor.currentUser;
+			uint hero = System.Convert.ToUInt32(r.Attributes["character_id"]), id = System.Convert.ToUInt32(r.Attributes["equipment_id"]);
+			var character = ServerCopy(user.GetCharacterInfo(hero));
+			var list = user.equipmentList.Select(ServerCopy).ToList();
+			var item = list.First(e => e.id == id);
+			int part = (int)MonoSingleton<DataManager>.Instance.GetEquipmentData(item.dbnumValue).part;
+			bool off = item.equippedCharacter == hero;
+			foreach (var worn in list.Where(e => e.id == character.equipment[part])) worn.equippedCharacter = 0;
+			character.equipment[part] = off ? 0 : id;
+			item.equippedCharacter = off ? 0 : hero;
+			return GSReply.Data(JsonUtility.ToJson(new ResponseCharacterEquip { characterInfo = character, equipmentList = list }));
+		});
+		GSStandIn.SetReply("character_equip_upgrade", r =>
+		{
+			var user = UserDataAccessor.currentUser;
+			var list = user.equipmentList.Select(ServerCopy).ToList();
+			var item = list.First(e => e.id == System.Convert.ToUInt32(r.Attributes["equipment_id"]));
+			var data = MonoSingleton<DataManager>.Instance;
+			var stone = new Item();
+			stone.CopyValue(user.GetItem(data.GetItemData("E_UpStone" + data.GetEquipmentData(item.dbnumValue).grade).num));
+			stone.count--;
+			int cash = user.cashValue - ((long)r.Attributes["equipment_prevent"] == 1 ? (int)float.Parse(data.GetGameScriptData("E_Up" + item.upgradeValue + "_Shield")) : 0);
+			item.upgradeValue++;
+			item.PrepareSave();
+			var character = item.equippedCharacter == 0 ? null : ServerCopy(user.GetCharacterInfo(item.equippedCharacter));
+			return GSReply.Data(JsonUtility.ToJson(new ResponseCharacterEquipUpgrade { success = true, characterInfo = character, equipmentList = list, cash = cash, item = stone }));
+		});
+	}
+
+	static CharacterInfo ServerCopy(CharacterInfo info)
+	{
+		var copy = new CharacterInfo();
+		copy.CopyValue(info);
+		copy.PrepareSave();
+		return copy;
+	}
+
+	static EquipmentInfo ServerCopy(EquipmentInfo info)
+	{
+		var copy = new EquipmentInfo { id = info.id, dbnumValue = info.dbnumValue, upgradeValue = info.upgradeValue, equippedCharacter = info.equippedCharacter };
+		copy.PrepareSave();
+		return copy;
+	}
+
+	/// <summary>The hand run's player: a new player (named, tutorial done) who also owns a weapon, armour at +5, a ring and three grade-1 upgrade stones.</summary>
+	public static void GearedPlayer(UserData user)
+	{
+		user.nickName = "Player";
+		user.tutorialIndex = int.MaxValue;
+		foreach (var dbnum in new[] { 1, 2, 3 }) user.AcquireEquipment(dbnum, 0);
+		user.equipmentList[1].upgradeValue = 5;
+		user.equipmentList[1].PrepareSave();
+		user.AcquireItem(new Item { itemDBNum = MonoSingleton<DataManager>.Instance.GetItemData("E_UpStone1").num, count = 3 });
 	}
 
 	/// <summary>The sign-in's answer: a new player's profile, as the game makes one, changed as given, and the app's version.</summary>
@@ -125,7 +183,7 @@ public static class Program
 			index = int.Parse(typeName.Substring(bracket + 1, typeName.Length - bracket - 2));
 			typeName = typeName.Substring(0, bracket);
 		}
-		var type = typeof(TitleUI).Assembly.GetType(typeName);
+		var type = typeof(TitleUI).Assembly.GetType(typeName) ?? typeof(Component).Assembly.GetType(typeName); // a game script, or an engine control such as UnityEngine.UI.Toggle
 		if (type == null) return "no such component: " + typeName;
 		var found = Engine.FindAll(type);
 		if (index >= found.Count) return "not on screen: " + typeName + (index > 0 ? "[" + index + "]" : "");
@@ -145,7 +203,8 @@ public static class Program
 		return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
 	}
 
-	static string lastScene, lastStage, lastSquad, lastMonster;
+	static string lastScene, lastStage, lastSquad, lastMonster, lastToast;
+	static string[] lastEquipment = new string[0];
 
 	/// <summary>Prints what a player would see change since the last call.</summary>
 	public static void Report()
@@ -162,7 +221,38 @@ public static class Program
 			if (squad != lastSquad && Engine.FrameCount % 60 == 0) Console.WriteLine(lastSquad = squad);
 			var monster = battle.enemy == null || battle.enemyData.maxHP == 0 ? "no monster" : "monster " + battle._battleUI._monsterUI.textMonsterName.text.Replace("\n", " ") + ", HP " + battle.enemyData.currentHP.ToString("0") + "/" + battle.enemyData.maxHP.ToString("0");
 			if (monster != lastMonster && Engine.FrameCount % 60 == 0) Console.WriteLine(lastMonster = monster);
+			// Toasts; the hero screen's stats and the equipment screen with its item and upgrade popups.
+			var toast = battle._battleUI.toast.gameObject.activeSelf ? battle._battleUI.toast.textString.text : null;
+			if (toast != null && toast != lastToast) Console.WriteLine("toast: " + toast);
+			lastToast = toast;
+			var hero = battle._battleUI.characterInfoUI;
+			var equipment = hero.gameObject.activeSelf ? EquipmentText(hero).Split('\n') : new string[0];
+			foreach (var line in equipment.Except(lastEquipment)) Console.WriteLine(line);
+			lastEquipment = equipment;
 		}
+	}
+
+	static string EquipmentText(CharacterInfoUI hero)
+	{
+		var d = hero.detailUI;
+		var text = "hero: attack " + d.textAtkValue.text + ", AC " + d.textAcValue.text + ", MR " + d.textMrValue.text + ", HP " + d.textHpValue.text;
+		var ui = hero.equipmentUI;
+		if (!ui.gameObject.activeSelf) return text;
+		text += "\nequipment: " + string.Join(", ", Enumerable.Range(0, 6).Select(i => ui.textPartname[i].text + " "
+			+ (ui.nodeLimit[i].activeSelf ? ui.textLimit[i].text : ui.imageEquipment[i].gameObject.activeSelf ? ui.textUpgrade[i].text : "empty")))
+			+ "; list: " + string.Join(", ", ui.equipmentList.Where(e => e.gameObject.activeSelf).Select(e => "#" + e.GetID() + " " + e.textUpgrade.text));
+		var info = ui.infoPopup;
+		if (info.gameObject.activeSelf)
+			text += "\nitem: " + info.textName.text + " (" + info.textGrade.text + ", " + info.textAvailable.text + "), attack " + info.textAttack.text + ", AC "
+				+ info.textAC.text + ", MR " + info.textMR.text + ", HP " + info.textHP.text + " [" + info.textEquip.text + "]";
+		var up = info.popupUpgrade;
+		if (up.gameObject.activeInHierarchy)
+			text += "\nupgrade: " + up.textNamePrev.text + " -> " + up.textNameNext.text + ", " + up.textStatPrev.text + " -> " + up.textStatNext.text
+				+ ", stone " + up.textUpgradeItemCount.text + ", protection " + up.textPreventPrice.text + " ruby" + (up.togglePrevent.isOn ? " (on)" : "") + ", ruby " + UserDataAccessor.currentUser.cashValue;
+		if (up.nodeResult.activeInHierarchy)
+			text += "\nresult: " + up.textResult.text + " " + up.textResultName.text + " " + up.textResultStat.text
+				+ (up.textResultFailDescription.gameObject.activeSelf ? " " + up.textResultFailDescription.text : "");
+		return text;
 	}
 
 	static void Run(int frames)
@@ -178,6 +268,8 @@ public static class Program
 	public static void Main()
 	{
 		Boot();
+		// Equipment: the hand run's player owns gear to equip and upgrade.
+		GSStandIn.SetReply("GooglePlayConnectRequest", r => SignInReply(GearedPlayer));
 		Report();
 		Run(60);
 		Execute("TitleUI.OnBtnStart");
