@@ -307,6 +307,7 @@ public class GatchaListItem : MonoBehaviour
 			// 무료 기간이 끝났을 때
 			if (remainTS.TotalSeconds <= 0) {
 				UserDataAccessor.currentUser.freeNormalTime = TimeManager.Instance.GetTimeToLong ();
+				isFree = true;
 			} else {
 				isBuyable = IsBuyable (data.shopCostType, (int)data.price);
 			}
