@@ -492,6 +492,7 @@ public class GatchaListItem : MonoBehaviour
             if (!response.HasErrors) {
                 string jsonStr = response.ScriptData.JSON;
                 ResponseGatcha info = JsonUtility.FromJson<ResponseGatcha>(jsonStr);
+                for (int i = 0; i < info.Result.Length; i++) info.Result[i].Load();
                 UserDataAccessor.currentUser.characterList.AddRange(info.Result);
                 MonoSingleton<BattleManager>.Instance.UpdateCharacterList();
 
