@@ -37,6 +37,12 @@ public static class Program
 		Engine.RegisterList("SoundManager.clip", Enum.GetValues(typeof(SoundType)).Length);
 		foreach (var attack in new[] { "ad", "md", "tap" }) Engine.RegisterList("SoundManager." + attack, 1);
 		Engine.RegisterList("BattleUI.animSkill", 30);
+		// Gacha tab: the summon level and the draw entries (single, ten); ticket entries read the elite timer,
+		// which frees only Ruby draws. The reveal holds ten cards.
+		Engine.RegisterContent("BattleScene", "BattleUI._nodeGachaList", typeof(GambleLevelUI));
+		foreach (var (one, ten, elite) in new[] { (1, 2, false), (3, 4, true), (5, 6, true), (7, 8, true) })
+			Engine.RegisterContent("BattleScene", "BattleUI._nodeGachaList", typeof(GatchaListItem), c => { var item = (GatchaListItem)c; item.shopDBNum = one; item.shopDBNum10 = ten; item.isElite = elite; });
+		Engine.RegisterList("GatchaResultUI.resultList", 10);
 	}
 
 	/// <summary>
@@ -59,6 +65,18 @@ public static class Program
 			var user = UserDataAccessor.currentUser;
 			return GSReply.Data(JsonConvertNextWave(stage, wave, Math.Max(stage, (int)user.maxStageValue), 10 * stage, user));
 		});
+		// A draw: the shop entry's count of heroes with new ids, one summon exp each, the level up when it fills.
+		GSStandIn.SetReply("gatcha_character", r => GSReply.Data(Gatcha(System.Convert.ToInt32(r.Attributes["ShopId"]), UserDataAccessor.currentUser)));
+	}
+
+	static string Gatcha(int shopId, UserData user)
+	{
+		var data = MonoSingleton<DataManager>.Instance;
+		uint id = user.characterList.Max(c => c.id);
+		var heroes = Enumerable.Range(1, data.GetShopData(shopId).count).Select(n => new CharacterInfo { id = id + (uint)n, dbNum = n, grade = data.GetCharacterData(n).grade, activeSkill = data.GetCharacterData(n).activeSkill[0] }).ToArray();
+		double exp = user.gambleExp + heroes.Length, full = data.GetGambleLevelData(user.gambleLevel).exp;
+		bool up = exp >= full;
+		return JsonUtility.ToJson(new ResponseGatcha { Result = heroes, gambleExp = (int)(up ? exp - full : exp), gambleLevel = user.gambleLevel + (up ? 1 : 0), gambleLevelUp = up });
 	}
 
 	/// <summary>The sign-in's answer: a new player's profile, as the game makes one, changed as given, and the app's version.</summary>
@@ -145,7 +163,7 @@ public static class Program
 		return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
 	}
 
-	static string lastScene, lastStage, lastSquad, lastMonster;
+	static string lastScene, lastStage, lastSquad, lastMonster, lastHeroes;
 
 	/// <summary>Prints what a player would see change since the last call.</summary>
 	public static void Report()
@@ -162,6 +180,9 @@ public static class Program
 			if (squad != lastSquad && Engine.FrameCount % 60 == 0) Console.WriteLine(lastSquad = squad);
 			var monster = battle.enemy == null || battle.enemyData.maxHP == 0 ? "no monster" : "monster " + battle._battleUI._monsterUI.textMonsterName.text.Replace("\n", " ") + ", HP " + battle.enemyData.currentHP.ToString("0") + "/" + battle.enemyData.maxHP.ToString("0");
 			if (monster != lastMonster && Engine.FrameCount % 60 == 0) Console.WriteLine(lastMonster = monster);
+			// Gacha: the heroes owned, the summon level, the draw currencies.
+			var heroes = "heroes " + user.characterList.Count + ", summon Lv." + user.gambleLevel + " exp " + user.gambleExp + ", ruby " + user.cashValue + ", magi " + user.magi.ToString("0") + ", tickets " + user.normalTicketValue + "/" + user.eliteTicketValue;
+			if (heroes != lastHeroes) Console.WriteLine(lastHeroes = heroes);
 		}
 	}
 
