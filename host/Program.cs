@@ -38,6 +38,12 @@ public static class Program
 		Engine.RegisterList("SoundManager.clip", Enum.GetValues(typeof(SoundType)).Length);
 		foreach (var attack in new[] { "ad", "md", "tap" }) Engine.RegisterList("SoundManager." + attack, 1);
 		Engine.RegisterList("BattleUI.animSkill", 30);
+		// Gacha tab: the summon level and the draw entries (single, ten); ticket entries read the elite timer,
+		// which frees only Ruby draws. The reveal holds ten cards.
+		Engine.RegisterContent("BattleScene", "BattleUI._nodeGachaList", typeof(GambleLevelUI));
+		foreach (var (one, ten, elite) in new[] { (1, 2, false), (3, 4, true), (5, 6, true), (7, 8, true) })
+			Engine.RegisterContent("BattleScene", "BattleUI._nodeGachaList", typeof(GatchaListItem), c => { var item = (GatchaListItem)c; item.shopDBNum = one; item.shopDBNum10 = ten; item.isElite = elite; });
+		Engine.RegisterList("GatchaResultUI.resultList", 10);
 	}
 
 	/// <summary>
@@ -100,6 +106,18 @@ public static class Program
 			var character = item.equippedCharacter == 0 ? null : ServerCopy(user.GetCharacterInfo(item.equippedCharacter));
 			return GSReply.Data(JsonUtility.ToJson(new ResponseCharacterEquipUpgrade { success = true, characterInfo = character, equipmentList = list, cash = cash, item = stone }));
 		});
+		// A draw: the shop entry's count of heroes with new ids, one summon exp each, the level up when it fills.
+		GSStandIn.SetReply("gatcha_character", r => GSReply.Data(Gatcha(System.Convert.ToInt32(r.Attributes["ShopId"]), UserDataAccessor.currentUser)));
+	}
+
+	static string Gatcha(int shopId, UserData user)
+	{
+		var data = MonoSingleton<DataManager>.Instance;
+		uint id = user.characterList.Max(c => c.id);
+		var heroes = Enumerable.Range(1, data.GetShopData(shopId).count).Select(n => new CharacterInfo { id = id + (uint)n, dbNum = n, grade = data.GetCharacterData(n).grade, activeSkill = data.GetCharacterData(n).activeSkill[0] }).ToArray();
+		double exp = user.gambleExp + heroes.Length, full = data.GetGambleLevelData(user.gambleLevel).exp;
+		bool up = exp >= full;
+		return JsonUtility.ToJson(new ResponseGatcha { Result = heroes, gambleExp = (int)(up ? exp - full : exp), gambleLevel = user.gambleLevel + (up ? 1 : 0), gambleLevelUp = up });
 	}
 
 	static CharacterInfo ServerCopy(CharacterInfo info)
@@ -212,7 +230,7 @@ public static class Program
 		return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
 	}
 
-	static string lastScene, lastStage, lastSquad, lastMonster, lastHeroes, lastToast;
+	static string lastScene, lastStage, lastSquad, lastMonster, lastHeroes, lastToast, lastGatcha;
 	static string[] lastEquipment = new string[0];
 
 	/// <summary>Prints what a player would see change since the last call.</summary>
@@ -232,6 +250,9 @@ public static class Program
 			if (monster != lastMonster && Engine.FrameCount % 60 == 0) Console.WriteLine(lastMonster = monster);
 			var heroes = "heroes " + string.Join(", ", user.characterList.Select(c => "#" + c.id + " Lv." + c.levelValue + (c.isLock ? " locked" : "")));
 			if (heroes != lastHeroes) Console.WriteLine(lastHeroes = heroes);
+			// Gacha: the heroes owned, the summon level, the draw currencies.
+			var gatcha = "heroes " + user.characterList.Count + ", summon Lv." + user.gambleLevel + " exp " + user.gambleExp + ", ruby " + user.cashValue + ", magi " + user.magi.ToString("0") + ", tickets " + user.normalTicketValue + "/" + user.eliteTicketValue;
+			if (gatcha != lastGatcha) Console.WriteLine(lastGatcha = gatcha);
 			// Toasts; the hero screen's stats and the equipment screen with its item and upgrade popups.
 			var toast = battle._battleUI.toast.gameObject.activeSelf ? battle._battleUI.toast.textString.text : null;
 			if (toast != null && toast != lastToast) Console.WriteLine("toast: " + toast);

@@ -307,6 +307,7 @@ public class GatchaListItem : MonoBehaviour
 			// 무료 기간이 끝났을 때
 			if (remainTS.TotalSeconds <= 0) {
 				UserDataAccessor.currentUser.freeNormalTime = TimeManager.Instance.GetTimeToLong ();
+				isFree = true;
 			} else {
 				isBuyable = IsBuyable (data.shopCostType, (int)data.price);
 			}
@@ -491,6 +492,7 @@ public class GatchaListItem : MonoBehaviour
             if (!response.HasErrors) {
                 string jsonStr = response.ScriptData.JSON;
                 ResponseGatcha info = JsonUtility.FromJson<ResponseGatcha>(jsonStr);
+                for (int i = 0; i < info.Result.Length; i++) info.Result[i].Load();
                 UserDataAccessor.currentUser.characterList.AddRange(info.Result);
                 MonoSingleton<BattleManager>.Instance.UpdateCharacterList();
 
