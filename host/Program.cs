@@ -37,6 +37,8 @@ public static class Program
 		Engine.RegisterList("SoundManager.clip", Enum.GetValues(typeof(SoundType)).Length);
 		foreach (var attack in new[] { "ad", "md", "tap" }) Engine.RegisterList("SoundManager." + attack, 1);
 		Engine.RegisterList("BattleUI.animSkill", 30);
+		// Relics: the relic screen sits inside the relic tab, which BattleUI.OnBtnRelic opens.
+		Engine.RegisterContent("BattleScene", "BattleUI.nodeRelic", typeof(RelicUI), c => c.transform.parent.parent.GetComponent<BattleUI>().relicUI = (RelicUI)c);
 	}
 
 	/// <summary>
@@ -145,7 +147,7 @@ public static class Program
 		return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
 	}
 
-	static string lastScene, lastStage, lastSquad, lastMonster;
+	static string lastScene, lastStage, lastSquad, lastMonster, lastRelics;
 
 	/// <summary>Prints what a player would see change since the last call.</summary>
 	public static void Report()
@@ -162,6 +164,13 @@ public static class Program
 			if (squad != lastSquad && Engine.FrameCount % 60 == 0) Console.WriteLine(lastSquad = squad);
 			var monster = battle.enemy == null || battle.enemyData.maxHP == 0 ? "no monster" : "monster " + battle._battleUI._monsterUI.textMonsterName.text.Replace("\n", " ") + ", HP " + battle.enemyData.currentHP.ToString("0") + "/" + battle.enemyData.maxHP.ToString("0");
 			if (monster != lastMonster && Engine.FrameCount % 60 == 0) Console.WriteLine(lastMonster = monster);
+			// Relics: the relic screen's balances, costs and rows, and its toast, while the relic tab is open.
+			var relicUI = (RelicUI)Engine.FindAll(typeof(RelicUI)).FirstOrDefault();
+			var relics = relicUI == null ? null : "relics: points " + relicUI.textRelicPoint.text + ", pieces " + relicUI.textRelicPiece.text + ", ruby " + user.cashValue
+				+ ", draw " + relicUI.textGatchaCost.text + ", reset all " + relicUI.textResetAllCost.text
+				+ string.Concat(Engine.FindAll(typeof(RelicListItem)).Cast<RelicListItem>().Select(r => "; " + r.textName.text + " " + r.textLock.text + " " + r.textBtnName.text + " " + r.textCost.text))
+				+ (battle._battleUI.toast.gameObject.activeSelf ? " [" + battle._battleUI.toast.textString.text + "]" : "");
+			if (relics != lastRelics) Console.WriteLine((lastRelics = relics) ?? "relics closed");
 		}
 	}
 
