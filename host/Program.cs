@@ -44,6 +44,8 @@ public static class Program
 		foreach (var (one, ten, elite) in new[] { (1, 2, false), (3, 4, true), (5, 6, true), (7, 8, true) })
 			Engine.RegisterContent("BattleScene", "BattleUI._nodeGachaList", typeof(GatchaListItem), c => { var item = (GatchaListItem)c; item.shopDBNum = one; item.shopDBNum10 = ten; item.isElite = elite; });
 		Engine.RegisterList("GatchaResultUI.resultList", 10);
+		// Relics: the relic screen sits inside the relic tab, which BattleUI.OnBtnRelic opens.
+		Engine.RegisterContent("BattleScene", "BattleUI.nodeRelic", typeof(RelicUI), c => c.transform.parent.parent.GetComponent<BattleUI>().relicUI = (RelicUI)c);
 	}
 
 	/// <summary>
@@ -230,7 +232,7 @@ public static class Program
 		return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
 	}
 
-	static string lastScene, lastStage, lastSquad, lastMonster, lastHeroes, lastToast, lastGatcha;
+	static string lastScene, lastStage, lastSquad, lastMonster, lastHeroes, lastToast, lastGatcha, lastRelics;
 	static string[] lastEquipment = new string[0];
 
 	/// <summary>Prints what a player would see change since the last call.</summary>
@@ -253,6 +255,13 @@ public static class Program
 			// Gacha: the heroes owned, the summon level, the draw currencies.
 			var gatcha = "heroes " + user.characterList.Count + ", summon Lv." + user.gambleLevel + " exp " + user.gambleExp + ", ruby " + user.cashValue + ", magi " + user.magi.ToString("0") + ", tickets " + user.normalTicketValue + "/" + user.eliteTicketValue;
 			if (gatcha != lastGatcha) Console.WriteLine(lastGatcha = gatcha);
+			// Relics: the relic screen's balances, costs and rows, and its toast, while the relic tab is open.
+			var relicUI = (RelicUI)Engine.FindAll(typeof(RelicUI)).FirstOrDefault();
+			var relics = relicUI == null ? null : "relics: points " + relicUI.textRelicPoint.text + ", pieces " + relicUI.textRelicPiece.text + ", ruby " + user.cashValue
+				+ ", draw " + relicUI.textGatchaCost.text + ", reset all " + relicUI.textResetAllCost.text
+				+ string.Concat(Engine.FindAll(typeof(RelicListItem)).Cast<RelicListItem>().Select(r => "; " + r.textName.text + " " + r.textLock.text + " " + r.textBtnName.text + " " + r.textCost.text))
+				+ (battle._battleUI.toast.gameObject.activeSelf ? " [" + battle._battleUI.toast.textString.text + "]" : "");
+			if (relics != lastRelics) Console.WriteLine((lastRelics = relics) ?? "relics closed");
 			// Toasts; the hero screen's stats and the equipment screen with its item and upgrade popups.
 			var toast = battle._battleUI.toast.gameObject.activeSelf ? battle._battleUI.toast.textString.text : null;
 			if (toast != null && toast != lastToast) Console.WriteLine("toast: " + toast);
