@@ -17,14 +17,16 @@ public static class Program
 	// The battle scene's closed popups and screens, and the tabs other than the hero list.
 	static readonly string[] BattleHidden = {
 		"notiPopup", "popupUpdate", "popupServerCheck", "popupPremium", "_popupToMain", "_popupDead", "nodeStun", "nodeIce", "nodeFire",
-		"nodeSkillDescription", "characterInfoUI", "rebirthUI", "nodeSkillEffectBG", "toast", "nodeRaidCharacterList", "_raidUI",
+		"characterInfoUI", "rebirthUI", "nodeSkillEffectBG", "toast", "nodeRaidCharacterList", "_raidUI",
 		"nodeChallenge", "nodeRelic", "_shopUI", "_nodeGachaList", "gatchaResultUI", "optionUI", "playModeUI", "storyUI",
 		"gatchaConfirmPopup", "raidResultPopup", "forgottenDungeonResultPopup", "popupPassiveOpen", "popupKnightPassiveOpen",
 		"screenChangeUI", "stageSceneUI", "achievementUI", "rewardReceivePopup", "forgottenDungeonUI", "relicUI", "nodeForgottenLimit",
 		"bifAriaUI", "bifResultPopup", "bifFindPopup", "tutorialManager", "nodeToast", "nodeBuffToast", "nodeBuffExplain",
 		"uiPassiveInfo", "nodeExplain", "popupSoulReset", "popupSoulTransition", "upgradeUI", "promotionUI", "equipmentUI", "infoPopup",
 		"popupUpgrade", "resetPopup", "resultPopup", "gatchaLevelUpPopup", "popupBuyItem", "stoneManagementUI", "nodeLanguage",
-		"nodeLanguageRestart", "nodeCoupon", "nodeCouponReward", "autoRebirthUI" };
+		"nodeLanguageRestart", "nodeCoupon", "nodeCouponReward", "autoRebirthUI",
+		// Squad: a portrait's long-press menu, the notice that no hero is left to add.
+		"CharacterPortrait.nodeMenu", "nodeEmptySquad" };
 
 	/// <summary>What each scene holds, as the engine's scene files would.</summary>
 	public static void RegisterScenes()
