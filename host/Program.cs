@@ -61,6 +61,16 @@ public static class Program
 			var user = UserDataAccessor.currentUser;
 			return GSReply.Data(JsonConvertNextWave(stage, wave, Math.Max(stage, (int)user.maxStageValue), 10 * stage, user));
 		});
+		// Squad change: the server puts the hero into the slot, its auto-cast off, and answers with the whole squad.
+		GSStandIn.SetReply("character_squad_change", r =>
+		{
+			var user = UserDataAccessor.currentUser;
+			var result = new ResponseSquadChange { Result = user.squad.ToList(), squadAuto = user.squadAuto.ToList() };
+			int slot = System.Convert.ToInt32(r.Attributes["squadSlot"]) - 1;
+			result.Result[slot] = (uint)System.Convert.ToInt64(r.Attributes["characterID"]);
+			result.squadAuto[slot] = false;
+			return GSReply.Data(JsonUtility.ToJson(result));
+		});
 	}
 
 	/// <summary>The sign-in's answer: a new player's profile, as the game makes one, changed as given, and the app's version.</summary>
