@@ -157,7 +157,7 @@ public static class Program
 		return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
 	}
 
-	static string lastScene, lastStage, lastSquad, lastMonster;
+	static string lastScene, lastStage, lastSquad, lastMonster, lastSquadNames, lastToastText, lastHeroScreen;
 
 	/// <summary>Prints what a player would see change since the last call.</summary>
 	public static void Report()
@@ -174,6 +174,13 @@ public static class Program
 			if (squad != lastSquad && Engine.FrameCount % 60 == 0) Console.WriteLine(lastSquad = squad);
 			var monster = battle.enemy == null || battle.enemyData.maxHP == 0 ? "no monster" : "monster " + battle._battleUI._monsterUI.textMonsterName.text.Replace("\n", " ") + ", HP " + battle.enemyData.currentHP.ToString("0") + "/" + battle.enemyData.maxHP.ToString("0");
 			if (monster != lastMonster && Engine.FrameCount % 60 == 0) Console.WriteLine(lastMonster = monster);
+			var names = "squad: " + string.Join(", ", user.squad.Select((id, i) => id == 0 ? null : (i + 1) + " " + MonoSingleton<DataManager>.Instance.GetCharacterData(user.GetCharacterInfo(id).dbNum).name + " #" + id).Where(n => n != null));
+			if (names != lastSquadNames) Console.WriteLine(lastSquadNames = names);
+			var toast = battle._battleUI.toast.gameObject.activeInHierarchy ? "toast: " + battle._battleUI.toast.textString.text : null;
+			if (toast != lastToastText && (lastToastText = toast) != null) Console.WriteLine(toast);
+			var detail = battle._battleUI.characterInfoUI.detailUI;
+			var hero = detail.gameObject.activeInHierarchy ? "hero screen: " + detail.textName.text + ", Lv " + detail.textLevel.text + ", attack " + detail.textAtkValue.text + ", " + detail.nodeSkillContent.transform.childCount + " skills" : null;
+			if (hero != lastHeroScreen && (lastHeroScreen = hero) != null) Console.WriteLine(hero);
 		}
 	}
 
