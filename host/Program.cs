@@ -17,7 +17,7 @@ public static class Program
 	// The battle scene's closed popups and screens, and the tabs other than the hero list.
 	static readonly string[] BattleHidden = {
 		"notiPopup", "popupUpdate", "popupServerCheck", "popupPremium", "_popupToMain", "_popupDead", "nodeStun", "nodeIce", "nodeFire",
-		"nodeSkillDescription", "characterInfoUI", "rebirthUI", "nodeSkillEffectBG", "toast", "nodeRaidCharacterList", "_raidUI",
+		"characterInfoUI", "rebirthUI", "nodeSkillEffectBG", "toast", "nodeRaidCharacterList", "_raidUI",
 		"nodeChallenge", "nodeRelic", "_shopUI", "_nodeGachaList", "gatchaResultUI", "optionUI", "playModeUI", "storyUI",
 		"gatchaConfirmPopup", "raidResultPopup", "forgottenDungeonResultPopup", "popupPassiveOpen", "popupKnightPassiveOpen",
 		"screenChangeUI", "stageSceneUI", "achievementUI", "rewardReceivePopup", "forgottenDungeonUI", "relicUI", "nodeForgottenLimit",
@@ -107,6 +107,16 @@ public static class Program
 			item.PrepareSave();
 			var character = item.equippedCharacter == 0 ? null : ServerCopy(user.GetCharacterInfo(item.equippedCharacter));
 			return GSReply.Data(JsonUtility.ToJson(new ResponseCharacterEquipUpgrade { success = true, characterInfo = character, equipmentList = list, cash = cash, item = stone }));
+		});
+		// Squad change: the server puts the hero into the slot, its auto-cast off, and answers with the whole squad.
+		GSStandIn.SetReply("character_squad_change", r =>
+		{
+			var user = UserDataAccessor.currentUser;
+			var result = new ResponseSquadChange { Result = user.squad.ToList(), squadAuto = user.squadAuto.ToList() };
+			int slot = System.Convert.ToInt32(r.Attributes["squadSlot"]) - 1;
+			result.Result[slot] = (uint)System.Convert.ToInt64(r.Attributes["characterID"]);
+			result.squadAuto[slot] = false;
+			return GSReply.Data(JsonUtility.ToJson(result));
 		});
 		// A draw: the shop entry's count of heroes with new ids, one summon exp each, the level up when it fills.
 		GSStandIn.SetReply("gatcha_character", r => GSReply.Data(Gatcha(System.Convert.ToInt32(r.Attributes["ShopId"]), UserDataAccessor.currentUser)));
@@ -232,7 +242,7 @@ public static class Program
 		return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
 	}
 
-	static string lastScene, lastStage, lastSquad, lastMonster, lastHeroes, lastToast, lastGatcha, lastRelics;
+	static string lastScene, lastStage, lastSquad, lastMonster, lastHeroes, lastToast, lastGatcha, lastRelics, lastSquadNames, lastHeroScreen;
 	static string[] lastEquipment = new string[0];
 
 	/// <summary>Prints what a player would see change since the last call.</summary>
@@ -255,6 +265,11 @@ public static class Program
 			// Gacha: the heroes owned, the summon level, the draw currencies.
 			var gatcha = "heroes " + user.characterList.Count + ", summon Lv." + user.gambleLevel + " exp " + user.gambleExp + ", ruby " + user.cashValue + ", magi " + user.magi.ToString("0") + ", tickets " + user.normalTicketValue + "/" + user.eliteTicketValue;
 			if (gatcha != lastGatcha) Console.WriteLine(lastGatcha = gatcha);
+			var names = "squad: " + string.Join(", ", user.squad.Select((id, i) => id == 0 ? null : (i + 1) + " " + MonoSingleton<DataManager>.Instance.GetCharacterData(user.GetCharacterInfo(id).dbNum).name + " #" + id).Where(n => n != null));
+			if (names != lastSquadNames) Console.WriteLine(lastSquadNames = names);
+			var detail = battle._battleUI.characterInfoUI.detailUI;
+			var heroScreen = detail.gameObject.activeInHierarchy ? "hero screen: " + detail.textName.text + ", Lv " + detail.textLevel.text + ", attack " + detail.textAtkValue.text + ", " + detail.nodeSkillContent.transform.childCount + " skills" : null;
+			if (heroScreen != lastHeroScreen && (lastHeroScreen = heroScreen) != null) Console.WriteLine(heroScreen);
 			// Relics: the relic screen's balances, costs and rows, and its toast, while the relic tab is open.
 			var relicUI = (RelicUI)Engine.FindAll(typeof(RelicUI)).FirstOrDefault();
 			var relics = relicUI == null ? null : "relics: points " + relicUI.textRelicPoint.text + ", pieces " + relicUI.textRelicPiece.text + ", ruby " + user.cashValue
