@@ -25,7 +25,9 @@ public static class Program
 		"uiPassiveInfo", "nodeExplain", "popupSoulReset", "popupSoulTransition", "upgradeUI", "promotionUI", "equipmentUI", "infoPopup",
 		"popupUpgrade", "resetPopup", "resultPopup", "gatchaLevelUpPopup", "popupBuyItem", "stoneManagementUI", "nodeLanguage",
 		"nodeLanguageRestart", "nodeCoupon", "nodeCouponReward", "autoRebirthUI",
-		"PopupEquipmentUpgrade.nodeResult" };
+		"PopupEquipmentUpgrade.nodeResult",
+		// Squad: a portrait's long-press menu, the notice that no hero is left to add.
+		"CharacterPortrait.nodeMenu", "nodeEmptySquad" };
 
 	/// <summary>What each scene holds, as the engine's scene files would.</summary>
 	public static void RegisterScenes()
