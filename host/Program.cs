@@ -146,6 +146,7 @@ public static class Program
 	}
 
 	static string lastScene, lastStage, lastSquad, lastMonster;
+	static string lastHeroes, lastToast, lastHeroScreen;
 
 	/// <summary>Prints what a player would see change since the last call.</summary>
 	public static void Report()
@@ -162,6 +163,22 @@ public static class Program
 			if (squad != lastSquad && Engine.FrameCount % 60 == 0) Console.WriteLine(lastSquad = squad);
 			var monster = battle.enemy == null || battle.enemyData.maxHP == 0 ? "no monster" : "monster " + battle._battleUI._monsterUI.textMonsterName.text.Replace("\n", " ") + ", HP " + battle.enemyData.currentHP.ToString("0") + "/" + battle.enemyData.maxHP.ToString("0");
 			if (monster != lastMonster && Engine.FrameCount % 60 == 0) Console.WriteLine(lastMonster = monster);
+		}
+		// Hero upgrade, promotion and soul reset (issue 11): the heroes, the stones, ruby and soul, and the toast shown.
+		if (user != null && battle != null)
+		{
+			var stones = new[] { "UpStone", "GradeStone" }.Select(s => s + " " + (user.GetItem(MonoSingleton<DataManager>.Instance.GetItemData(s).num)?.count ?? 0));
+			var heroes = "heroes " + string.Join(", ", user.characterList.Select(c => "#" + c.id + " grade " + c.grade + " +" + c.upgrade + " soul Lv." + c.soulLevelValue))
+				+ "; " + string.Join(", ", stones) + ", ruby " + user.cashValue + ", soul " + user.magi.ToString("0");
+			if (heroes != lastHeroes) Console.WriteLine(lastHeroes = heroes);
+			var hero = battle._battleUI.characterInfoUI;
+			var screen = hero.upgradeUI.gameObject.activeInHierarchy ? "upgrade: " + hero.upgradeUI.textUpgradeRate.text + ", stones " + hero.upgradeUI.textUpgradeItemCount.text + ", materials " + hero.upgradeUI.textSelectedCount.text
+				: hero.promotionUI.gameObject.activeInHierarchy ? "promotion: gauge " + hero.promotionUI.expGageUI.gageValue.text + ", stones " + hero.promotionUI.textPromotionItemCount.text + ", materials " + hero.promotionUI.textSelectedCount.text + (hero.promotionUI.btnPromotion.gameObject.activeSelf ? ", promote" : ", feed")
+				: hero.popupSoulReset.gameObject.activeInHierarchy ? "soul reset: soul returned " + hero.popupSoulReset.textGainSoul.text : null;
+			if (screen != lastHeroScreen && (lastHeroScreen = screen) != null) Console.WriteLine(screen);
+			var toast = battle._battleUI.toast;
+			if (!toast.gameObject.activeSelf) lastToast = null;
+			else if (toast.textString.text != lastToast) Console.WriteLine("toast: " + (lastToast = toast.textString.text));
 		}
 	}
 
