@@ -244,7 +244,7 @@ public static class Program
 		return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
 	}
 
-	static string lastScene, lastStage, lastSquad, lastMonster, lastHeroes, lastToast, lastGatcha, lastRelics, lastSquadNames, lastHeroScreen;
+	static string lastScene, lastStage, lastSquad, lastMonster, lastHeroes, lastToast, lastGatcha, lastRelics, lastSquadNames, lastHeroScreen, lastHeroStones, lastCharacterScreen;
 	static string[] lastEquipment = new string[0];
 
 	/// <summary>Prints what a player would see change since the last call.</summary>
@@ -279,6 +279,16 @@ public static class Program
 				+ string.Concat(Engine.FindAll(typeof(RelicListItem)).Cast<RelicListItem>().Select(r => "; " + r.textName.text + " " + r.textLock.text + " " + r.textBtnName.text + " " + r.textCost.text))
 				+ (battle._battleUI.toast.gameObject.activeSelf ? " [" + battle._battleUI.toast.textString.text + "]" : "");
 			if (relics != lastRelics) Console.WriteLine((lastRelics = relics) ?? "relics closed");
+			// Hero upgrade, promotion and soul reset: the heroes, the stones, ruby and soul.
+			var stones = new[] { "UpStone", "GradeStone" }.Select(s => s + " " + (user.GetItem(MonoSingleton<DataManager>.Instance.GetItemData(s).num)?.count ?? 0));
+			var heroStones = "heroes " + string.Join(", ", user.characterList.Select(c => "#" + c.id + " grade " + c.grade + " +" + c.upgrade + " soul Lv." + c.soulLevelValue))
+				+ "; " + string.Join(", ", stones) + ", ruby " + user.cashValue + ", soul " + user.magi.ToString("0");
+			if (heroStones != lastHeroStones) Console.WriteLine(lastHeroStones = heroStones);
+			var info = battle._battleUI.characterInfoUI;
+			var screen = info.upgradeUI.gameObject.activeInHierarchy ? "upgrade: " + info.upgradeUI.textUpgradeRate.text + ", stones " + info.upgradeUI.textUpgradeItemCount.text + ", materials " + info.upgradeUI.textSelectedCount.text
+				: info.promotionUI.gameObject.activeInHierarchy ? "promotion: gauge " + info.promotionUI.expGageUI.gageValue.text + ", stones " + info.promotionUI.textPromotionItemCount.text + ", materials " + info.promotionUI.textSelectedCount.text + (info.promotionUI.btnPromotion.gameObject.activeSelf ? ", promote" : ", feed")
+				: info.popupSoulReset.gameObject.activeInHierarchy ? "soul reset: soul returned " + info.popupSoulReset.textGainSoul.text : null;
+			if (screen != lastCharacterScreen && (lastCharacterScreen = screen) != null) Console.WriteLine(screen);
 			// Toasts; the hero screen's stats and the equipment screen with its item and upgrade popups.
 			var toast = battle._battleUI.toast.gameObject.activeSelf ? battle._battleUI.toast.textString.text : null;
 			if (toast != null && toast != lastToast) Console.WriteLine("toast: " + toast);
