@@ -555,12 +555,12 @@ public class RadarInfo
     }
 
     /// <summary>
-    /// Converts the stored times on every call, so call it only once per load; stone timers at 0
-    /// are skipped.
+    /// Converts the stored times on every call, so call it only once per load; a raid start and
+    /// stone timers at 0 are skipped.
     /// </summary>
     public void LoadTime()
     {
-        raidStartTime = TimeSupport.ConvertJSTimeToUnity(raidStartTime);
+        raidStartTime = raidStartTime > 0 ? TimeSupport.ConvertJSTimeToUnity(raidStartTime) : 0;
         raidCountResetTime = TimeSupport.ConvertJSTimeToUnity(raidCountResetTime);
         for (int i = 0; i < stoneInventory.Count; i++)
         {
