@@ -24,7 +24,9 @@ public static class Program
 		"bifAriaUI", "bifResultPopup", "bifFindPopup", "tutorialManager", "nodeToast", "nodeBuffToast", "nodeBuffExplain",
 		"uiPassiveInfo", "nodeExplain", "popupSoulReset", "popupSoulTransition", "upgradeUI", "promotionUI", "equipmentUI", "infoPopup",
 		"popupUpgrade", "resetPopup", "resultPopup", "gatchaLevelUpPopup", "popupBuyItem", "stoneManagementUI", "nodeLanguage",
-		"nodeLanguageRestart", "nodeCoupon", "nodeCouponReward", "autoRebirthUI" };
+		"nodeLanguageRestart", "nodeCoupon", "nodeCouponReward", "autoRebirthUI",
+		// Raids and stones: the stone screen's expand and upgrade popups.
+		"StoneManagementUI.nodeInventoryExpand", "StoneManagementUI.nodeUpgradeSlot" };
 
 	/// <summary>What each scene holds, as the engine's scene files would.</summary>
 	public static void RegisterScenes()
@@ -37,6 +39,9 @@ public static class Program
 		Engine.RegisterList("SoundManager.clip", Enum.GetValues(typeof(SoundType)).Length);
 		foreach (var attack in new[] { "ad", "md", "tap" }) Engine.RegisterList("SoundManager." + attack, 1);
 		Engine.RegisterList("BattleUI.animSkill", 30);
+		// Raids and stones: the raid card in the challenge tab, one upgrade row per stone slot.
+		Engine.RegisterContent("BattleScene", "BattleUI.nodeChallenge", typeof(RaidItem));
+		foreach (var row in new[] { "btnSlotUpgrade", "textUpgradeLevel", "textSlotName", "textCash" }) Engine.RegisterList("StoneManagementUI." + row, 6);
 	}
 
 	/// <summary>
@@ -145,7 +150,7 @@ public static class Program
 		return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
 	}
 
-	static string lastScene, lastStage, lastSquad, lastMonster;
+	static string lastScene, lastStage, lastSquad, lastMonster, lastRaid, lastToast, lastWon, lastMagi;
 
 	/// <summary>Prints what a player would see change since the last call.</summary>
 	public static void Report()
@@ -162,6 +167,18 @@ public static class Program
 			if (squad != lastSquad && Engine.FrameCount % 60 == 0) Console.WriteLine(lastSquad = squad);
 			var monster = battle.enemy == null || battle.enemyData.maxHP == 0 ? "no monster" : "monster " + battle._battleUI._monsterUI.textMonsterName.text.Replace("\n", " ") + ", HP " + battle.enemyData.currentHP.ToString("0") + "/" + battle.enemyData.maxHP.ToString("0");
 			if (monster != lastMonster && Engine.FrameCount % 60 == 0) Console.WriteLine(lastMonster = monster);
+			// Raids and stones: the radar, the day's raids, the boss slots, the stones, magi and ruby.
+			var radar = user.radarInfo;
+			var raid = radar == null ? "raid: no radar" : "raid: radar Lv" + radar.radarLevel + " exp " + radar.radarExp + ", raids " + radar.raidCount + " resets " + radar.resetCount
+				+ ", bosses " + string.Join(",", radar.raidBoss) + ", stones " + string.Join(",", radar.stoneInventory.Select(s => s.stoneDBNum + "x" + s.count + "@" + s.slotIndex))
+				+ " of " + radar.stoneInventoryCapacity + ", slots Lv" + string.Join(",", radar.stoneSlotLevel) + ", magi " + user.magi + ", ruby " + user.cashValue + (battle.IsBossRaid() ? ", fighting raid " + battle.selectedRaidIndex : "");
+			if (raid != lastRaid) Console.WriteLine(lastRaid = raid);
+			var toast = battle._battleUI.toast;
+			if (toast.gameObject.activeSelf && toast.textString.text != lastToast) Console.WriteLine("toast: " + (lastToast = toast.textString.text));
+			var won = battle._battleUI.raidResultPopup.gameObject.activeSelf ? "raid won: " + battle._battleUI.raidResultPopup.textDesc2.text : null;
+			if (won != lastWon && (lastWon = won) != null) Console.WriteLine(won);
+			var stones = battle._battleUI._raidUI.stoneManagementUI;
+			if (stones.gameObject.activeInHierarchy && stones.textMagi.text != lastMagi && Engine.FrameCount % 60 == 0) Console.WriteLine("stone screen: magi " + (lastMagi = stones.textMagi.text) + ", stored " + stones.textStoneInventoryCount.text);
 		}
 	}
 
