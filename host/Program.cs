@@ -27,7 +27,9 @@ public static class Program
 		"nodeLanguageRestart", "nodeCoupon", "nodeCouponReward", "autoRebirthUI",
 		"PopupEquipmentUpgrade.nodeResult",
 		// Squad: a portrait's long-press menu, the notice that no hero is left to add.
-		"CharacterPortrait.nodeMenu", "nodeEmptySquad" };
+		"CharacterPortrait.nodeMenu", "nodeEmptySquad",
+		// Raids and stones: the stone screen's expand and upgrade popups.
+		"StoneManagementUI.nodeInventoryExpand", "StoneManagementUI.nodeUpgradeSlot" };
 
 	/// <summary>What each scene holds, as the engine's scene files would.</summary>
 	public static void RegisterScenes()
@@ -48,6 +50,9 @@ public static class Program
 		Engine.RegisterList("GatchaResultUI.resultList", 10);
 		// Relics: the relic screen sits inside the relic tab, which BattleUI.OnBtnRelic opens.
 		Engine.RegisterContent("BattleScene", "BattleUI.nodeRelic", typeof(RelicUI), c => c.transform.parent.parent.GetComponent<BattleUI>().relicUI = (RelicUI)c);
+		// Raids and stones: the raid card in the challenge tab, one upgrade row per stone slot.
+		Engine.RegisterContent("BattleScene", "BattleUI.nodeChallenge", typeof(RaidItem));
+		foreach (var row in new[] { "btnSlotUpgrade", "textUpgradeLevel", "textSlotName", "textCash" }) Engine.RegisterList("StoneManagementUI." + row, 6);
 	}
 
 	/// <summary>
@@ -244,7 +249,7 @@ public static class Program
 		return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
 	}
 
-	static string lastScene, lastStage, lastSquad, lastMonster, lastHeroes, lastToast, lastGatcha, lastRelics, lastSquadNames, lastHeroScreen, lastHeroStones, lastCharacterScreen;
+	static string lastScene, lastStage, lastSquad, lastMonster, lastHeroes, lastToast, lastGatcha, lastRelics, lastSquadNames, lastHeroScreen, lastHeroStones, lastCharacterScreen, lastRaid, lastWon, lastMagi;
 	static string[] lastEquipment = new string[0];
 
 	/// <summary>Prints what a player would see change since the last call.</summary>
@@ -289,6 +294,16 @@ public static class Program
 				: info.promotionUI.gameObject.activeInHierarchy ? "promotion: gauge " + info.promotionUI.expGageUI.gageValue.text + ", stones " + info.promotionUI.textPromotionItemCount.text + ", materials " + info.promotionUI.textSelectedCount.text + (info.promotionUI.btnPromotion.gameObject.activeSelf ? ", promote" : ", feed")
 				: info.popupSoulReset.gameObject.activeInHierarchy ? "soul reset: soul returned " + info.popupSoulReset.textGainSoul.text : null;
 			if (screen != lastCharacterScreen && (lastCharacterScreen = screen) != null) Console.WriteLine(screen);
+			// Raids and stones: the radar, the day's raids, the boss slots, the stones, magi and ruby.
+			var radar = user.radarInfo;
+			var raid = radar == null ? "raid: no radar" : "raid: radar Lv" + radar.radarLevel + " exp " + radar.radarExp + ", raids " + radar.raidCount + " resets " + radar.resetCount
+				+ ", bosses " + string.Join(",", radar.raidBoss) + ", stones " + string.Join(",", radar.stoneInventory.Select(s => s.stoneDBNum + "x" + s.count + "@" + s.slotIndex))
+				+ " of " + radar.stoneInventoryCapacity + ", slots Lv" + string.Join(",", radar.stoneSlotLevel) + ", magi " + user.magi + ", ruby " + user.cashValue + (battle.IsBossRaid() ? ", fighting raid " + battle.selectedRaidIndex : "");
+			if (raid != lastRaid) Console.WriteLine(lastRaid = raid);
+			var won = battle._battleUI.raidResultPopup.gameObject.activeSelf ? "raid won: " + battle._battleUI.raidResultPopup.textDesc2.text : null;
+			if (won != lastWon && (lastWon = won) != null) Console.WriteLine(won);
+			var stoneScreen = battle._battleUI._raidUI.stoneManagementUI;
+			if (stoneScreen.gameObject.activeInHierarchy && stoneScreen.textMagi.text != lastMagi && Engine.FrameCount % 60 == 0) Console.WriteLine("stone screen: magi " + (lastMagi = stoneScreen.textMagi.text) + ", stored " + stoneScreen.textStoneInventoryCount.text);
 			// Toasts; the hero screen's stats and the equipment screen with its item and upgrade popups.
 			var toast = battle._battleUI.toast.gameObject.activeSelf ? battle._battleUI.toast.textString.text : null;
 			if (toast != null && toast != lastToast) Console.WriteLine("toast: " + toast);
