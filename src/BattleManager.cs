@@ -23,6 +23,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
     private float enemyWaitTime = 1;
     private float enemyWait;
     private float castingTime;
+    private int enemySkillDBNum;
 
     public GameObject nodeBattle;
     public PlayerData playerData = new PlayerData();
@@ -1534,11 +1535,12 @@ public class BattleManager : MonoSingleton<BattleManager> {
         }
 
         // The chance roll runs first. The slot is then drawn from the whole activeSkill array, so
-        // a slot holding 0 counts as a draw like any other.
+        // an empty slot (0, or -1 for an empty cell) counts as a draw like any other and casts
+        // nothing. The drawn skill is kept for EnemySkill, which casts it after the casting time.
         bool isSkill = DataCalculator.Common.GetRandomSuccess(skillRate);
         int skillstack = UnityEngine.Random.Range(0, skillList.Length);
 
-        if(skillList[skillstack] != 0)
+        if(skillList[skillstack] <= 0)
         {
             isSkill = false;
         }
@@ -1547,6 +1549,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
         if (isSkill)
         {
             castingTime = float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("SkillCasting"));
+            enemySkillDBNum = skillList[skillstack];
             enemy.Pause();
         }
         else
@@ -1662,7 +1665,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
     /// </summary>
     public void EnemySkill(int dbnum)
     {
-        SKILL_DATA sd = MonoSingleton<DataManager>.Instance.GetSkillData(dbnum);
+        SKILL_DATA sd = MonoSingleton<DataManager>.Instance.GetSkillData(enemySkillDBNum);
 
         if (playerData.sp >= sd.sp)
         {
