@@ -732,6 +732,7 @@ public class BattleUI : MonoBehaviour {
             itemData.itemDBNum = itemDBNum;
             itemData.count = (int)count;
             _stageReward.itemList.Add(itemData);
+            CallbackAcquireItem(itemDBNum, (int)count);
 
             ITEM_DATA data = MonoSingleton<DataManager>.Instance.GetItemData(itemDBNum);
             MonoSingleton<SoundManager>.Instance.PlaySound(SoundType.UpgradeStone);
