@@ -17,7 +17,7 @@ public static class Program
 	// The battle scene's closed popups and screens, and the tabs other than the hero list.
 	static readonly string[] BattleHidden = {
 		"notiPopup", "popupUpdate", "popupServerCheck", "popupPremium", "_popupToMain", "_popupDead", "nodeStun", "nodeIce", "nodeFire",
-		"nodeSkillDescription", "characterInfoUI", "rebirthUI", "nodeSkillEffectBG", "toast", "nodeRaidCharacterList", "_raidUI",
+		"characterInfoUI", "rebirthUI", "nodeSkillEffectBG", "toast", "nodeRaidCharacterList", "_raidUI",
 		"nodeChallenge", "nodeRelic", "_shopUI", "_nodeGachaList", "gatchaResultUI", "optionUI", "playModeUI", "storyUI",
 		"gatchaConfirmPopup", "raidResultPopup", "forgottenDungeonResultPopup", "popupPassiveOpen", "popupKnightPassiveOpen",
 		"screenChangeUI", "stageSceneUI", "achievementUI", "rewardReceivePopup", "forgottenDungeonUI", "relicUI", "nodeForgottenLimit",
@@ -37,6 +37,12 @@ public static class Program
 		Engine.RegisterList("SoundManager.clip", Enum.GetValues(typeof(SoundType)).Length);
 		foreach (var attack in new[] { "ad", "md", "tap" }) Engine.RegisterList("SoundManager." + attack, 1);
 		Engine.RegisterList("BattleUI.animSkill", 30);
+		// The buff icons of the top bar and the monster panel: one per skill that lasts (skill IDs 5, 8, 9, 12).
+		foreach (var skillID in new[] { 5, 8, 9, 12 })
+		{
+			Engine.RegisterContent("BattleScene", "BattleUI._summaryUI", typeof(UnityEngine.UI.Image), c => c.transform.parent.GetComponent<SummaryUI>().bufList.Add(new BuffIcon { image = (UnityEngine.UI.Image)c, skillID = skillID }));
+			Engine.RegisterContent("BattleScene", "BattleUI._monsterUI", typeof(UnityEngine.UI.Image), c => c.transform.parent.GetComponent<MonsterUI>().bufList.Add(new BuffIcon { image = (UnityEngine.UI.Image)c, skillID = skillID }));
+		}
 	}
 
 	/// <summary>
@@ -59,6 +65,10 @@ public static class Program
 			var user = UserDataAccessor.currentUser;
 			return GSReply.Data(JsonConvertNextWave(stage, wave, Math.Max(stage, (int)user.maxStageValue), 10 * stage, user));
 		});
+		// The fight: death sends the squad back to its stage's first wave; auto-cast answers every slot's flag,
+		// the tapped one already flipped as the game flips it.
+		GSStandIn.SetReply("dead", r => GSReply.Data("{\"currentStage\":" + UserDataAccessor.currentUser.currentStageValue + ",\"currentWave\":1}"));
+		GSStandIn.SetReply("character_auto", r => GSReply.Data("{\"squadAuto\":[" + string.Join(",", UserDataAccessor.currentUser.squadAuto.Select(a => a ? "true" : "false")) + "]}"));
 	}
 
 	/// <summary>The sign-in's answer: a new player's profile, as the game makes one, changed as given, and the app's version.</summary>
