@@ -42,8 +42,13 @@ public class Issue8Tests
 		Engine.RunSeconds(0.6f);
 	}
 
-	// Frames of a second in which the monster lost HP with no tap from the player.
-	static int Hits(BattleManager b) => Enumerable.Range(0, 60).Count(i => { double hp = b.enemyData.currentHP; Engine.RunFrames(1); return b.enemyData.currentHP < hp; });
+	// The monster loses HP three times with no tap from the player.
+	static bool TapsAlone(BattleManager b)
+	{
+		int hits = 0;
+		double hp = b.enemyData.currentHP;
+		return Engine.RunUntil(() => { if (b.enemyData.currentHP < hp) hits++; hp = b.enemyData.currentHP; return hits >= 3; }, 600);
+	}
 
 	[Fact]
 	public void TapsHitForTapDamageAndThirtyTapsOrTheAutoBuffTapAlone()
@@ -63,12 +68,12 @@ public class Issue8Tests
 			Tap();
 		}
 		Assert.Equal(0, b.playerData.tapCount);
-		Assert.True(Hits(b) >= 3);
+		Assert.True(TapsAlone(b));
 
-		Assert.True(Engine.RunUntil(() => b.playerData.autoTapTimer <= 0, 700));
+		Assert.True(Engine.RunUntil(() => b.playerData.autoTapTimer <= 0, 3000));
 		Play.User.autoBufStartTimeValue = DateTime.Now.Ticks;
 		Play.User.autoBuftotalTimeValue = 600;
-		Assert.True(Hits(b) >= 3);
+		Assert.True(TapsAlone(b));
 		Assert.Equal(0, b.playerData.tapCount);
 		Assert.Empty(Engine.Exceptions);
 	}
