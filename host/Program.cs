@@ -53,6 +53,12 @@ public static partial class Program
 		// Raids and stones: the raid card in the challenge tab, one upgrade row per stone slot.
 		Engine.RegisterContent("BattleScene", "BattleUI.nodeChallenge", typeof(RaidItem));
 		foreach (var row in new[] { "btnSlotUpgrade", "textUpgradeLevel", "textSlotName", "textCash" }) Engine.RegisterList("StoneManagementUI." + row, 6);
+		// The buff icons of the top bar and the monster panel: one per skill that lasts (skill IDs 5, 8, 9, 12).
+		foreach (var skillID in new[] { 5, 8, 9, 12 })
+		{
+			Engine.RegisterContent("BattleScene", "BattleUI._summaryUI", typeof(UnityEngine.UI.Image), c => c.transform.parent.GetComponent<SummaryUI>().bufList.Add(new BuffIcon { image = (UnityEngine.UI.Image)c, skillID = skillID }));
+			Engine.RegisterContent("BattleScene", "BattleUI._monsterUI", typeof(UnityEngine.UI.Image), c => c.transform.parent.GetComponent<MonsterUI>().bufList.Add(new BuffIcon { image = (UnityEngine.UI.Image)c, skillID = skillID }));
+		}
 	}
 
 	/// <summary>A clean engine with the scene table and the start's server replies, at the splash scene.</summary>

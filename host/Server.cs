@@ -76,6 +76,10 @@ public static partial class Program
 			result.squadAuto[slot] = false;
 			return GSReply.Data(JsonUtility.ToJson(result));
 		});
+		// The fight: death sends the squad back to its stage's first wave; auto-cast answers every slot's flag,
+		// the tapped one already flipped as the game flips it.
+		GSStandIn.SetReply("dead", r => GSReply.Data("{\"currentStage\":" + UserDataAccessor.currentUser.currentStageValue + ",\"currentWave\":1}"));
+		GSStandIn.SetReply("character_auto", r => GSReply.Data("{\"squadAuto\":[" + string.Join(",", UserDataAccessor.currentUser.squadAuto.Select(a => a ? "true" : "false")) + "]}"));
 		// A draw: the shop entry's count of heroes with new ids, one summon exp each, the level up when it fills.
 		GSStandIn.SetReply("gatcha_character", r => GSReply.Data(Gatcha(System.Convert.ToInt32(r.Attributes["ShopId"]), UserDataAccessor.currentUser)));
 	}
