@@ -596,7 +596,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
             dt = new DateTime(UserDataAccessor.currentUser.bifInfo.resetTimeValue);
             // The hidden boss list resets when the day changes, except during a hidden boss fight.
             // The request flag stops repeats while the request is pending.
-            if(dt.Day != TimeManager.Instance.GetTime().Day && !IsBifSlave() && !requestBifSlaveReset)
+            if(dt.Date != TimeManager.Instance.GetTime().Date && !IsBifSlave() && !requestBifSlaveReset)
             {
                 requestBifSlaveReset = true;
 

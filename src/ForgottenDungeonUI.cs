@@ -83,9 +83,7 @@ public class ForgottenDungeonUI : MonoBehaviour
 
 		textChallenge.text = MonoSingleton<TextManager>.Instance.GetText("Ares_6"); 										
 
-        // The free reset is judged by day-of-month only, so a reset time from the same day number
-        // of a different month counts as today.
-        if(new System.DateTime(UserDataAccessor.currentUser.forgottenDungeonInfo.resetTime).Day != TimeManager.Instance.GetTime().Day)
+        if(new System.DateTime(UserDataAccessor.currentUser.forgottenDungeonInfo.resetTime).Date != TimeManager.Instance.GetTime().Date)
         {
             textInitFree.text = MonoSingleton<TextManager>.Instance.GetText("Ares_188");
             // Only the local count is cleared here; the server keeps its own value.
@@ -131,7 +129,7 @@ public class ForgottenDungeonUI : MonoBehaviour
 	{
         if(!freeReset)
         {
-            if(new System.DateTime(UserDataAccessor.currentUser.forgottenDungeonInfo.resetTime).Day != TimeManager.Instance.GetTime().Day)
+            if(new System.DateTime(UserDataAccessor.currentUser.forgottenDungeonInfo.resetTime).Date != TimeManager.Instance.GetTime().Date)
             {
                 UserDataAccessor.currentUser.forgottenDungeonInfo.resetCountValue = 0;
                 ShowUI();
@@ -312,7 +310,7 @@ public class ForgottenDungeonUI : MonoBehaviour
 	public void OnBtnReset()
     {
         ForgottenDungeonInfo dungeonInfo = UserDataAccessor.currentUser.forgottenDungeonInfo;
-        if (new System.DateTime(dungeonInfo.resetTime).Day != TimeManager.Instance.GetTime().Day)
+        if (new System.DateTime(dungeonInfo.resetTime).Date != TimeManager.Instance.GetTime().Date)
         {
             RequestReset();
         }
