@@ -53,6 +53,16 @@ public static partial class Program
 		// Raids and stones: the raid card in the challenge tab, one upgrade row per stone slot.
 		Engine.RegisterContent("BattleScene", "BattleUI.nodeChallenge", typeof(RaidItem));
 		foreach (var row in new[] { "btnSlotUpgrade", "textUpgradeLevel", "textSlotName", "textCash" }) Engine.RegisterList("StoneManagementUI." + row, 6);
+		// Forgotten dungeon and side-dungeon bosses: the sweep result's nine item rows; the side-dungeon card in the
+		// challenge tab opens the battle UI's side-dungeon screen, which lists one row per boss.
+		foreach (var row in new[] { "nodeDrop", "textDrop" }) Engine.RegisterList("PopupForgottenDungeonSweepResult." + row, 9);
+		Engine.RegisterList("BifAriaUI.slaveList", 3);
+		Engine.RegisterContent("BattleScene", "BattleUI.nodeChallenge", typeof(BifariaItem), c =>
+		{
+			var item = (BifariaItem)c;
+			UnityEngine.Object.Destroy(item.bifAriaUI.gameObject);
+			item.bifAriaUI = c.transform.parent.parent.GetComponent<BattleUI>().bifAriaUI;
+		});
 	}
 
 	/// <summary>A clean engine with the scene table and the start's server replies, at the splash scene.</summary>

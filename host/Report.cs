@@ -69,6 +69,21 @@ public static partial class Program
 			var hero = battle._battleUI.characterInfoUI;
 			var equipment = hero.gameObject.activeSelf ? EquipmentText(hero).Split('\n') : new string[0];
 			for (int i = 0; i < 5; i++) Show("equipment " + i, i < equipment.Length ? equipment[i] : null);
+			// Forgotten dungeon and side-dungeon bosses: the floors, the relic balances, the screens and result popups.
+			var ui = battle._battleUI;
+			var dungeon = user.forgottenDungeonInfo;
+			Show("dungeon", "dungeon: floor " + dungeon.currentFloorValue + " best " + dungeon.maxFloorValue + " resets " + dungeon.resetCountValue + ", relic points " + user.relicPointValue + " pieces " + user.relicPieceValue
+				+ (battle.state == BattleState.BattleForgottenDungeon || battle.state == BattleState.BattleBifBoss ? ", fighting " + ui._stageInfoUI.textStage.text : ""));
+			var fd = ui.forgottenDungeonUI;
+			Show("dungeon screen", fd.gameObject.activeSelf ? "dungeon screen: " + fd.textCurrentFloor.text + ", " + fd.textRecordFloor.text + ", " + fd.textLevel.text + ", reset " + fd.textInitFree.text.Replace("\n", " ") + (fd.imageSweepLock.gameObject.activeSelf ? ", sweep locked" : ", sweep") : null);
+			var cleared = ui.forgottenDungeonResultPopup;
+			Show("dungeon won", cleared.gameObject.activeSelf ? "dungeon won: " + cleared.textTitle.text + " points " + cleared.textRelicPoint.text + " pieces " + cleared.textRelicPiece.text : null);
+			var sweep = fd.resultPopup;
+			Show("dungeon sweep", sweep.gameObject.activeInHierarchy ? "sweep: " + sweep.textDescription.text + ", points " + sweep.textGainRelicPoint.text + " pieces " + sweep.textGainPiece.text
+				+ string.Concat(Enumerable.Range(0, sweep.nodeDrop.Count).Where(i => sweep.nodeDrop[i].activeSelf).Select(i => ", item " + (i + 1) + " x" + sweep.textDrop[i].text)) : null);
+			Show("bif found", ui.bifFindPopup.gameObject.activeSelf ? "found: " + ui.bifFindPopup.textTitle.text : null);
+			Show("bif screen", ui.bifAriaUI.gameObject.activeSelf ? "side dungeon: " + string.Join(", ", ui.bifAriaUI.slaveList.Select(s => s.textName.text + " " + s.textChallengeCount.text + (s.btnChallenge.interactable ? "" : " (none found)"))) : null);
+			Show("bif won", ui.bifResultPopup.gameObject.activeSelf ? "side boss won: " + ui.bifResultPopup.textTitle.text + " " + ui.bifResultPopup.textDescription.text : null);
 		}
 	}
 
