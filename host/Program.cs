@@ -59,6 +59,16 @@ public static partial class Program
 			Engine.RegisterContent("BattleScene", "BattleUI._summaryUI", typeof(UnityEngine.UI.Image), c => c.transform.parent.GetComponent<SummaryUI>().bufList.Add(new BuffIcon { image = (UnityEngine.UI.Image)c, skillID = skillID }));
 			Engine.RegisterContent("BattleScene", "BattleUI._monsterUI", typeof(UnityEngine.UI.Image), c => c.transform.parent.GetComponent<MonsterUI>().bufList.Add(new BuffIcon { image = (UnityEngine.UI.Image)c, skillID = skillID }));
 		}
+		// Forgotten dungeon and side-dungeon bosses: the sweep result's nine item rows; the side-dungeon card in the
+		// challenge tab opens the battle UI's side-dungeon screen, which lists one row per boss.
+		foreach (var row in new[] { "nodeDrop", "textDrop" }) Engine.RegisterList("PopupForgottenDungeonSweepResult." + row, 9);
+		Engine.RegisterList("BifAriaUI.slaveList", 3);
+		Engine.RegisterContent("BattleScene", "BattleUI.nodeChallenge", typeof(BifariaItem), c =>
+		{
+			var item = (BifariaItem)c;
+			UnityEngine.Object.Destroy(item.bifAriaUI.gameObject);
+			item.bifAriaUI = c.transform.parent.parent.GetComponent<BattleUI>().bifAriaUI;
+		});
 	}
 
 	/// <summary>A clean engine with the scene table and the start's server replies, at the splash scene.</summary>
