@@ -463,6 +463,7 @@ public class RebirthUI : MonoBehaviour
 		MonoSingleton<BattleManager>.Instance._battleUI.RefreshCharacterList();
 		MonoSingleton<BattleManager>.Instance.WaitSelectPlayMode();
 		base.gameObject.SetActive(false);
+		MonoSingleton<BattleManager>.Instance._battleUI.btnRebirth.gameObject.SetActive(true);
 		this.rebirth = false;
 	}
 
