@@ -66,7 +66,7 @@ public static partial class Program
 
 	/// <summary>
 	/// Runs a line as the player's tap: "Component.Handler args" (or "Component[i].Handler args" where the
-	/// scene holds several), "reply key json", "error key json", "frames N".
+	/// scene holds several), "reply key json", "error key json", "server", "frames N".
 	/// </summary>
 	public static string Execute(string line)
 	{
@@ -77,6 +77,7 @@ public static partial class Program
 			case "frames": Engine.RunFrames(int.Parse(parts[1])); return null;
 			case "reply": GSStandIn.SetReply(parts[1], parts[2]); return null;
 			case "error": GSStandIn.SetError(parts[1], parts[2]); return null;
+			case "server": SetServerReplies(); return null; // the host's own replies again, after a fixed "reply"
 		}
 		var dot = parts[0].LastIndexOf('.');
 		if (dot < 0) return "unknown command: " + parts[0];

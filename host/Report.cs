@@ -69,6 +69,19 @@ public static partial class Program
 			var hero = battle._battleUI.characterInfoUI;
 			var equipment = hero.gameObject.activeSelf ? EquipmentText(hero).Split('\n') : new string[0];
 			for (int i = 0; i < 5; i++) Show("equipment " + i, i < equipment.Length ? equipment[i] : null);
+			// Rebirth: feathers, wings and play mode; the rebirth screen with its auto-rebirth panel, and the play mode screen.
+			if (Engine.FrameCount % 60 == 0) Show("feathers", "feathers " + user.feather.ToString("0") + "/" + battle.GetMaxFeather() + ", wing Lv" + user.wingLevel + ", feather passive Lv" + user.featherPassiveLevel
+				+ " exp " + user.featherPassiveLevelExp + ", mode " + user.modeIndex + " Lv" + user.modeLevel + " at " + user.modeStage);
+			var rebirth = battle._battleUI.rebirthUI;
+			Show("rebirth", !rebirth.gameObject.activeInHierarchy ? null : rebirth.nodeAnimation.activeSelf ? "rebirth: animation" : "rebirth: feathers " + rebirth.textFeatherCount.text
+				+ ", gain magi " + rebirth.textGainMagi.text + ", wing " + rebirth.textUpgradeLv.text + " for " + rebirth.textUpgradeMagi.text + " magi (x10 " + rebirth.textUpgradeMagi10.text
+				+ "), ruby rebirth " + rebirth.textRebirthCash.text + (rebirth.btnRebirth.interactable ? "" : ", locked"));
+			var auto = rebirth.autoRebirthUI;
+			Show("auto rebirth", auto.gameObject.activeInHierarchy ? "auto rebirth: stage " + auto.textNum[2].text + auto.textNum[1].text + auto.textNum[0].text + ", " + auto.textDescription2.text
+				+ " skill " + user.autoRebirthInfo.selectedIndex : null);
+			var mode = battle._battleUI.playModeUI;
+			Show("play mode", mode.gameObject.activeInHierarchy ? "play mode: " + mode.textTitle.text + ", progress " + mode.gage.gageValue.text + ", "
+				+ string.Join(", ", mode.textSkill.Select((t, i) => t.text + (mode.nodeEnable[i].gameObject.activeSelf ? " (on)" : ""))) + (mode.nodeInfo.activeSelf ? "; magi earned " + mode.textInfoAcquireMagi.text : "") : null);
 		}
 	}
 

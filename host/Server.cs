@@ -78,6 +78,22 @@ public static partial class Program
 		});
 		// A draw: the shop entry's count of heroes with new ids, one summon exp each, the level up when it fills.
 		GSStandIn.SetReply("gatcha_character", r => GSReply.Data(Gatcha(System.Convert.ToInt32(r.Attributes["ShopId"]), UserDataAccessor.currentUser)));
+		// Rebirth: the feathers become magi at the rebirth screen's purity (twice for ruby) and the wings' passive exp;
+		// the play mode asked for is granted.
+		GSStandIn.SetReply("rebirth", r => GSReply.Data(Rebirth(System.Convert.ToInt64(r.Attributes["useCash"]) == 1, UserDataAccessor.currentUser)));
+		GSStandIn.SetReply("mode_select", r => GSReply.Data("{\"modeIndex\":" + r.Attributes["modeIndex"] + "}"));
+	}
+
+	static string Rebirth(bool useCash, UserData user)
+	{
+		var data = MonoSingleton<DataManager>.Instance;
+		var ui = MonoSingleton<BattleManager>.Instance._battleUI.rebirthUI;
+		double gain = Math.Truncate(user.feather * (ui.GetPassivePurity() + ui.GetRelicPurity() + ui.GetPurity()) / 100.0) * (useCash ? 2 : 1);
+		int level = user.featherPassiveLevel;
+		double exp = user.featherPassiveLevelExp + user.feather;
+		while (level < data.GetGodWingMaxLevel() && exp >= data.GetGodWingPSkillData(level + 1).exp) exp -= data.GetGodWingPSkillData(++level).exp;
+		return JsonUtility.ToJson(new ResponseRebirth { cash = user.cashValue - (useCash ? (int)float.Parse(data.GetGameScriptData("RebirthPrice")) : 0),
+			magi = (user.magi + gain).ToString("0"), totalAcquireMagi = (user.totalAcquireMagi + gain).ToString("0"), featherPassiveLevel = level, featherPassiveLeveExp = exp });
 	}
 
 	static string Gatcha(int shopId, UserData user)
