@@ -21,11 +21,11 @@ public class PopupBuyPotion : MonoBehaviour {
     const string potionStr = "Potion";
 
     /// <summary>
-    /// Reads potionDBNum, which starts at -1 and is only changed by the arrow buttons, so the item
-    /// lookup must handle that value.
+    /// Opens on Potion1; the arrow buttons step from there.
     /// </summary>
     public void OnEnable() {
         potionCount = 0;
+        potionDBNum = DataManager.Instance.GetItemData(potionStr + 1).num;
         ITEM_DATA data = DataManager.Instance.GetItemData(potionDBNum);
         textName.text = data.name;
         // The game script value is parsed as a float and truncated, e.g. "150.7" shows as 150.

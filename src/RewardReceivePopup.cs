@@ -38,7 +38,6 @@ public class RewardReceivePopup : MonoBehaviour {
         textCouponRewardCount.text = TextSupport.ToCommaString( rewardCount );
         textCouponReward.text = MonoSingleton<TextManager>.Instance.GetText( "Ares_255" );
 
-        rewardCount = 0;
         switch( rewardType ) {
             case ShopCostType.Money:
                 nodeRewardRuby.SetActive( true );
