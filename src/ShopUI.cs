@@ -11,6 +11,7 @@ public class ShopUI : MonoBehaviour
 {
     public GameObject nodeContent;
     public PopupBuyItem popupBuyItem;
+    public PopupShortageCost popupShortageCost;
 
     private List<SHOP_DATA> shopList = new List<SHOP_DATA>();
     private List<Text> itemList = new List<Text>();
@@ -47,8 +48,8 @@ public class ShopUI : MonoBehaviour
     }
 
     /// <summary>
-    /// Runs every tick from BattleUI; only refreshes while the shop is shown. A timed product that
-    /// is still running shows its remaining time under the price.
+    /// Runs every tick from BattleUI; only refreshes while the shop is shown. A store product shows
+    /// the store's price; a product that cannot be bought now says why under the price.
     /// </summary>
     public void UpdateUI()
     {
@@ -58,30 +59,51 @@ public class ShopUI : MonoBehaviour
         for (int i = 0; i < shopList.Count; i++)
         {
             SHOP_DATA data = shopList[i];
-            string text = data.name + "\n" + TextSupport.ToCommaString((int)data.price);
-
-            for (int j = 0; j < UserDataAccessor.currentUser.shopPurchaseInfo.Count; j++)
-            {
-                ShopPurchaseInfo info = UserDataAccessor.currentUser.shopPurchaseInfo[j];
-                if (info.dbnumValue == data.num && data.coolTime > 0)
-                {
-                    System.DateTime endTime = new System.DateTime((long)info.recentBuyTimeValue).AddSeconds(data.coolTime);
-                    System.TimeSpan timeSpan = TimeSupport.GetTimeSpan(TimeManager.Instance.GetTime(), endTime);
-                    if (timeSpan.TotalSeconds > 0)
-                    {
-                        text += "\n" + string.Format(MonoSingleton<TextManager>.Instance.GetText("Ares_169"),
-                                string.Format("({0:00}d:{1:00}h:{2:00}m)", timeSpan.Days, timeSpan.Hours, timeSpan.Minutes));
-                    }
-                }
-            }
-
-            itemList[i].text = text;
+            string price = data.googleID != string.Empty ? MonoSingleton<PurchaseManager>.Instance.GetPrice(data.googleID) : TextSupport.ToCommaString((int)data.price);
+            string locked = GetLockText(data);
+            itemList[i].text = data.name + "\n" + price + (locked != null ? "\n" + locked : string.Empty);
         }
     }
 
+    /// <summary>
+    /// Why a product cannot be bought now: sold out once bought MaxBuyCount times, or the time left
+    /// of its CoolTime since the last purchase; null when it can be bought.
+    /// </summary>
+    private string GetLockText(SHOP_DATA data)
+    {
+        for (int j = 0; j < UserDataAccessor.currentUser.shopPurchaseInfo.Count; j++)
+        {
+            ShopPurchaseInfo info = UserDataAccessor.currentUser.shopPurchaseInfo[j];
+            if (info.dbnumValue != data.num)
+                continue;
+
+            if (info.buyCountValue >= data.maxBuyCount)
+                return MonoSingleton<TextManager>.Instance.GetText("Shop_SoldOut");
+
+            if (data.coolTime > 0)
+            {
+                System.DateTime endTime = new System.DateTime((long)info.recentBuyTimeValue).AddSeconds(data.coolTime);
+                System.TimeSpan timeSpan = TimeSupport.GetTimeSpan(TimeManager.Instance.GetTime(), endTime);
+                if (timeSpan.TotalSeconds > 0)
+                {
+                    return string.Format(MonoSingleton<TextManager>.Instance.GetText("Ares_169"),
+                            string.Format("({0:00}d:{1:00}h:{2:00}m)", timeSpan.Days, timeSpan.Hours, timeSpan.Minutes));
+                }
+            }
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// A product that cannot be bought now does nothing; a ruby product the player cannot afford
+    /// shows the shortage notice instead of the confirmation.
+    /// </summary>
     public void OnBtnBuy(int shopDBNum)
     {
         SHOP_DATA data = MonoSingleton<DataManager>.Instance.GetShopData(shopDBNum);
+
+        if (GetLockText(data) != null)
+            return;
 
         if (data.googleID != string.Empty)
         {
@@ -90,7 +112,10 @@ public class ShopUI : MonoBehaviour
         }
         else if (data.shopCostType == ShopCostType.Ruby)
         {
-            popupBuyItem.SetPopup(shopDBNum, null);
+            if (data.price > UserDataAccessor.currentUser.cashValue)
+                popupShortageCost.SetPopup();
+            else
+                popupBuyItem.SetPopup(shopDBNum, null);
         }
     }
 
