@@ -29,7 +29,9 @@ public static partial class Program
 		// Squad: a portrait's long-press menu, the notice that no hero is left to add.
 		"CharacterPortrait.nodeMenu", "nodeEmptySquad",
 		// Raids and stones: the stone screen's expand and upgrade popups.
-		"StoneManagementUI.nodeInventoryExpand", "StoneManagementUI.nodeUpgradeSlot" };
+		"StoneManagementUI.nodeInventoryExpand", "StoneManagementUI.nodeUpgradeSlot",
+		// Shop: the shortage notice.
+		"ShopUI.popupShortageCost" };
 
 	/// <summary>What each scene holds, as the engine's scene files would.</summary>
 	public static void RegisterScenes()
@@ -53,6 +55,8 @@ public static partial class Program
 		// Raids and stones: the raid card in the challenge tab, one upgrade row per stone slot.
 		Engine.RegisterContent("BattleScene", "BattleUI.nodeChallenge", typeof(RaidItem));
 		foreach (var row in new[] { "btnSlotUpgrade", "textUpgradeLevel", "textSlotName", "textCash" }) Engine.RegisterList("StoneManagementUI." + row, 6);
+		// Shop: the potion panel sits in the shop tab and shows with it (no script opens it).
+		Engine.RegisterContent("BattleScene", "BattleUI._shopUI", typeof(PopupBuyPotion), c => { var p = (PopupBuyPotion)c; for (int i = 0; i < 4; i++) p.textAmountControl[i].text = "+" + p.amountControl[i]; });
 	}
 
 	/// <summary>A clean engine with the scene table and the start's server replies, at the splash scene.</summary>

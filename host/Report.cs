@@ -69,6 +69,20 @@ public static partial class Program
 			var hero = battle._battleUI.characterInfoUI;
 			var equipment = hero.gameObject.activeSelf ? EquipmentText(hero).Split('\n') : new string[0];
 			for (int i = 0; i < 5; i++) Show("equipment " + i, i < equipment.Length ? equipment[i] : null);
+			// Shop: the rows, the buy, shortage and potion popups, the purchase buffs shown and their panel, the reward popups.
+			var shop = battle._battleUI._shopUI;
+			if (Engine.FrameCount % 60 == 0) Show("shop", shop.gameObject.activeSelf ? "shop: " + string.Join("; ", Enumerable.Range(0, shop.nodeContent.transform.childCount).Select(i => shop.nodeContent.transform.GetChild(i).GetComponent<UnityEngine.UI.Text>().text.Replace("\n", " "))) : null);
+			var buy = shop.popupBuyItem;
+			Show("buy", buy.gameObject.activeSelf ? "buy: " + buy.textTitle.text + ", " + buy.textCost.text + (buy.nodeFail.activeSelf ? " [" + buy.textFailTitle.text + ": " + buy.textFailDescription.text + "]" : "") : null);
+			Show("shortage", shop.popupShortageCost.gameObject.activeSelf ? "shortage: " + shop.popupShortageCost.textDescription.text : null);
+			var potion = (PopupBuyPotion)Engine.FindAll(typeof(PopupBuyPotion)).FirstOrDefault();
+			Show("potion", potion != null ? "potion: " + potion.textName.text + ", " + potion.textDescription.text + ", " + potion.textAmount.text + ", steps " + string.Join(" ", potion.textAmountControl.Select(t => t.text)) : null);
+			var summary = battle._battleUI._summaryUI;
+			Show("buffs", "buffs:" + string.Concat(new[] { summary.btnBuffTap, summary.btnBuffGold, summary.btnBuffPremium, summary.btnBuffVIP }.Where(b => b.gameObject.activeSelf).Select(b => " " + b.name))
+				+ (battle.autoBuff ? ", auto-tapping" : "") + ", speed x" + Time.timeScale);
+			Show("buff panel", summary.nodeBuffExplain.activeSelf ? "buff panel: " + summary.textShopBuffTitle.text + " " + summary.textShopBuffTime.text : null);
+			var reward = battle._battleUI.rewardReceivePopup;
+			Show("reward", reward.gameObject.activeSelf ? "reward: " + reward.textCouponReward.text + " " + reward.textCouponRewardCount.text : null);
 		}
 	}
 

@@ -78,6 +78,37 @@ public static partial class Program
 		});
 		// A draw: the shop entry's count of heroes with new ids, one summon exp each, the level up when it fills.
 		GSStandIn.SetReply("gatcha_character", r => GSReply.Data(Gatcha(System.Convert.ToInt32(r.Attributes["ShopId"]), UserDataAccessor.currentUser)));
+		// Shop: a ruby item costs its price and is counted and timed now (Auto Tap and Gold Rush start their buffs);
+		// the purchase state comes back with what has run out dropped.
+		GSStandIn.SetReply("shop_buy", r => GSReply.Data(Purchases(UserDataAccessor.currentUser, System.Convert.ToInt32(r.Attributes["shopDBNum"]))));
+		GSStandIn.SetReply("update_purchase_info", r => GSReply.Data(Purchases(UserDataAccessor.currentUser, 0)));
+	}
+
+	/// <summary>The server's purchase state after buying that shop item (0: none), times in JavaScript milliseconds on the game's clock.</summary>
+	static string Purchases(UserData user, int bought)
+	{
+		var data = MonoSingleton<DataManager>.Instance;
+		long now = TimeManager.Instance.GetTimeToLong();
+		bool Running(long start, long seconds) => start != 0 && start + TimeSpan.FromSeconds(seconds).Ticks > now;
+		var list = user.shopPurchaseInfo.Where(p => data.GetShopData(p.dbnumValue).coolTime == 0 || Running(p.recentBuyTimeValue, data.GetShopData(p.dbnumValue).coolTime))
+			.Select(p => new ShopPurchaseInfo { dbnumValue = p.dbnumValue, buyCountValue = p.buyCountValue, recentBuyTimeValue = p.recentBuyTimeValue }).ToList();
+		var reply = new ResponseShopBuy { shopPurchaseInfo = list, cash = user.cashValue };
+		if (Running(user.autoBufStartTimeValue, user.autoBuftotalTimeValue)) (reply.autoBufStartTime, reply.autoBuftotalTime) = (user.autoBufStartTimeValue, user.autoBuftotalTimeValue);
+		if (Running(user.goldBufStartTimeValue, user.goldBufTotalTimeValue)) (reply.goldBufStartTime, reply.goldBufTotalTime) = (user.goldBufStartTimeValue, user.goldBufTotalTimeValue);
+		if (bought != 0)
+		{
+			var shop = data.GetShopData(bought);
+			var info = list.FirstOrDefault(p => p.dbnumValue == bought);
+			if (info == null) list.Add(info = new ShopPurchaseInfo { dbnumValue = bought });
+			info.buyCountValue++;
+			info.recentBuyTimeValue = now;
+			reply.cash -= shop.price;
+			if (shop.index == "AutoTap_Buff") (reply.autoBufStartTime, reply.autoBuftotalTime) = (now, shop.coolTime);
+			if (shop.index == "G_Buff") (reply.goldBufStartTime, reply.goldBufTotalTime) = (now, shop.coolTime);
+		}
+		foreach (var p in list) { p.recentBuyTimeValue = ToJs(p.recentBuyTimeValue); p.PrepareSave(); }
+		(reply.autoBufStartTime, reply.goldBufStartTime) = (ToJs(reply.autoBufStartTime), ToJs(reply.goldBufStartTime));
+		return JsonUtility.ToJson(reply);
 	}
 
 	static string Gatcha(int shopId, UserData user)
