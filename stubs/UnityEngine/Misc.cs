@@ -66,7 +66,7 @@ namespace UnityEngine
 	{
 		public const string Version = "1.0.0";
 		public static string version => Version;
-		public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
+		public static RuntimePlatform platform => RuntimePlatform.Android; // the game's build target (its back key, its save folder)
 		public static SystemLanguage systemLanguage => SystemLanguage.English;
 		public static string dataPath => Folder("Data");
 		public static string persistentDataPath => Folder("Persistent");
