@@ -163,9 +163,9 @@ public class OptionUI : MonoBehaviour
     }
 
     /// <summary>
-    /// The order matters. The panel hides, the sign-in and save flag are cleared, and then the user
-    /// is nulled. Nothing after this point may read currentUser. GameSparks is then reset and
-    /// reconnected, so the title screen starts with a fresh session.
+    /// The panel hides and the sign-in and save flag are cleared; the user is cleared when the title
+    /// opens, as the battle scene reads it until then. GameSparks is then reset and reconnected, so
+    /// the title screen starts with a fresh session.
     /// </summary>
     public void OnBtnLogout()
     {
@@ -175,7 +175,6 @@ public class OptionUI : MonoBehaviour
         GooglePlayGames.PlayGamesPlatform.Instance.SignOut();
 
         Singleton<GameConfigManager>.Instance.SetCheckSave(false);
-        UserDataAccessor.currentUser = null;
         #endregion
 
         GameSparks.Core.GS.Disconnect();

@@ -46,6 +46,7 @@ public class SystemInitializerGameSpark : MonoSingleton<SystemInitializerGameSpa
     {
         Application.runInBackground = true;
         currentState = LoadingState.None;
+        UserDataAccessor.currentUser = null;
 
         Debug.logger.logEnabled = false;
     }
