@@ -13,6 +13,7 @@ public class PlayfabManager : MonoSingleton<PlayfabManager> {
 
 	public CALLBACK_SAVE callbackSave;
 	public CALLBACK_LOAD callbackLoad;
+	public PopupRetry popupRetry;
 
 	/// <summary>
 	/// Writes a player event the way SystemInitializer logs its load exceptions: the name and value
@@ -31,8 +32,7 @@ public class PlayfabManager : MonoSingleton<PlayfabManager> {
 
 	/// <summary>
 	/// Uploads the current profile, compressed as GameConfigManager stores it, and reports the
-	/// outcome through callbackSave. showRetry is passed by the callers but nothing here reaches a
-	/// retry popup, so a failure is only reported.
+	/// outcome through callbackSave; with showRetry a failure also opens the battle scene's retry popup.
 	/// </summary>
 	public void SaveServer(bool showRetry){
 		var request = new UpdateUserDataRequest {
@@ -49,6 +49,9 @@ public class PlayfabManager : MonoSingleton<PlayfabManager> {
 			Debug.Log("SaveServer error : " + error.GenerateErrorReport());
 			if(callbackSave != null){
 				callbackSave(false);
+			}
+			if(showRetry){
+				popupRetry.ShowPopup();
 			}
 		});
 	}
