@@ -13,7 +13,8 @@ public static partial class Program
 	static readonly Type[] Title = { typeof(TitleUI), typeof(SystemInitializerGameSpark) };
 	static readonly string[] TitleHidden = { "nodeLoading", "popupUpdate", "popupServerCheck", "alertPopup", "checkSavePopup", "nicknamePopup", "notiPopup", "newServerPopup" };
 
-	static readonly Type[] Battle = { typeof(BattleManager), typeof(GameManager), typeof(ObjectPoolManager), typeof(SoundManager), typeof(ImageManager) };
+	static readonly Type[] Battle = { typeof(BattleManager), typeof(GameManager), typeof(ObjectPoolManager), typeof(SoundManager), typeof(ImageManager),
+		typeof(PlayfabManager) }; // options: the cloud save's manager with its retry popup
 	// The battle scene's closed popups and screens, and the tabs other than the hero list.
 	static readonly string[] BattleHidden = {
 		"notiPopup", "popupUpdate", "popupServerCheck", "popupPremium", "_popupToMain", "_popupDead", "nodeStun", "nodeIce", "nodeFire",
@@ -29,7 +30,9 @@ public static partial class Program
 		// Squad: a portrait's long-press menu, the notice that no hero is left to add.
 		"CharacterPortrait.nodeMenu", "nodeEmptySquad",
 		// Raids and stones: the stone screen's expand and upgrade popups.
-		"StoneManagementUI.nodeInventoryExpand", "StoneManagementUI.nodeUpgradeSlot" };
+		"StoneManagementUI.nodeInventoryExpand", "StoneManagementUI.nodeUpgradeSlot",
+		// Options: the failed save's retry popup.
+		"PlayfabManager.popupRetry" };
 
 	/// <summary>What each scene holds, as the engine's scene files would.</summary>
 	public static void RegisterScenes()
@@ -53,6 +56,8 @@ public static partial class Program
 		// Raids and stones: the raid card in the challenge tab, one upgrade row per stone slot.
 		Engine.RegisterContent("BattleScene", "BattleUI.nodeChallenge", typeof(RaidItem));
 		foreach (var row in new[] { "btnSlotUpgrade", "textUpgradeLevel", "textSlotName", "textCash" }) Engine.RegisterList("StoneManagementUI." + row, 6);
+		// Options: the scene sets the back key's popup to quit (an inspector flag); set here from an image placed in it.
+		Engine.RegisterContent("BattleScene", "BattleUI._popupToMain", typeof(UnityEngine.UI.Image), c => c.transform.parent.GetComponent<PopupToMain>().quitApplication = true);
 	}
 
 	/// <summary>A clean engine with the scene table and the start's server replies, at the splash scene.</summary>
@@ -66,7 +71,7 @@ public static partial class Program
 
 	/// <summary>
 	/// Runs a line as the player's tap: "Component.Handler args" (or "Component[i].Handler args" where the
-	/// scene holds several), "reply key json", "error key json", "frames N".
+	/// scene holds several), "reply key json", "error key json", "frames N", "key KeyCode [up]".
 	/// </summary>
 	public static string Execute(string line)
 	{
@@ -77,6 +82,7 @@ public static partial class Program
 			case "frames": Engine.RunFrames(int.Parse(parts[1])); return null;
 			case "reply": GSStandIn.SetReply(parts[1], parts[2]); return null;
 			case "error": GSStandIn.SetError(parts[1], parts[2]); return null;
+			case "key": Engine.SetKey(Enum.Parse<KeyCode>(parts[1]), parts.Length < 3 || parts[2] != "up"); return null; // "key Escape" holds it, "key Escape up" lets go
 		}
 		var dot = parts[0].LastIndexOf('.');
 		if (dot < 0) return "unknown command: " + parts[0];

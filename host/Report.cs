@@ -69,6 +69,16 @@ public static partial class Program
 			var hero = battle._battleUI.characterInfoUI;
 			var equipment = hero.gameObject.activeSelf ? EquipmentText(hero).Split('\n') : new string[0];
 			for (int i = 0; i < 5; i++) Show("equipment " + i, i < equipment.Length ? equipment[i] : null);
+			// Options: the setting, the coupon panel and its reward, the language prompt; the retry and quit popups.
+			var option = battle._battleUI.optionUI;
+			var set = user.setting;
+			Show("options", !option.gameObject.activeSelf ? null : "options: music " + set.bgSound + ", sound " + set.effectSound + ", effects " + set.visualEffect + ", skill effects "
+				+ set.skillEffect + ", 30 fps " + set.frameDown + " (" + Application.targetFrameRate + " fps), label " + option.textCoupon.text
+				+ (option.nodeCoupon.activeSelf ? "; coupon: " + option.textCouponDescription.text : "") + (option.nodeCouponReward.activeSelf ? "; reward " + option.textCouponRewardCount.text : "")
+				+ (option.nodeLanguageRestart.activeSelf ? "; restart for the language" : ""));
+			var retry = (PopupRetry)Engine.FindAll(typeof(PopupRetry)).FirstOrDefault();
+			Show("retry", retry == null ? null : "retry popup: " + retry.textStatus.text);
+			Show("quit", battle._battleUI._popupToMain.gameObject.activeSelf ? "quit popup: " + battle._battleUI._popupToMain.textConfirm.text + " / " + battle._battleUI._popupToMain.textCancel.text : null);
 		}
 	}
 

@@ -78,6 +78,8 @@ public static partial class Program
 		});
 		// A draw: the shop entry's count of heroes with new ids, one summon exp each, the level up when it fills.
 		GSStandIn.SetReply("gatcha_character", r => GSReply.Data(Gatcha(System.Convert.ToInt32(r.Attributes["ShopId"]), UserDataAccessor.currentUser)));
+		// Options: the server keeps the setting sent and answers with it.
+		GSStandIn.SetReply("option_set", r => GSReply.Data("{\"setting\":" + r.Attributes["setting"] + "}"));
 	}
 
 	static string Gatcha(int shopId, UserData user)
