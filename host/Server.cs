@@ -90,6 +90,8 @@ public static partial class Program
 		// the purchase state comes back with what has run out dropped.
 		GSStandIn.SetReply("shop_buy", r => GSReply.Data(Purchases(UserDataAccessor.currentUser, System.Convert.ToInt32(r.Attributes["shopDBNum"]))));
 		GSStandIn.SetReply("update_purchase_info", r => GSReply.Data(Purchases(UserDataAccessor.currentUser, 0)));
+		// Options: the server keeps the setting sent and answers with it.
+		GSStandIn.SetReply("option_set", r => GSReply.Data("{\"setting\":" + r.Attributes["setting"] + "}"));
 	}
 
 	static string Rebirth(bool useCash, UserData user)
