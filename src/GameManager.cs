@@ -34,6 +34,7 @@ public class GameManager : MonoSingleton<GameManager>
         switch(scene)
         {
             case EScene.Town:
+                Singleton<GameConfigManager>.Instance.currentScene = EScene.Town;
                 nodeBattleScene.SetActive(false);
                 nodeTownScene.SetActive(true);
                 battleCanvas.gameObject.SetActive(false);
@@ -42,6 +43,7 @@ public class GameManager : MonoSingleton<GameManager>
                 Time.timeScale = 1;
                 break;
             case EScene.Battle:
+                Singleton<GameConfigManager>.Instance.currentScene = EScene.Battle;
                 nodeTownScene.SetActive(false);
                 nodeBattleScene.SetActive(true);
                 battleCanvas.gameObject.SetActive(true);
