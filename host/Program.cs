@@ -29,7 +29,11 @@ public static partial class Program
 		// Squad: a portrait's long-press menu, the notice that no hero is left to add.
 		"CharacterPortrait.nodeMenu", "nodeEmptySquad",
 		// Raids and stones: the stone screen's expand and upgrade popups.
-		"StoneManagementUI.nodeInventoryExpand", "StoneManagementUI.nodeUpgradeSlot" };
+		"StoneManagementUI.nodeInventoryExpand", "StoneManagementUI.nodeUpgradeSlot",
+		// Tutorial: its own summon entry is the gacha tab's first one (set in the scene table), so its placeholder stays closed.
+		"TutorialManager.gatchaItem",
+		// Town view: a region's zone panel is the town's shared one (set in the scene table). The achievement notice starts off.
+		"RegionUI._zoneInfoUI", "imageAchievementNotice" };
 
 	/// <summary>What each scene holds, as the engine's scene files would.</summary>
 	public static void RegisterScenes()
@@ -46,13 +50,25 @@ public static partial class Program
 		// which frees only Ruby draws. The reveal holds ten cards.
 		Engine.RegisterContent("BattleScene", "BattleUI._nodeGachaList", typeof(GambleLevelUI));
 		foreach (var (one, ten, elite) in new[] { (1, 2, false), (3, 4, true), (5, 6, true), (7, 8, true) })
-			Engine.RegisterContent("BattleScene", "BattleUI._nodeGachaList", typeof(GatchaListItem), c => { var item = (GatchaListItem)c; item.shopDBNum = one; item.shopDBNum10 = ten; item.isElite = elite; });
+			Engine.RegisterContent("BattleScene", "BattleUI._nodeGachaList", typeof(GatchaListItem), c => { var item = (GatchaListItem)c; item.shopDBNum = one; item.shopDBNum10 = ten; item.isElite = elite; if (one == 1) item.transform.parent.parent.GetComponent<BattleUI>().tutorialManager.gatchaItem = item; });
 		Engine.RegisterList("GatchaResultUI.resultList", 10);
 		// Relics: the relic screen sits inside the relic tab, which BattleUI.OnBtnRelic opens.
 		Engine.RegisterContent("BattleScene", "BattleUI.nodeRelic", typeof(RelicUI), c => c.transform.parent.parent.GetComponent<BattleUI>().relicUI = (RelicUI)c);
 		// Raids and stones: the raid card in the challenge tab, one upgrade row per stone slot.
 		Engine.RegisterContent("BattleScene", "BattleUI.nodeChallenge", typeof(RaidItem));
 		foreach (var row in new[] { "btnSlotUpgrade", "textUpgradeLevel", "textSlotName", "textCash" }) Engine.RegisterList("StoneManagementUI." + row, 6);
+		// Tutorial: one focus layout per step of the Tutorial table.
+		Engine.RegisterList("TutorialManager.tutorialFocusPos", 18);
+		// Story: one picture per story row that names one.
+		Engine.RegisterList("StoryUI.imageList", 3);
+		// Town view (GameManager's town root): the world map with a region and two fields' zones, the shared zone
+		// panel (closed), and the offer back to the last field.
+		ZoneInfoUI zone = null;
+		Engine.RegisterContent("BattleScene", "GameManager.nodeTownScene", typeof(ZoneInfoUI), c => { zone = (ZoneInfoUI)c; c.gameObject.SetActive(false); });
+		Engine.RegisterContent("BattleScene", "GameManager.nodeTownScene", typeof(WorldmapUI), c => ((WorldmapUI)c)._worldmapNum = 1);
+		Engine.RegisterContent("BattleScene", "GameManager.nodeTownScene", typeof(RegionUI), c => { ((RegionUI)c)._fieldNum = 1; ((RegionUI)c)._zoneInfoUI = zone; });
+		foreach (var field in new[] { 1, 2 }) Engine.RegisterContent("BattleScene", "GameManager.nodeTownScene", typeof(ZoneUI), c => ((ZoneUI)c).fieldNum = field);
+		Engine.RegisterContent("BattleScene", "GameManager.nodeTownScene", typeof(PopupToLastField));
 	}
 
 	/// <summary>A clean engine with the scene table and the start's server replies, at the splash scene.</summary>
@@ -66,7 +82,8 @@ public static partial class Program
 
 	/// <summary>
 	/// Runs a line as the player's tap: "Component.Handler args" (or "Component[i].Handler args" where the
-	/// scene holds several), "reply key json", "error key json", "frames N".
+	/// scene holds several), "reply key json", "error key json", "frames N"; the server's pushes "message json",
+	/// "terminated", "chat text"; "background" (to the background and back).
 	/// </summary>
 	public static string Execute(string line)
 	{
@@ -77,6 +94,11 @@ public static partial class Program
 			case "frames": Engine.RunFrames(int.Parse(parts[1])); return null;
 			case "reply": GSStandIn.SetReply(parts[1], parts[2]); return null;
 			case "error": GSStandIn.SetError(parts[1], parts[2]); return null;
+			// The server's pushes, and the app going to the background and back.
+			case "message": GSStandIn.RaiseScriptMessage(line.Trim().Substring(8)); return null;
+			case "terminated": GSStandIn.RaiseSessionTerminated(); return null;
+			case "chat": GSStandIn.RaiseTeamChat(line.Trim().Substring(5)); return null;
+			case "background": Engine.Pause(true); Engine.Pause(false); return null;
 		}
 		var dot = parts[0].LastIndexOf('.');
 		if (dot < 0) return "unknown command: " + parts[0];
@@ -118,11 +140,13 @@ public static partial class Program
 		}
 	}
 
-	public static void Main()
+	public static void Main(string[] args)
 	{
 		Boot();
 		// Equipment: the hand run's player owns gear to equip and upgrade.
 		GSStandIn.SetReply("GooglePlayConnectRequest", r => SignInReply(GearedPlayer));
+		// Story and tutorial: "new" signs in a brand-new player (named, tutorial not done).
+		if (args.Contains("new")) GSStandIn.SetReply("GooglePlayConnectRequest", r => SignInReply(user => user.nickName = "Player"));
 		Report();
 		Run(60);
 		Execute("TitleUI.OnBtnStart");
