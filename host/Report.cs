@@ -69,7 +69,34 @@ public static partial class Program
 			var hero = battle._battleUI.characterInfoUI;
 			var equipment = hero.gameObject.activeSelf ? EquipmentText(hero).Split('\n') : new string[0];
 			for (int i = 0; i < 5; i++) Show("equipment " + i, i < equipment.Length ? equipment[i] : null);
+			ShowIssue20(battle, user);
 		}
+	}
+
+	/// <summary>Story, tutorial (each step once typed), chat, achievements, the town view, the death popup, server popups and time.</summary>
+	static void ShowIssue20(BattleManager battle, UserData user)
+	{
+		var ui = battle._battleUI;
+		Show("story", ui.storyUI.gameObject.activeSelf ? "story: " + ui.storyUI.textStory.text : null);
+		var tutorial = ui.tutorialManager;
+		bool typed = tutorial.gameObject.activeSelf && MonoSingleton<DataManager>.Instance.ExistTutorial(user.tutorialIndex) && user.tutorialIndex > 0
+			&& tutorial.textDescription.text == MonoSingleton<DataManager>.Instance.GetTutorialData(user.tutorialIndex).desription;
+		Show("tutorial", typed ? "tutorial " + user.tutorialIndex + ": " + tutorial.textDescription.text : null);
+		Show("chat", ui.chatUI.textChatOneLine.text == "" ? null : "chat: " + ui.chatUI.textChatOneLine.text + (ui.chatUI.nodeLarge.activeSelf ? " (large)" : ""));
+		Show("achievement notice", ui.imageAchievementNotice.gameObject.activeSelf ? "achievement notice" : null);
+		var a = ui.achievementUI;
+		Show("achievements", a.gameObject.activeSelf ? "achievements: " + string.Join(", ", a.textName.Select((t, i) => t.text + " " + a.textProgress[i].text + (a.nodeComplete[i].activeSelf ? " done" : ""))) : null);
+		var game = (GameManager)Engine.FindAll(typeof(GameManager)).FirstOrDefault();
+		Show("view", game == null ? null : "view: " + (game.nodeTownScene.activeSelf ? "town" : "battle") + ", stage " + user.currentStageValue);
+		var zone = (ZoneInfoUI)Engine.FindAll(typeof(ZoneInfoUI)).FirstOrDefault();
+		Show("zone", zone == null ? null : "zone: " + zone.textGagePercent.text + ", drops " + zone.dropList.Count(d => d.gameObject.activeSelf) + (zone.btnReceiveReward.interactable ? ", reward ready" : ""));
+		var last = (PopupToLastField)Engine.FindAll(typeof(PopupToLastField)).FirstOrDefault();
+		if (Engine.FrameCount % 60 == 0) Show("last field", last == null ? null : "back to " + last.textLastFieldName.text.Replace("\n", " ") + (last.btnConfirm.interactable ? "" : " (waiting)"));
+		var dead = ui._popupDead;
+		Show("dead", dead.gameObject.activeSelf ? "death popup: " + (dead.nodeRevival.activeSelf ? "revival" : "dead") : null);
+		Show("server", ui.popupServerCheck.activeSelf ? "maintenance popup, battle " + battle.state : ui.popupUpdate.activeSelf ? "update popup, battle " + battle.state
+			: ui.notiPopup.gameObject.activeSelf ? "notice: " + ui.notiPopup.textDescription.text + ", battle " + battle.state : null);
+		Show("time", "server day " + TimeManager.Instance.GetTime().ToString("yyyy-MM-dd"));
 	}
 
 	static string EquipmentText(CharacterInfoUI hero)
