@@ -38,7 +38,9 @@ public static partial class Program
 		// Tutorial: its own summon entry is the gacha tab's first one (set in the scene table), so its placeholder stays closed.
 		"TutorialManager.gatchaItem",
 		// Town view: a region's zone panel is the town's shared one (set in the scene table). The achievement notice starts off.
-		"RegionUI._zoneInfoUI", "imageAchievementNotice" };
+		"RegionUI._zoneInfoUI", "imageAchievementNotice",
+		// The town's offer back to the last field is a popup, shown when the player opens it.
+		"PopupToLastField" };
 
 	/// <summary>What each scene holds, as the engine's scene files would.</summary>
 	public static void RegisterScenes()

@@ -140,6 +140,7 @@ public class Issue20Tests
 		Assert.True(dead.nodeRevival.activeSelf && !dead.nodeDead.activeSelf);
 		Program.Execute("PopupDead.RevivalConfirm");
 		Assert.False(dead.gameObject.activeSelf);
+		game.nodeTownScene.transform.Find("PopupToLastField").gameObject.SetActive(true); // the town's button opens it
 		Program.Execute("PopupToLastField.OnBtnConfirm"); // from the town the scene opened in, back to the battle
 		Assert.True(game.nodeBattleScene.activeSelf && game.battleCanvas.gameObject.activeSelf && !game.nodeTownScene.activeSelf);
 		Program.Execute("BattleUI.ShowPopupDead");
@@ -155,6 +156,7 @@ public class Issue20Tests
 	public void WorldMapZonesEntranceAndTheWayBack()
 	{
 		SignIn(u => { u.SetStageInfo(1, 5); u.GetStageInfo(1).bossKillTime = DateTime.Now.AddSeconds(-290).Ticks; }); // BossRegen 300: 10 s left
+		Play.Find<GameManager>().nodeTownScene.transform.Find("PopupToLastField").gameObject.SetActive(true); // the town's button opens it
 		var last = Play.Find<PopupToLastField>();
 		var zones = Engine.FindAll(typeof(ZoneUI)).Cast<ZoneUI>().ToList();
 		var zone = Play.Find<RegionUI>()._zoneInfoUI;

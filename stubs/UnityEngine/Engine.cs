@@ -280,7 +280,7 @@ namespace UnityEngine
 				{
 					var owner = item.parent.Split('.');
 					var parent = world.First(g => g.name == owner[1] && g.transform.parent?.gameObject.components.Any(c => c.GetType().Name == owner[0]) == true);
-					var go = new GameObject(item.type.Name) { placeholder = true };
+					var go = new GameObject(item.type.Name) { placeholder = true, active = !hidden.Contains(item.type.Name) };
 					go.transform.SetParent(parent.transform, false);
 					var c = go.AddComponent(item.type);
 					Placeholders.Fill(c);
