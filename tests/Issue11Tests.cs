@@ -4,6 +4,7 @@ using System.Linq;
 using GameSparks.Core;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 /// <summary>Hero upgrade with material heroes, promotion and soul reset, from the hero screen.</summary>
 public class Issue11Tests
@@ -48,7 +49,6 @@ public class Issue11Tests
 	}
 
 	static int Stones(int db) => Play.User.GetItem(db)?.count ?? 0;
-	static string Toast => Play.Find<BattleManager>()._battleUI.toast.textString.text;
 
 	[Fact]
 	public void UpgradeConsumesTheMaterialsAndTheServerRaisesTheHero()

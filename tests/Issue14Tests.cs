@@ -3,12 +3,12 @@ using GameSparks.Core;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 /// <summary>Relics: draw, upgrade, lock, reset one and reset all, from the battle scene's relic tab.</summary>
 public class Issue14Tests
 {
 	static string Relic(int dbNum, int level, bool locked = false) => "{\"dbNum\":" + dbNum + ",\"level\":" + level + ",\"isLock\":" + (locked ? "true" : "false") + "}";
-	static string Toast => Play.Find<BattleManager>()._battleUI.toast.textString.text;
 	static RelicListItem Row(int i = 0) => Play.Find<RelicListItem>(i);
 
 	static void Tap(string line)

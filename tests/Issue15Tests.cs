@@ -5,13 +5,11 @@ using GameSparks.Core;
 using GooglePlayGames;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 /// <summary>Raids and stones: find, reveal, challenge, clear, the stones' magi, and the day's reset.</summary>
 public class Issue15Tests
 {
-	static long JsNow => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
-	static string Text(string key) => MonoSingleton<TextManager>.Instance.GetText(key);
-	static string Toast => Play.Find<BattleManager>()._battleUI.toast.textString.text;
 	static StoneInfo Stone(int slot, long start = 0) => new StoneInfo { stoneDBNum = 1, count = 3600, currentCount = 3600, slotIndex = slot, startTime = start };
 
 	/// <summary>A radar as the server sends it: times in JavaScript milliseconds, the day's reset now.</summary>

@@ -4,13 +4,11 @@ using System.Reflection;
 using GameSparks.Core;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 /// <summary>Forgotten dungeon (challenge, clear, sweep, resets) and the side-dungeon bosses (find, screen, clear, daily reset).</summary>
 public class Issue16Tests
 {
-	static long JsNow => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
-	static string Text(string key) => MonoSingleton<TextManager>.Instance.GetText(key);
-	static string Toast => Play.Find<BattleManager>()._battleUI.toast.textString.text;
 	static int Count(string item) => Play.User.GetItem(MonoSingleton<DataManager>.Instance.GetItemData(item).num)?.count ?? 0;
 
 	/// <summary>The dungeon as the server sends it (reset time in JavaScript milliseconds).</summary>

@@ -3,12 +3,11 @@ using System.Linq;
 using GameSparks.Core;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 /// <summary>Rebirth, wings, auto-rebirth and play modes, from the battle scene's rebirth button.</summary>
 public class Issue17Tests
 {
-	static string Text(string key) => MonoSingleton<TextManager>.Instance.GetText(key);
-	static string Toast => Play.Find<BattleManager>()._battleUI.toast.textString.text;
 	static string Reborn(int cash, int magi) => "{\"cash\":" + cash + ",\"magi\":\"" + magi + "\",\"totalAcquireMagi\":\"" + magi + "\",\"featherPassiveLevel\":0,\"featherPassiveLeveExp\":80}";
 	static string NextWave(int stage, int wave, bool rebirth = false) => "{\"currentStage\":" + stage + ",\"currentWave\":" + wave + ",\"maxStage\":" + stage
 		+ ",\"gainGold\":\"10\",\"acquireMagi\":\"0\",\"modeLevel\":3,\"modeStage\":7,\"rebirth\":" + (rebirth ? "true" : "false") + "}";

@@ -6,6 +6,7 @@ using PlayFab.ClientModels;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Play;
 
 /// <summary>Options, language, coupons, log out, cloud save and load, links and quit.</summary>
 public class Issue19Tests
@@ -31,7 +32,6 @@ public class Issue19Tests
 
 	static float Mixer(string name) => MonoSingleton<SoundManager>.Instance.mixer.GetFloat(name, out float value) ? value : float.NaN;
 
-	static string Toast => Play.Find<BattleManager>()._battleUI.toast.textString.text;
 
 	[Fact]
 	public void TogglesChangeSoundEffectsAndFrameRateAndCloseSendsTheSetting()

@@ -4,12 +4,11 @@ using System.Reflection;
 using GameSparks.Core;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 public class Issue20Tests
 {
-	static string Text(string key) => MonoSingleton<TextManager>.Instance.GetText(key);
 	static void Set(UserData u, string field, int value) => typeof(UserData).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(u, value);
-	static string Toast => Play.Find<BattleManager>()._battleUI.toast.textString.text;
 	static GSReply Player(Action<UserData> change) => Program.SignInReply(u => { u.nickName = "P"; u.tutorialIndex = int.MaxValue; Set(u, "maxStage", 1); change(u); });
 
 	/// <summary>A named player (tutorial done, past the first story), changed as given, signs in with these replies and plays until the condition.</summary>

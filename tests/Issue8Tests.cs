@@ -3,12 +3,12 @@ using System.Linq;
 using GameSparks.Core;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 /// <summary>The fight as a player plays it, from the start.</summary>
 public class Issue8Tests
 {
 	static DataManager Data => MonoSingleton<DataManager>.Instance;
-	static string Text(string key) => MonoSingleton<TextManager>.Instance.GetText(key);
 	static string Toast(BattleManager b) => b._battleUI.toast.textString.text;
 	static CharacterInfo Slot(int i) => Play.User.GetCharacterInfo(Play.User.squad[i]);
 

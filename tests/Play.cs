@@ -10,6 +10,9 @@ static class Play
 	public static UserData User => UserDataAccessor.currentUser;
 	public static string Scene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
 	public static T Find<T>(int index = 0) where T : Component => (T)Engine.FindAll(typeof(T))[index];
+	public static string Text(string key) => MonoSingleton<TextManager>.Instance.GetText(key);
+	public static string Toast => Find<BattleManager>()._battleUI.toast.textString.text;
+	public static long JsNow => System.DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
 	public static List<GSStandIn.Request> Sent(string key) => GSStandIn.Requests.Where(r => r.EventKey == key || r.Type == key).ToList();
 
 	/// <summary>The title screen, with start tapped.</summary>
