@@ -22,12 +22,6 @@ public class Issue12Tests
 		return Play.Find<CharacterEquipmentUI>();
 	}
 
-	static void Tap(string line)
-	{
-		Assert.Null(Program.Execute(line));
-		Engine.RunFrames(3);
-	}
-
 	[Fact]
 	public void EquipAndUnequipChangeTheHerosStats()
 	{

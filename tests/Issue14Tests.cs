@@ -11,12 +11,6 @@ public class Issue14Tests
 	static string Relic(int dbNum, int level, bool locked = false) => "{\"dbNum\":" + dbNum + ",\"level\":" + level + ",\"isLock\":" + (locked ? "true" : "false") + "}";
 	static RelicListItem Row(int i = 0) => Play.Find<RelicListItem>(i);
 
-	static void Tap(string line)
-	{
-		Assert.Null(Program.Execute(line));
-		Engine.RunFrames(3);
-	}
-
 	/// <summary>A returning player signs in holding these relic points, pieces, ruby and relics, and opens the relic tab.</summary>
 	static RelicUI OpenRelics(double points, double pieces, int ruby, params string[] relics)
 	{

@@ -12,12 +12,6 @@ public class Issue17Tests
 	static string NextWave(int stage, int wave, bool rebirth = false) => "{\"currentStage\":" + stage + ",\"currentWave\":" + wave + ",\"maxStage\":" + stage
 		+ ",\"gainGold\":\"10\",\"acquireMagi\":\"0\",\"modeLevel\":3,\"modeStage\":7,\"rebirth\":" + (rebirth ? "true" : "false") + "}";
 
-	static void Tap(string line)
-	{
-		Assert.Null(Program.Execute(line));
-		Engine.RunFrames(3);
-	}
-
 	/// <summary>A player at stage 30 with 80 feathers, changed as given, in the battle.</summary>
 	static BattleManager SignIn(Action<UserData> change = null)
 	{

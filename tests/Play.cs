@@ -15,6 +15,13 @@ static class Play
 	public static long JsNow => System.DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
 	public static List<GSStandIn.Request> Sent(string key) => GSStandIn.Requests.Where(r => r.EventKey == key || r.Type == key).ToList();
 
+	/// <summary>A tap that must find its handler on screen, and the frames its answer takes.</summary>
+	public static void Tap(string line)
+	{
+		Assert.Null(Program.Execute(line));
+		Engine.RunFrames(3);
+	}
+
 	/// <summary>The title screen, with start tapped.</summary>
 	public static void TapStart()
 	{
