@@ -685,6 +685,8 @@ public class BattleManager : MonoSingleton<BattleManager> {
                     Debug.Log("=======================================================");
                     break;
                 }
+                else if (Singleton<GameConfigManager>.Instance.currentScene == EScene.Battle)
+                    Time.timeScale = 2;
             }
             else if (spi.dbnumValue == goldShopdata.num)
             {

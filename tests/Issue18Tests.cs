@@ -118,6 +118,7 @@ public class Issue18Tests
 		foreach (var item in new[] { 9, 10, 12 }) { Program.Execute("ShopUI.OnBtnBuy " + item); Program.Execute("PopupBuyItem.OnBtnConfirm"); Engine.RunFrames(2); }
 		Assert.Equal(0, (int)Play.User.cashValue);
 		Assert.True(new[] { Summary.btnBuffGold, Summary.btnBuffPremium, Summary.btnBuffVIP }.All(b => b.gameObject.activeSelf));
+		Assert.Equal(2f, Time.timeScale); // Double Speed runs the battle twice as fast
 		Program.Execute("SummaryUI.OnBtnBuffPremium");
 		Assert.Equal("Time left (29d:23h:59m)", Summary.textShopBuffTime.text);
 		Program.Execute("SummaryUI.OnBtnBuffVIP");
@@ -125,8 +126,7 @@ public class Issue18Tests
 		Program.Execute("SummaryUI.OnBtnBuffGold");
 		Assert.Equal("Time left (00d:00h:59m)", Summary.textShopBuffTime.text);
 
-		// Double Speed runs out (the speed set as its purchase would): back to 1, and the server drops it.
-		Time.timeScale = 2;
+		// Double Speed runs out: back to 1, and the server drops it.
 		Play.User.shopPurchaseInfo.Single(p => p.dbnumValue == 9).recentBuyTimeValue -= Seconds(1799);
 		Assert.True(Engine.RunUntil(() => Time.timeScale == 1, 120));
 		Assert.True(Engine.RunUntil(() => Play.User.shopPurchaseInfo.All(p => p.dbnumValue != 9), 10));

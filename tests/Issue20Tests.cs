@@ -131,7 +131,11 @@ public class Issue20Tests
 	[Fact]
 	public void DeathPopupAndTownAndBattleViews()
 	{
-		var dead = SignIn(u => { })._battleUI._popupDead;
+		// Signed in with Double Speed still running: the battle runs twice as fast, the town at normal speed.
+		var speed = new ShopPurchaseInfo { dbnumValue = 9, buyCountValue = 1, recentBuyTimeValue = Play.JsNow };
+		speed.PrepareSave();
+		var dead = SignIn(u => u.shopPurchaseInfo.Add(speed))._battleUI._popupDead;
+		Assert.Equal(2f, Time.timeScale);
 		var game = Play.Find<GameManager>();
 		Program.Execute("BattleUI.ShowPopupDead");
 		Assert.True(dead.nodeDead.activeSelf && !dead.nodeRevival.activeSelf);
@@ -144,7 +148,6 @@ public class Issue20Tests
 		Assert.True(game.nodeBattleScene.activeSelf && game.battleCanvas.gameObject.activeSelf && !game.nodeTownScene.activeSelf);
 		Program.Execute("BattleUI.ShowPopupDead");
 		Assert.True(dead.nodeDead.activeSelf); // on the death view again
-		Time.timeScale = 2;
 		Program.Execute("PopupDead.DeadConfirm");
 		Assert.True(game.nodeTownScene.activeSelf && game.townCanvas.gameObject.activeSelf && !game.nodeBattleScene.activeSelf && !game.battleCanvas.gameObject.activeSelf);
 		Assert.Equal(1f, Time.timeScale);
