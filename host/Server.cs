@@ -8,7 +8,7 @@ public static partial class Program
 {
 	/// <summary>
 	/// The server's answers that the start needs: a new player's profile and the version for the sign-in,
-	/// the time, and the next wave of the stage with its gold.
+	/// the time, the new day's raids and side bosses, and the next wave of the stage with its gold.
 	/// </summary>
 	public static void SetServerReplies()
 	{
@@ -17,6 +17,8 @@ public static partial class Program
 		GSStandIn.SetReply("nickname_setting", r => GSReply.Data("{\"name\":\"" + r.Attributes["Nickname"] + "\"}"));
 		GSStandIn.SetReply("getTime", r => GSReply.Data("{\"time\":" + JsNow + "}"));
 		GSStandIn.SetReply("raid_update_list", r => GSReply.Data("{\"radarInfo\":" + JsonUtility.ToJson(NewDay(UserDataAccessor.currentUser.radarInfo)) + "}"));
+		// A new day for the side bosses: none found or cleared yet, so each boss's daily challenges are back; the reset time now.
+		GSStandIn.SetReply("bif_slave_reset", r => GSReply.Data("{\"bifInfo\":{\"resetTime\":" + JsNow + ",\"slaveFindList\":[]}}"));
 		GSStandIn.SetReply("next_wave", r =>
 		{
 			int stage = System.Convert.ToInt32(r.Attributes["currentStage"]), wave = System.Convert.ToInt32(r.Attributes["currentWave"]);

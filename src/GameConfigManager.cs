@@ -24,9 +24,9 @@ public class GameConfigManager : Singleton<GameConfigManager> {
     }
 
     /// <summary>
-    /// Compares the version string part by part with Application.version; false if any local part
-    /// is greater. Each part must parse as an integer, and the app version needs at least as many
-    /// parts, or it throws.
+    /// Compares the version string part by part with Application.version; the first part that
+    /// differs decides, false if the local one is greater. Each part must parse as an integer, and
+    /// the app version needs at least as many parts, or it throws.
     /// </summary>
     public bool IsAvailableVersion()
     {
@@ -36,14 +36,15 @@ public class GameConfigManager : Singleton<GameConfigManager> {
         bool result = true;       
         for (int i = 0; i < local.Length; i++)
         {
-            // Each part is checked alone, so 1.2.0 against app 2.0.0 gives false because 2 > 0.
-            if (int.Parse(local[i]) <= int.Parse(appvarr[i]))
+            // 1.2.0 against app 2.0.0 gives true: 1 < 2 decides.
+            if (int.Parse(local[i]) == int.Parse(appvarr[i]))
             {
                 continue;
             }
             else
             {
-                result = false;
+                result = int.Parse(local[i]) < int.Parse(appvarr[i]);
+                break;
             }
         }
         return result;

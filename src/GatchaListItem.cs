@@ -278,6 +278,8 @@ public class GatchaListItem : MonoBehaviour
 					// request still uses up the free draw.
 					UserDataAccessor.currentUser.freeEliteTime = TimeManager.Instance.GetTimeToLong ();
 					isFree = true;
+				} else {
+					isBuyable = IsBuyable (data.shopCostType, (int)data.price);
 				}
 			} else {
 				isBuyable = IsBuyable (data.shopCostType, (int)data.price);

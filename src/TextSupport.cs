@@ -34,8 +34,9 @@ public static class TextSupport
 		if (unit == 0)
 			return value.ToString("0");
 
-		// Truncated, not rounded, so 999.999K never shows as "1000K".
-		value = Math.Truncate(value * 100) / 100;
+		// Truncated, not rounded, so 999.999K never shows as "1000K"; the division's float error is
+		// rounded off first, so 1140 shows "1.14K", not "1.13K".
+		value = Math.Truncate(Math.Round(value * 100, 9)) / 100;
 		return value.ToString("0.##") + GetUnit(unit);
 	}
 

@@ -167,9 +167,7 @@ public class TimeManager : MonoBehaviour
                         if (_elapsedTime >= 1)
                         {
                             DateTime currentTime = new DateTime(UserDataAccessor.currentUser.radarInfo.raidCountResetTime);
-                            // Only the day-of-month is compared, so a reset time on the same day
-                            // number of another month does not count as a change.
-                            if (_time.Day != currentTime.Day && !request)
+                            if (_time.Date != currentTime.Date && !request)
                             {
                                 request = true;
                                 new LogEventRequest().SetEventKey("raid_update_list").Send((response) =>

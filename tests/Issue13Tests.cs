@@ -102,6 +102,9 @@ public class Issue13Tests
 	public void ShortBalancesLockTheDraws()
 	{
 		var popup = OpenGacha()._battleUI.gatchaConfirmPopup;
+		// The ticket entries with no tickets, the elite free time run out: nothing taken or sent.
+		foreach (var entry in new[] { 2, 3 }) Program.Execute("GatchaListItem[" + entry + "].OnBtnBuy");
+		Assert.Equal((0, 0), ((int)Play.User.normalTicketValue, (int)Play.User.eliteTicketValue));
 		Play.User.freeNormalTime = Play.User.freeEliteTime = TimeManager.Instance.GetTimeToLong();
 		Program.Execute("GatchaListItem.OnBtnBuy");
 		Program.Execute("GatchaListItem.OnBtnBuy10");

@@ -187,7 +187,8 @@ public class Issue15Tests
 	[Fact]
 	public void ANewServerDayBringsBackTheDaysRaids()
 	{
-		OpenRaid(15, r => { r.raidCount = 3; r.raidCountResetTime = JsNow - 86400000; });
+		// The last reset on this day's number of last month is another day.
+		OpenRaid(15, r => { r.raidCount = 3; r.raidCountResetTime = DateTimeOffset.Now.AddMonths(-1).ToUnixTimeMilliseconds(); });
 		Assert.True(Engine.RunUntil(() => Play.Sent("raid_update_list").Count == 1, 300));
 		Engine.RunFrames(2);
 		Assert.Equal(0, Play.User.radarInfo.raidCount);

@@ -260,6 +260,13 @@ public class Issue8Tests
 		var s = b._battleUI._summaryUI;
 		Assert.Equal(TextSupport.ToFormatString(Play.User.gold), s.textGold.text);
 		Assert.Equal(TextSupport.ToFormatString(b.playerData.ac), s.textAC.text);
+		// Large amounts keep their hundredths, truncated.
+		foreach (var (gold, shown) in new[] { (1140, "1.14K"), (2300, "2.3K"), (999999, "999.99K") })
+		{
+			Play.User.gold = gold;
+			Engine.RunFrames(1);
+			Assert.Equal(shown, s.textGold.text);
+		}
 		foreach (var (handler, key) in new[] { ("Tap", "Ares_125"), ("AC", "Ares_128"), ("MR", "Ares_129") })
 		{
 			Program.Execute("SummaryUI.OnBtnExplain" + handler);

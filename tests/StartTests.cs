@@ -58,8 +58,15 @@ public class StartTests
 	}
 
 	[Fact]
-	public void NewerServerVersionAsksForTheUpdate()
+	public void OnlyANewerServerVersionAsksForTheUpdate()
 	{
+		// The first part that differs decides: 0.9.0 is older than the app's 1.0.0, and the battle loads.
+		Program.Boot();
+		GSStandIn.SetReply("GooglePlayConnectRequest", r => Program.SignInReply(user => { user.nickName = "Player"; user.tutorialIndex = int.MaxValue; }, "0.9.0"));
+		Engine.RunFrames(2);
+		Program.Execute("TitleUI.OnBtnStart");
+		Assert.True(Engine.RunUntil(() => Play.Scene == "BattleScene" && Play.Find<BattleManager>().state == BattleState.Battle, 3000));
+
 		Program.Boot();
 		GSStandIn.SetReply("GooglePlayConnectRequest", r => Program.SignInReply(user => user.nickName = "Player", "9.0.0"));
 		Engine.RunFrames(2);
