@@ -135,7 +135,7 @@ public static partial class Program
 			&& tutorial.textDescription.text == MonoSingleton<DataManager>.Instance.GetTutorialData(user.tutorialIndex).desription;
 		Show("tutorial", typed ? "tutorial " + user.tutorialIndex + ": " + tutorial.textDescription.text : null);
 		Show("chat", ui.chatUI.textChatOneLine.text == "" ? null : "chat: " + ui.chatUI.textChatOneLine.text + (ui.chatUI.nodeLarge.activeSelf ? " (large)" : ""));
-		Show("achievement notice", ui.imageAchievementNotice.gameObject.activeSelf ? "achievement notice" : null);
+		Show("achievement notice", "achievement notice " + (ui.imageAchievementNotice.gameObject.activeSelf ? "on" : "off")); // a claim turns it off
 		var a = ui.achievementUI;
 		Show("achievements", a.gameObject.activeSelf ? "achievements: " + string.Join(", ", a.textName.Select((t, i) => t.text + " " + a.textProgress[i].text + (a.nodeComplete[i].activeSelf ? " done" : ""))) : null);
 		var game = (GameManager)Engine.FindAll(typeof(GameManager)).FirstOrDefault();

@@ -92,6 +92,17 @@ public static partial class Program
 		// the purchase state comes back with what has run out dropped.
 		GSStandIn.SetReply("shop_buy", r => GSReply.Data(Purchases(UserDataAccessor.currentUser, System.Convert.ToInt32(r.Attributes["shopDBNum"]))));
 		GSStandIn.SetReply("update_purchase_info", r => GSReply.Data(Purchases(UserDataAccessor.currentUser, 0)));
+		// Achievements: the row's reward at its level, as the screen reads it, in ruby, and its level one higher.
+		GSStandIn.SetReply("achievement_reward_get", r =>
+		{
+			var user = UserDataAccessor.currentUser;
+			int index = System.Convert.ToInt32(r.Attributes["index"]);
+			var data = MonoSingleton<DataManager>.Instance.GetAchievementData(index);
+			int reward = (int)data.reward + (int)data.rewardRatio * (user.achievementLevel[index] - 1);
+			var levels = user.achievementLevel.ToList();
+			levels[index]++;
+			return GSReply.Data(JsonUtility.ToJson(new ResponseAchievementRewardGet { cash = user.cashValue + reward, rewardCash = reward, achievementLevel = levels }));
+		});
 		// Options: the server keeps the setting sent and answers with it.
 		GSStandIn.SetReply("option_set", r => GSReply.Data("{\"setting\":" + r.Attributes["setting"] + "}"));
 	}

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using GameSparks.Api.Requests;
 
 /// <summary>
 /// Achievement list. Row i is Achievement table row i at the user's achievementLevel[i]; a level
@@ -31,6 +32,34 @@ public class AchievementUI : MonoBehaviour
             textReward[i].text = TextSupport.ToCommaString((int)data.reward + (int)data.rewardRatio * (level - 1));
             nodeComplete[i].SetActive(IsComplete(i));
         }
+    }
+
+    /// <summary>
+    /// A done row's button claims its reward. The server answers with the levels, one higher for
+    /// the row, and the ruby reward, which the battle's reward popup shows and credits.
+    /// </summary>
+    public void OnBtnReward(int index)
+    {
+        if (!IsComplete(index))
+            return;
+
+        MonoSingleton<BattleManager>.Instance._battleUI.ShowIndicator(true);
+        new LogEventRequest().SetEventKey("achievement_reward_get").SetEventAttribute("index", index).Send((response) =>
+        {
+            MonoSingleton<BattleManager>.Instance._battleUI.ShowIndicator(false);
+            if (!response.HasErrors)
+            {
+                ResponseAchievementRewardGet data = JsonUtility.FromJson<ResponseAchievementRewardGet>(response.ScriptData.JSON);
+                UserDataAccessor.currentUser.achievementLevel = data.achievementLevel.ToArray();
+                MonoSingleton<BattleManager>.Instance._battleUI.rewardReceivePopup.ShowRewardPopup(ShopCostType.Ruby, data.rewardCash);
+                ShowUI();
+                MonoSingleton<BattleManager>.Instance._battleUI.CheckAchievement();
+            }
+            else
+            {
+                MonoSingleton<RequestManager>.Instance.HandleErrorCode(response.Errors.GetString("error"));
+            }
+        });
     }
 
     /// <summary>

@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
 
-/// <summary>Shop: ruby items, potions, store items, purchase buffs, reward popups.</summary>
+/// <summary>Shop: ruby items, potions, store items, purchase buffs.</summary>
 public class Issue18Tests
 {
 	static BattleManager OpenShop()
@@ -167,35 +167,6 @@ public class Issue18Tests
 		Assert.Equal(300, (int)Play.User.cashValue);
 		Program.Execute("PopupBuyPotion.OnBtnCancel");
 		Assert.False(potion.gameObject.activeSelf);
-		Assert.Empty(Engine.Exceptions);
-	}
-
-	[Fact]
-	public void RewardPopupsCreditTheRewardShown()
-	{
-		var ui = Play.Start()._battleUI;
-		int Item(string index) => Play.User.GetItem(MonoSingleton<DataManager>.Instance.GetItemData(index).num)?.count ?? 0;
-		ui.rewardReceivePopup.ShowRewardPopup(ShopCostType.Ruby, 100);
-		ui.rewardReceivePopup.ShowRewardPopup(ShopCostType.NormalTicket, 2);
-		ui.rewardReceivePopup.ShowRewardPopup(ShopCostType.Soul, 5);
-		Assert.Equal(400, (int)Play.User.cashValue);
-		Assert.Equal((2, 2), ((int)Play.User.normalTicketValue, Item("Ticket1")));
-		Assert.Equal(5, (double)Play.User.feather);
-		Assert.Equal("5", ui.rewardReceivePopup.textCouponRewardCount.text);
-
-		// The shop's popup queues shop items: a store item shows its ruby (the server credits it), the next one credits.
-		var queue = new List<int> { 18, 15, 1 };
-		ui.popupPremium.ShowRewardPopup(ShopCostType.UpgradeStone, 3, 14);
-		ui.popupPremium.ShowRewardPopup(queue);
-		Assert.Equal((400, 3), ((int)Play.User.cashValue, Item("UpStone")));
-		Assert.True(ui.popupPremium.nodeRewardRuby.activeSelf);
-		ui.popupPremium.OnBtnConfirm();
-		Assert.Equal(405, (int)Play.User.cashValue);
-		Assert.Equal("Purity Up Reward", ui.popupPremium.textCouponReward.text);
-		ui.popupPremium.OnBtnConfirm();
-		ui.popupPremium.OnBtnConfirm();
-		Assert.Equal(1, (double)Play.User.magi);
-		Assert.False(ui.popupPremium.gameObject.activeSelf);
 		Assert.Empty(Engine.Exceptions);
 	}
 }

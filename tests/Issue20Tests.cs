@@ -114,7 +114,7 @@ public class Issue20Tests
 	}
 
 	[Fact]
-	public void AchievementNoticeAndListFollowTheTargets()
+	public void AchievementNoticeListAndClaimFollowTheTargets()
 	{
 		var ui = SignIn(u => Set(u, "maxStage", 10))._battleUI;
 		Assert.True(ui.imageAchievementNotice.gameObject.activeSelf);
@@ -122,10 +122,22 @@ public class Issue20Tests
 		var list = ui.achievementUI;
 		Assert.Equal((Text("Ach_1") + " Lv.1", "10/10", true), (list.textName[0].text, list.textProgress[0].text, list.nodeComplete[0].activeSelf));
 		Assert.Equal(("1/50", false), (list.textProgress[1].text, list.nodeComplete[1].activeSelf));
-		Play.User.achievementLevel[0] = 2; // the next level needs 10 more stages
-		Program.Execute("BattleUI.OnBtnAchievement");
-		Assert.Equal(("10/20", false), (list.textProgress[0].text, list.nodeComplete[0].activeSelf));
-		Assert.True(Engine.RunUntil(() => !ui.imageAchievementNotice.gameObject.activeSelf, 60 * 30)); // checked again at the next wave
+		int ruby = Play.User.cashValue;
+
+		// A row not done sends nothing; an error reply reaches HandleErrorCode and changes nothing.
+		Play.Tap("AchievementUI.OnBtnReward 1");
+		Assert.Empty(Play.Sent("achievement_reward_get"));
+		GSStandIn.SetError("achievement_reward_get", "{\"error\":\"2\"}");
+		Play.Tap("AchievementUI.OnBtnReward 0");
+		Assert.Equal(("Not enough resources.", 1, ruby), (Play.Toast, Play.User.achievementLevel[0], (int)Play.User.cashValue));
+
+		// The claim: the reward popup credits the 10 ruby once; the next level needs 10 more stages.
+		Program.SetServerReplies();
+		Play.Tap("AchievementUI.OnBtnReward 0");
+		Assert.Equal((0L, 2, ruby + 10), ((long)Play.Sent("achievement_reward_get").Last().Attributes["index"], Play.User.achievementLevel[0], (int)Play.User.cashValue));
+		Assert.Equal(("10", "10/20", false), (ui.rewardReceivePopup.textCouponRewardCount.text, list.textProgress[0].text, list.nodeComplete[0].activeSelf));
+		Assert.False(ui.imageAchievementNotice.gameObject.activeSelf);
+		Assert.Empty(Engine.Exceptions);
 	}
 
 	[Fact]
