@@ -59,6 +59,11 @@ public static partial class Program
 		foreach (var (one, ten, elite) in new[] { (1, 2, false), (3, 4, true), (5, 6, true), (7, 8, true) })
 			Engine.RegisterContent("BattleScene", "BattleUI._nodeGachaList", typeof(GatchaListItem), c => { var item = (GatchaListItem)c; item.shopDBNum = one; item.shopDBNum10 = ten; item.isElite = elite; if (one == 1) item.transform.parent.parent.GetComponent<BattleUI>().tutorialManager.gatchaItem = item; });
 		Engine.RegisterList("GatchaResultUI.resultList", 10);
+		// The events of the animations that the scripts listen to: the reveal's star for each hero shown and, after ten, its
+		// card list; the relic draw's change, when the new row is uncovered.
+		Engine.RegisterAnimationEvents("one time", "star");
+		Engine.RegisterAnimationEvents("ten time", Enumerable.Repeat("star", 10).Append("card ui").ToArray());
+		Engine.RegisterAnimationEvents("animation", "change");
 		// Relics: the relic screen sits inside the relic tab, which BattleUI.OnBtnRelic opens.
 		Engine.RegisterContent("BattleScene", "BattleUI.nodeRelic", typeof(RelicUI), c => c.transform.parent.parent.GetComponent<BattleUI>().relicUI = (RelicUI)c);
 		// Raids and stones: the raid card in the challenge tab, one upgrade row per stone slot.

@@ -1,6 +1,7 @@
 // Stand-in for the Spine runtime (Spine, Spine.Unity): nothing is drawn. An animation "plays" for
 // AnimationState.StandInDuration of game time, then raises Complete (again at each loop end when looping);
-// named events are raised only by RaiseEvent (stand-in-only, for tests).
+// the named events that the host declares for an animation (Engine.RegisterAnimationEvents) are raised
+// while it plays, spread evenly over its time before Complete.
 using System;
 using UnityEngine;
 
@@ -20,6 +21,7 @@ namespace Spine
 		public Animation animation;
 		internal bool loop, done;
 		internal float time;
+		internal int nextEvent;
 	}
 
 	public class Skeleton { public void SetToSetupPose() { } }
@@ -43,14 +45,20 @@ namespace Spine
 
 		public void ClearTracks() { current = null; }
 
-		/// <summary>Stand-in only: raises the named event of the animation data on the current track.</summary>
-		public void RaiseEvent(string name) { Event?.Invoke(current, new Spine.Event { data = new EventData { Name = name } }); }
-
 		internal void Update(float delta)
 		{
 			TrackEntry entry = current;
-			if (entry == null || entry.done || (entry.time += delta) < StandInDuration) return;
-			if (entry.loop) entry.time -= StandInDuration; else entry.done = true;
+			if (entry == null || entry.done) return;
+			entry.time += delta;
+			// Event i of n is raised at (i + 1) / (n + 1) of the time, unless a handler has changed the animation.
+			if (Engine.animationEvents.TryGetValue(entry.animation.name, out var names))
+				while (current == entry && entry.nextEvent < names.Length && entry.time >= StandInDuration * (entry.nextEvent + 1) / (names.Length + 1))
+				{
+					string name = names[entry.nextEvent++];
+					Event?.Invoke(entry, new Spine.Event { data = new EventData { Name = name } });
+				}
+			if (current != entry || entry.time < StandInDuration) return;
+			if (entry.loop) { entry.time -= StandInDuration; entry.nextEvent = 0; } else entry.done = true;
 			Complete?.Invoke(entry);
 		}
 	}

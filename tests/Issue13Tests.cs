@@ -55,6 +55,7 @@ public class Issue13Tests
 		Assert.True(Engine.RunUntil(() => Play.User.characterList.Count == 4, 60));
 		Assert.Equal("one time", battle._battleUI.gatchaResultUI.anim.AnimationName);
 		Assert.Equal(HeroName(1), battle._battleUI.gatchaResultUI.textName.text);
+		Assert.True(Engine.RunUntil(() => battle._battleUI.gatchaResultUI.nodeOne.activeSelf, 60)); // the hero's card, at the animation's star
 		Program.Execute("GatchaListItem[1].ShowGatchaPopup");
 		Assert.False(battle._battleUI.gatchaConfirmPopup.gameObject.activeSelf);
 		Assert.True(Engine.RunUntil(() => Play.User.characterList.Count == 5, 60));
@@ -82,9 +83,11 @@ public class Issue13Tests
 		Assert.Equal(0, (double)Play.User.magi);
 		Assert.Equal("ten time", ui.anim.AnimationName);
 
-		ui.anim.state.RaiseEvent("star");
+		// Each star of the animation shows the next hero's card; then the card list opens.
+		Assert.True(Engine.RunUntil(() => ui.nodeOne.activeSelf, 60));
 		Assert.Equal(HeroName(1), ui.textName.text);
 		Engine.RunSeconds(1);
+		Assert.Equal(HeroName(10), ui.textName.text);
 		Assert.True(ui.node10.activeSelf);
 		Assert.False(ui.nodeOne.activeSelf);
 

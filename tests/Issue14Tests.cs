@@ -48,9 +48,10 @@ public class Issue14Tests
 		Assert.Equal("200", ui.textGatchaCost.text);
 		// The reveal covers the row until its animation's "change" event, and the screen's back image until it ends.
 		Assert.True(Row().imageEmpty.gameObject.activeSelf && ui.imageBack.gameObject.activeSelf);
-		Row().animGamble.state.RaiseEvent("change");
+		Assert.True(Engine.RunUntil(() => !Row().imageEmpty.gameObject.activeSelf, 60));
+		Assert.True(ui.imageBack.gameObject.activeSelf);
 		Engine.RunSeconds(3);
-		Assert.False(Row().imageEmpty.gameObject.activeSelf || ui.imageBack.gameObject.activeSelf);
+		Assert.False(ui.imageBack.gameObject.activeSelf);
 		Assert.Empty(Engine.Exceptions);
 	}
 

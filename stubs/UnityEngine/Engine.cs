@@ -37,6 +37,9 @@ namespace UnityEngine
 		// values set on them in the scene; made with the scene, before its messages.
 		public static void RegisterContent(string sceneName, string parent, Type type, Action<Component> setup = null) => content.Add((sceneName, parent, type, setup));
 		static readonly List<(string scene, string parent, Type type, Action<Component> setup)> content = new List<(string, string, Type, Action<Component>)>();
+		// The named events that an animation's data holds, in order (the renderer stand-in raises them while it plays).
+		public static void RegisterAnimationEvents(string animationName, params string[] events) => animationEvents[animationName] = events;
+		internal static readonly Dictionary<string, string[]> animationEvents = new Dictionary<string, string[]>();
 		public static void LoadScene(string sceneName) => DoLoad(sceneName);
 		public static void Schedule(Action action) => scheduled.Add(action);
 		public static void SetKey(KeyCode key, bool down) { if (down) keys.Add(key); else keys.Remove(key); }
@@ -81,7 +84,7 @@ namespace UnityEngine
 				foreach (var c in go.components) c.destroyed = true;
 			}
 			world.Clear(); behaviours.Clear(); coroutines.Clear(); scheduled.Clear(); destroyQueue.Clear();
-			scenes.Clear(); lists.Clear(); content.Clear(); pendingLoads.Clear(); keys.Clear();
+			scenes.Clear(); lists.Clear(); content.Clear(); animationEvents.Clear(); pendingLoads.Clear(); keys.Clear();
 			sceneName = ""; pendingScene = null; hidden = new string[0]; deferDepth = 0;
 			FrameCount = 0; QuitRequested = false;
 			Exceptions.Clear(); Logs.Clear();
