@@ -6,7 +6,7 @@ using Xunit;
 using static Play;
 
 /// <summary>Equipment: equip and unequip, upgrade, and their refusals, from the hero screen of the geared player.</summary>
-public class Issue12Tests
+public class EquipmentTests
 {
 
 	/// <summary>To the battle as the host's geared player (weapon #1, armour #2 at +5, ring #3, three grade-1 stones), hero 1's equipment open.</summary>

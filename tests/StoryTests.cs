@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 using static Play;
 
-public class Issue20Tests
+public class StoryTests
 {
 	static void Set(UserData u, string field, int value) => typeof(UserData).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(u, value);
 	static GSReply Player(Action<UserData> change) => Program.SignInReply(u => { u.nickName = "P"; u.tutorialIndex = int.MaxValue; Set(u, "maxStage", 1); change(u); });

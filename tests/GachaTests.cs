@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>Gacha: one and ten draws, free draws, the summon level, the reveal.</summary>
-public class Issue13Tests
+public class GachaTests
 {
 	static BattleManager OpenGacha()
 	{

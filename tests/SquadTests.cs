@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>Squad and hero screen: the hero list, adding and swapping heroes, the hero screen, the passive bonuses.</summary>
-public class Issue9Tests
+public class SquadTests
 {
 	// A returning player: the start squad (1 Bram, 2 Kestrel, 3 Ilsa) and, outside it, 4 Wren (grade 1, locked),
 	// 5 Bram (grade 2) and 6 Wren (grade 6, Ranger).

@@ -8,7 +8,7 @@ using Xunit;
 using static Play;
 
 /// <summary>Raids and stones: find, reveal, challenge, clear, the stones' magi, and the day's reset.</summary>
-public class Issue15Tests
+public class RaidTests
 {
 	static StoneInfo Stone(int slot, long start = 0) => new StoneInfo { stoneDBNum = 1, count = 3600, currentCount = 3600, slotIndex = slot, startTime = start };
 

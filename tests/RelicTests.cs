@@ -6,7 +6,7 @@ using Xunit;
 using static Play;
 
 /// <summary>Relics: draw, upgrade, lock, reset one and reset all, from the battle scene's relic tab.</summary>
-public class Issue14Tests
+public class RelicTests
 {
 	static string Relic(int dbNum, int level, bool locked = false) => "{\"dbNum\":" + dbNum + ",\"level\":" + level + ",\"isLock\":" + (locked ? "true" : "false") + "}";
 	static RelicListItem Row(int i = 0) => Play.Find<RelicListItem>(i);

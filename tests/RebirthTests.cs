@@ -6,7 +6,7 @@ using Xunit;
 using static Play;
 
 /// <summary>Rebirth, wings, auto-rebirth and play modes, from the battle scene's rebirth button.</summary>
-public class Issue17Tests
+public class RebirthTests
 {
 	static string Reborn(int cash, int magi) => "{\"cash\":" + cash + ",\"magi\":\"" + magi + "\",\"totalAcquireMagi\":\"" + magi + "\",\"featherPassiveLevel\":0,\"featherPassiveLeveExp\":80}";
 	static string NextWave(int stage, int wave, bool rebirth = false) => "{\"currentStage\":" + stage + ",\"currentWave\":" + wave + ",\"maxStage\":" + stage

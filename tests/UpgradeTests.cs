@@ -7,7 +7,7 @@ using Xunit;
 using static Play;
 
 /// <summary>Hero upgrade with material heroes, promotion and soul reset, from the hero screen.</summary>
-public class Issue11Tests
+public class UpgradeTests
 {
 	/// <summary>
 	/// Signs in with the start squad (#1-#3), heroes #4-#11 (grades 1,1,1,1,1,2,3,6) and ten of each

@@ -7,7 +7,7 @@ using Xunit;
 using static Play;
 
 /// <summary>Forgotten dungeon (challenge, clear, sweep, resets) and the side-dungeon bosses (find, screen, clear, daily reset).</summary>
-public class Issue16Tests
+public class DungeonTests
 {
 	static int Count(string item) => Play.User.GetItem(MonoSingleton<DataManager>.Instance.GetItemData(item).num)?.count ?? 0;
 

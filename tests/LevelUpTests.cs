@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>Hero level-up with gold (one tap, the ten-level button) and the hero lock, from the hero list.</summary>
-public class Issue10Tests
+public class LevelUpTests
 {
 	/// <summary>The battle with the given gold; waves pay nothing, so gold moves only by level-ups.</summary>
 	static CharacterListItem StartWithGold(string gold)

@@ -9,7 +9,7 @@ using Xunit;
 using static Play;
 
 /// <summary>Options, language, coupons, log out, cloud save and load, links and quit.</summary>
-public class Issue19Tests
+public class OptionTests
 {
 	static OptionUI Open(Action<UserData> change = null)
 	{

@@ -6,7 +6,7 @@ using Xunit;
 using static Play;
 
 /// <summary>The fight as a player plays it, from the start.</summary>
-public class Issue8Tests
+public class FightTests
 {
 	static DataManager Data => MonoSingleton<DataManager>.Instance;
 	static string Toast(BattleManager b) => b._battleUI.toast.textString.text;

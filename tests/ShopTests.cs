@@ -8,7 +8,7 @@ using UnityEngine.Purchasing;
 using Xunit;
 
 /// <summary>Shop: ruby items, potions, store items, purchase buffs.</summary>
-public class Issue18Tests
+public class ShopTests
 {
 	static BattleManager OpenShop()
 	{
