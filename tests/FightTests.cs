@@ -291,6 +291,8 @@ public class FightTests
 		Program.Execute("TitleUI.OnBtnStart");
 		Assert.True(Engine.RunUntil(() => Play.Scene == "BattleScene" && Play.Find<BattleManager>().state == BattleState.Battle, 3000));
 		Assert.Equal(2, Engine.FindAll(typeof(GoldBoxModel)).Count);
+		// Held, no wave ends around the tap; a request already sent is answered before the gold is read.
+		Hold(Play.Find<BattleManager>());
 		Engine.RunSeconds(float.Parse(Data.GetGameScriptData("GoldBoxTime")));
 		Assert.Equal(3, Engine.FindAll(typeof(GoldBoxModel)).Count);
 
