@@ -22,7 +22,7 @@ public static partial class Program
 		GSStandIn.SetReply("next_wave", r =>
 		{
 			int stage = System.Convert.ToInt32(r.Attributes["currentStage"]), wave = System.Convert.ToInt32(r.Attributes["currentWave"]);
-			var field = MonoSingleton<DataManager>.Instance.GetFieldData(DataCalculator.Common.GetFieldNum(stage));
+			var field = Data.GetFieldData(DataCalculator.Common.GetFieldNum(stage));
 			var drops = wave < field.waveCount ? Drops((stage - 1) * field.waveCount + wave, field.dropDBNum, field.dropChance, field.dropValue)
 				: stage % 10 == 0 ? Drops(stage / 10, field.bossDropDBNum, field.bossDropChance, field.bossDropValue) : Drops(stage, field.halfBossDropDBNum, field.halfBossDropChance, field.halfBossDropValue);
 			if (wave < field.waveCount) wave++;
@@ -48,7 +48,7 @@ public static partial class Program
 			var character = ServerCopy(user.GetCharacterInfo(hero));
 			var list = user.equipmentList.Select(ServerCopy).ToList();
 			var item = list.First(e => e.id == id);
-			int part = (int)MonoSingleton<DataManager>.Instance.GetEquipmentData(item.dbnumValue).part;
+			int part = (int)Data.GetEquipmentData(item.dbnumValue).part;
 			bool off = item.equippedCharacter == hero;
 			foreach (var worn in list.Where(e => e.id == character.equipment[part])) worn.equippedCharacter = 0;
 			character.equipment[part] = off ? 0 : id;
@@ -60,11 +60,10 @@ public static partial class Program
 			var user = UserDataAccessor.currentUser;
 			var list = user.equipmentList.Select(ServerCopy).ToList();
 			var item = list.First(e => e.id == System.Convert.ToUInt32(r.Attributes["equipment_id"]));
-			var data = MonoSingleton<DataManager>.Instance;
 			var stone = new Item();
-			stone.CopyValue(user.GetItem(data.GetItemData("E_UpStone" + data.GetEquipmentData(item.dbnumValue).grade).num));
+			stone.CopyValue(user.GetItem(Data.GetItemData("E_UpStone" + Data.GetEquipmentData(item.dbnumValue).grade).num));
 			stone.count--;
-			int cash = user.cashValue - ((long)r.Attributes["equipment_prevent"] == 1 ? (int)float.Parse(data.GetGameScriptData("E_Up" + item.upgradeValue + "_Shield")) : 0);
+			int cash = user.cashValue - ((long)r.Attributes["equipment_prevent"] == 1 ? Script("E_Up" + item.upgradeValue + "_Shield") : 0);
 			item.upgradeValue++;
 			item.PrepareSave();
 			var character = item.equippedCharacter == 0 ? null : ServerCopy(user.GetCharacterInfo(item.equippedCharacter));
@@ -99,7 +98,7 @@ public static partial class Program
 		{
 			var user = UserDataAccessor.currentUser;
 			int index = System.Convert.ToInt32(r.Attributes["index"]);
-			var data = MonoSingleton<DataManager>.Instance.GetAchievementData(index);
+			var data = Data.GetAchievementData(index);
 			int reward = (int)data.reward + (int)data.rewardRatio * (user.achievementLevel[index] - 1);
 			var levels = user.achievementLevel.ToList();
 			levels[index]++;
@@ -117,30 +116,28 @@ public static partial class Program
 
 	static string Rebirth(bool useCash, UserData user)
 	{
-		var data = MonoSingleton<DataManager>.Instance;
 		var ui = MonoSingleton<BattleManager>.Instance._battleUI.rebirthUI;
 		double gain = Math.Truncate(user.feather * (ui.GetPassivePurity() + ui.GetRelicPurity() + ui.GetPurity()) / 100.0) * (useCash ? 2 : 1);
 		int level = user.featherPassiveLevel;
 		double exp = user.featherPassiveLevelExp + user.feather;
-		while (level < data.GetGodWingMaxLevel() && exp >= data.GetGodWingPSkillData(level + 1).exp) exp -= data.GetGodWingPSkillData(++level).exp;
-		return JsonUtility.ToJson(new ResponseRebirth { cash = user.cashValue - (useCash ? (int)float.Parse(data.GetGameScriptData("RebirthPrice")) : 0),
+		while (level < Data.GetGodWingMaxLevel() && exp >= Data.GetGodWingPSkillData(level + 1).exp) exp -= Data.GetGodWingPSkillData(++level).exp;
+		return JsonUtility.ToJson(new ResponseRebirth { cash = user.cashValue - (useCash ? Script("RebirthPrice") : 0),
 			magi = (user.magi + gain).ToString("0"), totalAcquireMagi = (user.totalAcquireMagi + gain).ToString("0"), featherPassiveLevel = level, featherPassiveLeveExp = exp });
 	}
 
 	/// <summary>The server's purchase state after buying that shop item (0: none), times in JavaScript milliseconds on the game's clock.</summary>
 	static string Purchases(UserData user, int bought)
 	{
-		var data = MonoSingleton<DataManager>.Instance;
 		long now = TimeManager.Instance.GetTimeToLong();
 		bool Running(long start, long seconds) => start != 0 && start + TimeSpan.FromSeconds(seconds).Ticks > now;
-		var list = user.shopPurchaseInfo.Where(p => data.GetShopData(p.dbnumValue).coolTime == 0 || Running(p.recentBuyTimeValue, data.GetShopData(p.dbnumValue).coolTime))
+		var list = user.shopPurchaseInfo.Where(p => Data.GetShopData(p.dbnumValue).coolTime == 0 || Running(p.recentBuyTimeValue, Data.GetShopData(p.dbnumValue).coolTime))
 			.Select(p => new ShopPurchaseInfo { dbnumValue = p.dbnumValue, buyCountValue = p.buyCountValue, recentBuyTimeValue = p.recentBuyTimeValue }).ToList();
 		var reply = new ResponseShopBuy { shopPurchaseInfo = list, cash = user.cashValue };
 		if (Running(user.autoBufStartTimeValue, user.autoBuftotalTimeValue)) (reply.autoBufStartTime, reply.autoBuftotalTime) = (user.autoBufStartTimeValue, user.autoBuftotalTimeValue);
 		if (Running(user.goldBufStartTimeValue, user.goldBufTotalTimeValue)) (reply.goldBufStartTime, reply.goldBufTotalTime) = (user.goldBufStartTimeValue, user.goldBufTotalTimeValue);
 		if (bought != 0)
 		{
-			var shop = data.GetShopData(bought);
+			var shop = Data.GetShopData(bought);
 			var info = list.FirstOrDefault(p => p.dbnumValue == bought);
 			if (info == null) list.Add(info = new ShopPurchaseInfo { dbnumValue = bought });
 			info.buyCountValue++;
@@ -156,10 +153,9 @@ public static partial class Program
 
 	static string Gatcha(int shopId, UserData user)
 	{
-		var data = MonoSingleton<DataManager>.Instance;
 		uint id = user.characterList.Max(c => c.id);
-		var heroes = Enumerable.Range(1, data.GetShopData(shopId).count).Select(n => new CharacterInfo { id = id + (uint)n, dbNum = n, grade = data.GetCharacterData(n).grade, activeSkill = data.GetCharacterData(n).activeSkill[0] }).ToArray();
-		double exp = user.gambleExp + heroes.Length, full = data.GetGambleLevelData(user.gambleLevel).exp;
+		var heroes = Enumerable.Range(1, Data.GetShopData(shopId).count).Select(n => new CharacterInfo { id = id + (uint)n, dbNum = n, grade = Data.GetCharacterData(n).grade, activeSkill = Data.GetCharacterData(n).activeSkill[0] }).ToArray();
+		double exp = user.gambleExp + heroes.Length, full = Data.GetGambleLevelData(user.gambleLevel).exp;
 		bool up = exp >= full;
 		return JsonUtility.ToJson(new ResponseGatcha { Result = heroes, gambleExp = (int)(up ? exp - full : exp), gambleLevel = user.gambleLevel + (up ? 1 : 0), gambleLevelUp = up });
 	}
@@ -187,7 +183,7 @@ public static partial class Program
 		foreach (var dbnum in new[] { 1, 2, 3 }) user.AcquireEquipment(dbnum, 0);
 		user.equipmentList[1].upgradeValue = 5;
 		user.equipmentList[1].PrepareSave();
-		user.AcquireItem(new Item { itemDBNum = MonoSingleton<DataManager>.Instance.GetItemData("E_UpStone1").num, count = 3 });
+		user.AcquireItem(new Item { itemDBNum = Data.GetItemData("E_UpStone1").num, count = 3 });
 	}
 
 	/// <summary>The sign-in's answer: a new player's profile, as the game makes one, changed as given, and the app's version.</summary>
@@ -213,13 +209,12 @@ public static partial class Program
 	/// <summary>The next wave; the first side boss reached (its Bif_Boss stage) with finds left today is found.</summary>
 	static string JsonConvertNextWave(int stage, int wave, int maxStage, int gold, UserData user, System.Collections.Generic.List<ResponseDropInfo> drops)
 	{
-		var data = Data;
 		var reply = new ResponseNextWave
 		{
 			currentStage = stage, currentWave = wave, maxStage = maxStage, gainGold = gold.ToString(), acquireMagi = "0",
 			modeLevel = user.modeLevel, modeStage = user.modeStage, totalAcquireFeather = user.totalAcquireFeatherValue, dropList = drops
 		};
-		var boss = Enumerable.Range(1, data.GetBifBossCount()).Select(data.GetBifBossData).FirstOrDefault(b => b.stage <= stage
+		var boss = Enumerable.Range(1, Data.GetBifBossCount()).Select(Data.GetBifBossData).FirstOrDefault(b => b.stage <= stage
 			&& user.bifInfo.slaveFindList.Where(f => f.dbnumValue == b.num).Sum(f => (int)f.slaveFindCountValue) < DataCalculator.BifAria.GetMaxSlaveChallengeCount(b.num));
 		if (boss != null) (reply.findBifSlaveIndex, reply.bifInfo) = (boss.num, ServerBif(user.bifInfo, boss.num, f => f.slaveFindCountValue = f.slaveFindCountValue + 1));
 		return JsonUtility.ToJson(reply);
@@ -245,8 +240,11 @@ public static partial class Program
 	static uint[] Materials(GSStandIn.Request r) => ((string)r.Attributes["characterList"]).Trim('[', ']').Split(',', StringSplitOptions.RemoveEmptyEntries).Select(uint.Parse).ToArray();
 
 	/// <summary>The inventory as the server keeps it, the item of that index changed by the count.</summary>
-	static System.Collections.Generic.List<Item> Inventory(UserData user, string index, int change) =>
-		user.inventory.Select(i => { var copy = JsonUtility.FromJson<Item>(JsonUtility.ToJson(i)); if (copy.itemDBNum == Data.GetItemData(index).num) copy.count += change; return copy; }).ToList();
+	static System.Collections.Generic.List<Item> Inventory(UserData user, string index, int change)
+	{
+		int num = Data.GetItemData(index).num;
+		return user.inventory.Select(i => { var copy = JsonUtility.FromJson<Item>(JsonUtility.ToJson(i)); if (copy.itemDBNum == num) copy.count += change; return copy; }).ToList();
+	}
 
 	/// <summary>The equipment list as the server keeps it, with what the consumed heroes wore taken off.</summary>
 	static System.Collections.Generic.List<EquipmentInfo> Unequip(UserData user, uint[] heroes) =>
@@ -304,12 +302,11 @@ public static partial class Program
 		return copy;
 	}
 
+	/// <summary>The relic points that a relic of that grade costs to raise from that level.</summary>
+	static int LevelPrice(int grade, int level) => Script("RelicGrade" + grade + "Price") + (level - 1) * Script("RelicGrade" + grade + "PriceRatio");
+
 	/// <summary>The relic points spent on a relic's levels above 1.</summary>
-	static int Spent(Relic relic)
-	{
-		var grade = Data.GetRelicData(relic.dbNum).grade;
-		return Enumerable.Range(1, relic.levelValue - 1).Sum(level => Script("RelicGrade" + grade + "Price") + (level - 1) * Script("RelicGrade" + grade + "PriceRatio"));
-	}
+	static int Spent(Relic relic) => Enumerable.Range(1, relic.levelValue - 1).Sum(level => LevelPrice(Data.GetRelicData(relic.dbNum).grade, level));
 
 	static string RelicList(UserData user, Func<Relic, bool> reset, int cash, double points)
 	{
@@ -341,7 +338,7 @@ public static partial class Program
 			double points = user.relicPointValue, pieces = user.relicPieceValue;
 			if (relic.levelValue < Script("RelicGrade" + data.grade + "MaxLv"))
 			{
-				points -= Script("RelicGrade" + data.grade + "Price") + (relic.levelValue - 1) * Script("RelicGrade" + data.grade + "PriceRatio");
+				points -= LevelPrice(data.grade, relic.levelValue);
 				relic.levelValue = relic.levelValue + 1;
 			}
 			else
@@ -509,11 +506,13 @@ public static partial class Program
 	/// <summary>A floor's relic points (raised by the squad's relic point bonus), its relic chips as pieces and its other drops, on its try.</summary>
 	static ResponseForgottenDungeonClear Floors(UserData user, int first, int last, ForgottenDungeonInfo dungeon)
 	{
-		var drops = Enumerable.Range(first, last - first + 1).SelectMany(f => { var d = Data.GetForgottenDungeonData(f); return Drops(f, d.dropDBNum, d.dropChance, d.dropValue); }).ToList();
-		double points = Enumerable.Range(first, last - first + 1).Sum(f => Data.GetForgottenDungeonData(f).relicPoint), pieces = drops.Where(d => d.num == Data.GetItemData("RelicChip").num).Sum(d => d.count);
+		var floors = Enumerable.Range(first, last - first + 1).Select(Data.GetForgottenDungeonData).ToList();
+		var drops = floors.SelectMany(d => Drops(d.num, d.dropDBNum, d.dropChance, d.dropValue)).ToList();
+		int chip = Data.GetItemData("RelicChip").num;
+		double points = floors.Sum(d => d.relicPoint), pieces = drops.Where(d => d.num == chip).Sum(d => d.count);
 		points += points * DataCalculator.Common.GetRelicPointDrop() / 100.0;
 		return new ResponseForgottenDungeonClear { dungeonInfo = dungeon, acquireRelicPoint = points, acquireRelicPiece = pieces, relicPoint = user.relicPointValue + points, relicPiece = user.relicPieceValue + pieces,
-			dropList = drops.Where(d => d.num != Data.GetItemData("RelicChip").num).GroupBy(d => d.num).Select(g => new ResponseDropInfo { num = g.Key, count = g.Sum(d => d.count) }).ToList() };
+			dropList = drops.Where(d => d.num != chip).GroupBy(d => d.num).Select(g => new ResponseDropInfo { num = g.Key, count = g.Sum(d => d.count) }).ToList() };
 	}
 
 	/// <summary>
