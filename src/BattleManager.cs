@@ -1323,11 +1323,11 @@ public class BattleManager : MonoSingleton<BattleManager> {
 
                     if (playerData.IsIce())
                     {
-                        time *= 0.5f;
+                        realTime *= playerData.AddedAttackSpeed();
                     }
-                    // Ice halves attack speed through AddedAttackSpeed. The time passed here is
-                    // the frame time before any change above.
-                    characterList[i].UpdateBattle(realTime * playerData.AddedAttackSpeed());
+                    // Ice halves attack speed through AddedAttackSpeed, once for each character;
+                    // the frame time itself stays whole for the player's buffs and CC below.
+                    characterList[i].UpdateBattle(realTime);
                 }
             }
         }

@@ -182,6 +182,23 @@ public class FightTests
 	}
 
 	[Fact]
+	public void IceOnTheSquadHalvesEachHerosAttackTimeOnceAndMeltsInItsDuration()
+	{
+		var b = Hold(Play.Start());
+		var md = Data.GetMonsterData(b.enemy.DBNum);
+		md.skillChance = 100;
+		md.activeSkill = new[] { 7, 7, 7 };
+		Assert.True(Engine.RunUntil(() => b.playerData.IsIce(), 600));
+		md.activeSkill = new[] { -1, -1, -1 };
+		Engine.RunSeconds(0.6f); // the cast's pause
+		Hold(b);
+		Engine.RunSeconds(1);
+		Assert.All(b.characterList.Where(c => c.ID != 0), c => Assert.Equal(999 - 0.5f, c.Data.attackTimer, 0.02f));
+		Assert.True(Engine.RunUntil(() => !b.playerData.IsIce(), (int)(60 * Data.GetCCData(2).duration)));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
 	public void LastWaveHasTheHalfBossTenthStageTheFieldBossAndNewStageDrops()
 	{
 		var b = Hold(Play.Start());
