@@ -4621,14 +4621,6 @@ public class BattleManager : MonoSingleton<BattleManager> {
                 }
             }
 
-            // The HP cut applies only when the buff is new. Refreshing an existing buff does not
-            // cut HP again.
-            if (!duplicate)
-            {
-                maxHP = orgMaxHP;
-                currentHP = currentHP - orgMaxHP * (int)(addedHp * 100) / 10000.0;
-            }
-
             float ignoreHp = 0;
 
             if (isRaidBoss)
@@ -4706,6 +4698,14 @@ public class BattleManager : MonoSingleton<BattleManager> {
 
             if (addedHp >= 99)
                 addedHp = 99;
+
+            // The HP cut, less the resistance and capped, applies only when the buff is new.
+            // Refreshing an existing buff does not cut HP again.
+            if (!duplicate)
+            {
+                maxHP = orgMaxHP;
+                currentHP = currentHP - orgMaxHP * (int)(addedHp * 100) / 10000.0;
+            }
 
             MonoSingleton<BattleManager>.Instance._battleUI._monsterUI.AddedBuf(data);
         }

@@ -199,6 +199,19 @@ public class FightTests
 	}
 
 	[Fact]
+	public void AnHpDebuffCutsTheMonstersHpLessItsHpResistance()
+	{
+		var b = Hold(Play.Start());
+		Data.GetMonsterData(b.enemy.DBNum).passiveSkill = new[] { 9, -1, -1 }; // HPRes 20
+		var sd = Data.GetSkillData(25);
+		sd.skillStat = ESkillStat.Hp;
+		double hp = b.enemyData.currentHP;
+		Cast(b, 25);
+		Assert.Equal(hp - b.enemyData.orgMaxHP * (int)(sd.value - Data.GetPassiveData(9).value) / 100, b.enemyData.currentHP, 3);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
 	public void LastWaveHasTheHalfBossTenthStageTheFieldBossAndNewStageDrops()
 	{
 		var b = Hold(Play.Start());
