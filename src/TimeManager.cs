@@ -149,14 +149,13 @@ public class TimeManager : MonoBehaviour
         {
             if (SceneManager.GetActiveScene().name == "BattleScene")
             {
-                // Dividing by timeScale undoes battle speed-ups. For example, deltaTime 0.032 at
-                // timeScale 2 gives 0.016 real seconds. A timeScale of 0 gives infinity or NaN
-                // here.
-                _elapsedTime += Time.deltaTime / Time.timeScale;
+                // The unscaled frame time leaves out battle speed-ups and keeps counting while
+                // the game is paused with a timeScale of 0.
+                _elapsedTime += Time.unscaledDeltaTime;
 
                 if (timeLoad)
                 {
-                    double unscaledDeltaMillSeconds = Time.deltaTime / Time.timeScale * 1000;
+                    double unscaledDeltaMillSeconds = Time.unscaledDeltaTime * 1000;
                     _time = _time.AddMilliseconds(unscaledDeltaMillSeconds); //_time에 Time.deltaTime을 더해줌
 
                     if (UserDataAccessor.currentUser != null)
@@ -172,10 +171,9 @@ public class TimeManager : MonoBehaviour
                                 request = true;
                                 new LogEventRequest().SetEventKey("raid_update_list").Send((response) =>
                                 {
-                                    // If the scene has changed, the reply is dropped without
-                                    // clearing request, so no later day change will send the
-                                    // request again.
-                                    if (SceneManager.GetActiveScene().name != "BattleScene") return;
+                                    // If the scene has changed, the reply is dropped; request
+                                    // is cleared, so the battle scene asks again on its return.
+                                    if (SceneManager.GetActiveScene().name != "BattleScene") { request = false; return; }
                                     if (!response.HasErrors)
                                     {
                                         request = false;

@@ -185,6 +185,33 @@ public class RaidTests
 	}
 
 	[Fact]
+	public void TheClockRunsOnAfterAPauseAndARestartBeforeTheRaidAnswerAsksAgain()
+	{
+		OpenRaid(15);
+		Engine.RunFrames(90);
+		DateTime clock = TimeManager.Instance.GetTime();
+		Time.timeScale = 0; // paused from outside the game
+		Engine.RunFrames(30);
+		Time.timeScale = 1;
+		Engine.RunFrames(60);
+		Assert.InRange((TimeManager.Instance.GetTime() - clock).TotalSeconds, 1.4, 1.6);
+
+		// A new day; the player restarts (a language change) in the frame its request goes out.
+		long lastMonth = DateTimeOffset.Now.AddMonths(-1).ToUnixTimeMilliseconds();
+		GSStandIn.SetReply("GooglePlayConnectRequest", r => Program.SignInReply(u => { u.nickName = "P"; u.tutorialIndex = int.MaxValue; u.radarInfo.raidCountResetTime = lastMonth; }));
+		GSStandIn.SetReply("raid_update_list", "{" + Radar(r => { }) + "}");
+		Program.Execute("BattleUI.OnBtnOption");
+		Play.User.radarInfo.raidCountResetTime = TimeSupport.ConvertJSTimeToUnity(lastMonth);
+		Program.Execute("OptionUI.OnBtnRestartConfirm");
+		Assert.Single(Play.Sent("raid_update_list"));
+		Assert.Equal("TitleSceneGameSpark", Play.Scene);
+		Program.Execute("TitleUI.OnBtnStart");
+		Assert.True(Engine.RunUntil(() => Play.Scene == "BattleScene" && Play.Sent("raid_update_list").Count == 2, 3000));
+		Engine.RunFrames(2);
+		Assert.Equal(0, Play.User.radarInfo.raidCount);
+	}
+
+	[Fact]
 	public void ANewServerDayBringsBackTheDaysRaids()
 	{
 		// The last reset on this day's number of last month is another day.

@@ -13,12 +13,14 @@ namespace UnityEngine
 		internal static double gameTime, realTime;
 		public static float time => (float)gameTime;
 		public static float deltaTime { get; private set; }
+		public static float unscaledDeltaTime { get; private set; }
 		public static float timeScale { get; set; } = 1f;
 		public static float realtimeSinceStartup => (float)realTime;
 
 		internal static void Advance()
 		{
 			deltaTime = Step * timeScale;
+			unscaledDeltaTime = Step;
 			gameTime += deltaTime;
 			realTime += Step;
 		}
@@ -26,7 +28,7 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			gameTime = realTime = 0;
-			deltaTime = 0f;
+			deltaTime = unscaledDeltaTime = 0f;
 			timeScale = 1f;
 		}
 	}
