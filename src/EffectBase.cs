@@ -8,14 +8,15 @@ public class EffectBase : MonoBehaviour
 	SkeletonAnimation _anim = null;
 	
 	/// <summary>
-	/// Each call adds another Complete handler. If an effect is reused, it may return to the pool
-	/// several times per play.
+	/// The Complete handler is taken off before it is added, so a reused effect holds it once and
+	/// returns to the pool once per play.
 	/// </summary>
 	public void StartEffect()
 	{
 		gameObject.SetActive(true);
 
 		_anim = GetComponent<SkeletonAnimation>();
+		_anim.state.Complete -= new Spine.AnimationState.TrackEntryDelegate(AnimationEndCallback);
 		_anim.state.Complete += new Spine.AnimationState.TrackEntryDelegate(AnimationEndCallback);
 		// Plays the animation named "animation" on track 0 without looping, so Complete fires once
 		// per play.
