@@ -251,7 +251,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
             if(rd.grade >= 4)
             {
                 MonoSingleton<PlayfabManager>.Instance.SendEvent("RelicGrade4", rd.grade.ToString());
-                return;
+                break;
             }
         }
 
@@ -3132,7 +3132,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
         }
 
         /// <summary>
-        /// Buffs are walked from the end so that RemoveAt is safe inside the loop. Squad HP buffs
+        /// Buffs and CC are walked from the end so that RemoveAt is safe inside the loop. Squad HP buffs
         /// heal their value as a percentage of max HP once per whole second.
         /// </summary>
         public void Update(float dt)
@@ -3158,7 +3158,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
                 }
             }
 
-            for (int i = 0; i < ccList.Count; i++)
+            for (int i = ccList.Count - 1; i >= 0; i--)
             {
                 CC_DATA ccData = MonoSingleton<DataManager>.Instance.GetCCData(ccList[i].ccDBNum);
 
