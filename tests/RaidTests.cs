@@ -209,6 +209,7 @@ public class RaidTests
 		Assert.True(Engine.RunUntil(() => Play.Scene == "BattleScene" && Play.Sent("raid_update_list").Count == 2, 3000));
 		Engine.RunFrames(2);
 		Assert.Equal(0, Play.User.radarInfo.raidCount);
+		Assert.Empty(Engine.Exceptions);
 	}
 
 	[Fact]
