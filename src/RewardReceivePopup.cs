@@ -90,7 +90,7 @@ public class RewardReceivePopup : MonoBehaviour {
                 UserDataAccessor.currentUser.AcquireItem( item4 );
                 break;
             case ShopCostType.Gold:
-                UserDataAccessor.currentUser.magi += rewardCount;
+                UserDataAccessor.currentUser.gold += rewardCount;
                 break;
             case ShopCostType.None:
                 break;

@@ -123,7 +123,7 @@ public class ShopRewardPopup : MonoBehaviour
             case ShopCostType.Gold:
             {
                 UserData userData = UserDataAccessor.currentUser;
-                userData.magi += rewardCount;
+                userData.gold += rewardCount;
             }
                 break;
             case ShopCostType.None:

@@ -169,4 +169,16 @@ public class ShopTests
 		Assert.False(potion.gameObject.activeSelf);
 		Assert.Empty(Engine.Exceptions);
 	}
+
+	[Fact]
+	public void RewardPopupsCreditGoldAsGold()
+	{
+		var battle = OpenShop();
+		double gold = Play.User.gold;
+		battle._battleUI.rewardReceivePopup.ShowRewardPopup(ShopCostType.Gold, 500);
+		ShopRewardPopup.Create().ShowRewardPopup(ShopCostType.Gold, 70, 1);
+		Assert.Equal(gold + 570, (double)Play.User.gold);
+		Assert.Equal(0, (double)Play.User.magi);
+		Assert.Empty(Engine.Exceptions);
+	}
 }
