@@ -669,6 +669,7 @@ public class CharacterPromotionUI : MonoBehaviour {
 					Debug.Log(response.Errors.GetString ("error"));
 
 					request = false;
+					btnProcess.interactable = true;
 
 					if (response.Errors.GetString ("error") != string.Empty) {
 						foreach (KeyValuePair<string, object> error in response.Errors.BaseData)			            

@@ -228,6 +228,7 @@ public class UpgradeTests
 		Program.Execute("CharacterPromotionUI.OnBtnProcess");
 		Engine.RunFrames(2);
 		Assert.NotNull(Play.User.GetCharacterInfo(4));
+		Assert.True(info.promotionUI.btnProcess.interactable);   // the player may try again
 
 		Program.Execute("BattleUI.OnSelectCharacterIcon 3");
 		Program.Execute("CharacterInfoUI.OnBtnSoulReset");
