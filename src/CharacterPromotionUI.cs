@@ -94,12 +94,12 @@ public class CharacterPromotionUI : MonoBehaviour {
 			imageGrade2.sprite = ImageSupport.GetGradeSprite(info.grade + 1);
 			// The preview shows the level 2 skill icon for a next grade of 3, the level 3 icon for
 			// a next grade of 6, and the current icon otherwise.
-			if (characterData.grade + 1 == 3)
+			if (info.grade + 1 == 3)
 			{
 				SKILL_DATA skillData = MonoSingleton<DataManager>.Instance.GetSkillData(activeSkillData.skillID, 2);
 				imageSkill2.sprite = MonoSingleton<SpriteManager>.Instance.GetSprite("UI", skillData.iconImage);
 			}
-			else if (characterData.grade + 1 == 6)
+			else if (info.grade + 1 == 6)
 			{
 				SKILL_DATA skillData = MonoSingleton<DataManager>.Instance.GetSkillData(activeSkillData.skillID, 3);
 				imageSkill2.sprite = MonoSingleton<SpriteManager>.Instance.GetSprite("UI", skillData.iconImage);
