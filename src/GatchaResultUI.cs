@@ -144,6 +144,8 @@ public class GatchaResultUI : MonoBehaviour
 		}
 
 		if (list.Count == 1) {
+			tenAnimation = false;
+			node10.gameObject.SetActive (false);
 			anim.gameObject.SetActive (true);
 
 			anim.state.Event -= HandleEvent;
@@ -155,6 +157,7 @@ public class GatchaResultUI : MonoBehaviour
 			animStar.gameObject.SetActive (false);
 			anim.gameObject.SetActive (true);
 			TrackEntry entry = anim.state.SetAnimation(0, "one time", false);
+			SetCharacter (list [0]);
 		} else {
 			tenAnimation = true;
 

@@ -98,6 +98,15 @@ public class GachaTests
 		Assert.True(ui.node10.activeSelf);
 		Program.Execute("GatchaResultUI.OnBtnClose");
 		Assert.False(ui.gameObject.activeSelf);
+
+		// A list of one after it: that hero's card alone, no card list.
+		var one = Play.User.characterList[0];
+		ui.gameObject.SetActive(true);
+		ui.Initialize(new System.Collections.Generic.List<CharacterInfo> { one }, false);
+		Assert.Equal(HeroName(one.dbNum), ui.textName.text);
+		Engine.RunSeconds(1);
+		Assert.True(ui.nodeOne.activeSelf);
+		Assert.False(ui.node10.activeSelf);
 		Assert.Empty(Engine.Exceptions);
 	}
 
