@@ -116,7 +116,7 @@ public class CharacterInfoDetailUI : MonoBehaviour
             // the P_SkillNLv threshold, where N is the passive's position counted from 1.
             int value_ = Mathf.Max((int)info.soulLevelValue, (int)info.levelValue);
 
-            if (data.passiveSkill[i] != 0)
+            if (data.passiveSkill[i] > 0)
             {
                 var item2 = SkillInfoItem.Create(data.passiveSkill[i], false, info);
                 item2.transform.SetParent(nodeSkillContent.transform);

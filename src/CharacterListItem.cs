@@ -783,11 +783,11 @@ public class CharacterListItem : MonoBehaviour
 				CHARACTER_DATA characterData = MonoSingleton<DataManager>.Instance.GetCharacterData(this.info.dbNum);
 				// Only the first passive skill whose unlock level, read from "P_Skill" plus a
 				// 1-based index plus "Lv", lies in (old level, new level] shows a popup. A slot
-				// value of 0 means there is no skill.
+				// value of 0 or -1 (an empty cell) means there is no skill.
 				for (int i = 0; i < characterData.passiveSkill.Length; i++)
 				{
 					int num2 = Mathf.Max((int)this.info.soulLevelValue, (int)this.info.levelValue);
-					if ((long)characterData.passiveSkill[i] != 0L)
+					if ((long)characterData.passiveSkill[i] > 0L)
 					{
 						int num3 = (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("P_Skill" + (i + 1) + "Lv"));
 						if (num < num3 && num2 >= num3)
@@ -909,7 +909,7 @@ public class CharacterListItem : MonoBehaviour
 				for (int j = 0; j < characterData.passiveSkill.Length; j++)
 				{
 					int num3 = Mathf.Max((int)this.info.soulLevelValue, (int)this.info.levelValue);
-					if ((long)characterData.passiveSkill[j] != 0L)
+					if ((long)characterData.passiveSkill[j] > 0L)
 					{
 						int num4 = (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("P_Skill" + (j + 1) + "Lv"));
 						if (num < num4 && num3 >= num4)

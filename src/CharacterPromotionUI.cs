@@ -512,7 +512,7 @@ public class CharacterPromotionUI : MonoBehaviour {
 							CHARACTER_DATA charData = MonoSingleton<DataManager>.Instance.GetCharacterData(info.dbNum);
 							for (int i = 0; i < charData.passiveSkill.Length; i++) {
 								int cur = Mathf.Max ((int)info.soulLevelValue, (int)info.levelValue);
-								if (charData.passiveSkill [i] != 0) {
+								if (charData.passiveSkill [i] > 0) {
 									int val = (int)float.Parse (MonoSingleton<DataManager>.Instance.GetGameScriptData ("P_Skill" + (i + 1) + "Lv"));
 									if (prevLevel < val && cur >= val) {
 										Debug.Log ("OpenPromotion");
@@ -650,7 +650,7 @@ public class CharacterPromotionUI : MonoBehaviour {
 					CHARACTER_DATA charData = MonoSingleton<DataManager>.Instance.GetCharacterData(info.dbNum);
 					for (int i = 0; i < charData.passiveSkill.Length; i++) {
 						int cur = Mathf.Max ((int)info.soulLevelValue, (int)info.levelValue);
-						if (charData.passiveSkill [i] != 0) {
+						if (charData.passiveSkill [i] > 0) {
 							int val = (int)float.Parse (MonoSingleton<DataManager>.Instance.GetGameScriptData ("P_Skill" + (i + 1) + "Lv"));
 							// A popup appears only when a threshold lies between the old and new
 							// level. For example, with a threshold of 10, a prevLevel of 8 and a

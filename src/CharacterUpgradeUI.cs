@@ -515,7 +515,7 @@ public class CharacterUpgradeUI : MonoBehaviour
                 for (int i = 0; i < knightData.passiveSkill.Length; ++i)
                 {
                     int currentLevel = Mathf.Max(info.soulLevelValue, info.levelValue);
-                    if (knightData.passiveSkill[i] != 0)
+                    if (knightData.passiveSkill[i] > 0)
                     {
                         int unlockLevel = (int)System.Single.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("P_Skill" + (i + 1) + "Lv"));
                         // A popup appears only for a skill whose unlock level was crossed by this

@@ -187,6 +187,14 @@ public class UpgradeTests
 	}
 
 	[Fact]
+	public void AnEmptyPassiveCellShowsNoSkill()
+	{
+		var info = Open(1, u => MonoSingleton<DataManager>.Instance.GetCharacterData(1).passiveSkill[5] = -1);   // the loader's empty cell
+		Assert.Equal(6, info.detailUI.nodeSkillContent.transform.childCount);   // the active skill and five passives
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
 	public void SoulResetShowsTheSoulReturnedAndTakesTheServersLevelSoulAndRuby()
 	{
 		var info = Open(3, u => u.GetCharacterInfo(3).soulLevelValue = 4);
