@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using CodeStage.AntiCheat.ObscuredTypes;
 using GameSparks.Api.Requests;
 using GameSparks.Api.Responses;
@@ -138,7 +139,7 @@ public class PopupEquipmentInfo : MonoBehaviour
 
             for (int i = 1; i <= equipment.upgradeValue; i++)
             {
-                attack += (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("EW_UpValue" + i));
+                attack += (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("EW_UpValue" + i), CultureInfo.InvariantCulture);
             }
 
             textAttack.text = attack.ToCommaString();
@@ -149,7 +150,7 @@ public class PopupEquipmentInfo : MonoBehaviour
 
             for (int i = 1; i <= equipment.upgradeValue; i++)
             {
-                ac += (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("ED_UpValue" + i));
+                ac += (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("ED_UpValue" + i), CultureInfo.InvariantCulture);
             }
 
             textAC.text = ac.ToCommaString();
@@ -160,7 +161,7 @@ public class PopupEquipmentInfo : MonoBehaviour
 
             for (int i = 1; i <= equipment.upgradeValue; i++)
             {
-                mr += (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("ED_UpValue" + i));
+                mr += (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("ED_UpValue" + i), CultureInfo.InvariantCulture);
             }
 
             textMR.text = mr.ToCommaString();
@@ -171,7 +172,7 @@ public class PopupEquipmentInfo : MonoBehaviour
 
             for (int i = 1; i <= equipment.upgradeValue; i++)
             {
-                hp += (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("ED_UpValue" + i));
+                hp += (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("ED_UpValue" + i), CultureInfo.InvariantCulture);
             }
 
             textHP.text = hp.ToCommaString();
