@@ -1071,11 +1071,14 @@ public class CharacterListItem : MonoBehaviour
 
 	/// <summary>
 	/// Toggles the lock locally and updates the icons at once. The label text changes only when the
-	/// server confirms. While a request is in flight, a further toggle changes the local flag but
-	/// sends nothing.
+	/// server confirms. While a request is in flight, a further tap does nothing.
 	/// </summary>
 	public void OnBtnLock()
 	{
+		if (this.request)
+		{
+			return;
+		}
 		this.info.isLock = !(bool)this.info.isLock;
 		this.isLock = (bool)this.info.isLock;
 		this.imageLock.gameObject.SetActive((bool)this.info.isLock);
