@@ -464,8 +464,8 @@ public class CharacterPortrait : MonoBehaviour
         Debug.Log("AutoCount2 : " + squadAutoCount);
 
         // With a limit of 2 and two other slots on auto, this slot can't be turned on. A slot that
-        // is already on is still refused, because the count doesn't include it.
-        if (count >= squadAutoCount)
+        // is already on can always be turned off.
+        if (count >= squadAutoCount && !UserDataAccessor.currentUser.squadAuto[slotIndex - 1])
         {
             MonoSingleton<BattleManager>.Instance.ShowToast(MonoSingleton<TextManager>.Instance.GetText("Ares_107"), 2f);
         }
@@ -515,6 +515,10 @@ public class CharacterPortrait : MonoBehaviour
                 else
                 {
                     Debug.Log("Error Saving Player Data...");
+
+                    // The server kept the old flag, so the local toggle is undone.
+                    UserDataAccessor.currentUser.squadAuto[slotIndex - 1] = !UserDataAccessor.currentUser.squadAuto[slotIndex - 1];
+                    textAuto.gameObject.SetActive(UserDataAccessor.currentUser.squadAuto[slotIndex - 1]);
 
                     Debug.Log(response.Errors.GetString("error"));
                     if (response.Errors.GetString("error") != string.Empty)
