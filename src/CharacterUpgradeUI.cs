@@ -186,8 +186,8 @@ public class CharacterUpgradeUI : MonoBehaviour
             btnUpgrade.interactable = true;
         }
 
-        // Stops coroutines from an earlier opening, including result animations that a
-        // re-Initialize after an upgrade would otherwise overlap.
+        // Stops coroutines from an earlier opening. The result coroutines set their animations
+        // going before their first yield, so a re-Initialize after an upgrade leaves them playing.
         StopAllCoroutines();
         StartCoroutine(HideCoroutine());
 
@@ -609,14 +609,14 @@ public class CharacterUpgradeUI : MonoBehaviour
 
     private IEnumerator AnimationStart()
     {
-        yield return null;
-
         animation = true;
 
         anim1.gameObject.SetActive(true);
         anim2.gameObject.SetActive(true);
         anim1.state.SetAnimation(0, "animation", false);
         anim2.state.SetAnimation(0, "animation", false);
+
+        yield return null;
     }
     
     /// <summary>
