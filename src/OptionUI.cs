@@ -468,9 +468,9 @@ public class OptionUI : MonoBehaviour
                 item6.count = (int)data.count;
                 UserDataAccessor.currentUser.AcquireItem(item6);
                 break;
-            // Gold rewards are added to the magi balance, the same field the Magi case uses.
+            // Gold rewards are added to the gold balance.
             case ShopCostType.Gold:
-                UserDataAccessor.currentUser.magi += data.count;
+                UserDataAccessor.currentUser.gold += data.count;
                 break;
             case ShopCostType.None:
                 break;
@@ -559,7 +559,7 @@ public class OptionUI : MonoBehaviour
                 UserDataAccessor.currentUser.AcquireItem(item6);
                 break;
             case ShopCostType.Gold:
-                UserDataAccessor.currentUser.magi += count;
+                UserDataAccessor.currentUser.gold += count;
                 break;
             case ShopCostType.None:
                 break;
