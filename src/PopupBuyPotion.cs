@@ -1,4 +1,3 @@
-using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -30,7 +29,7 @@ public class PopupBuyPotion : MonoBehaviour {
         ITEM_DATA data = DataManager.Instance.GetItemData(potionDBNum);
         textName.text = data.name;
         // The game script value is parsed as a float and truncated, e.g. "150.7" shows as 150.
-        textDescription.text = TextManager.Instance.GetText("Main_Potion") + TextSupport.ToCommaString((int)float.Parse(DataManager.Instance.GetGameScriptData(data.index), CultureInfo.InvariantCulture));
+        textDescription.text = TextManager.Instance.GetText("Main_Potion") + TextSupport.ToCommaString((int)float.Parse(DataManager.Instance.GetGameScriptData(data.index)));
         textAmount.text = string.Format("{0} [{1}]", TextManager.Instance.GetText("Main_PotionValue"), potionCount);
         textPrice.text = "0";
     }
@@ -40,7 +39,7 @@ public class PopupBuyPotion : MonoBehaviour {
         potionCount = 0;
         ITEM_DATA data = DataManager.Instance.GetItemData(potionDBNum);
         textName.text = data.name;
-        textDescription.text = TextManager.Instance.GetText("Main_Potion") + TextSupport.ToCommaString((int)float.Parse(DataManager.Instance.GetGameScriptData(data.index), CultureInfo.InvariantCulture));
+        textDescription.text = TextManager.Instance.GetText("Main_Potion") + TextSupport.ToCommaString((int)float.Parse(DataManager.Instance.GetGameScriptData(data.index)));
         textAmount.text = string.Format("{0} [{1}]", TextManager.Instance.GetText("Main_PotionValue"), potionCount);
         textPrice.text = "0";
     }

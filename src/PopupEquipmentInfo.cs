@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Globalization;
 using CodeStage.AntiCheat.ObscuredTypes;
 using GameSparks.Api.Requests;
 using GameSparks.Api.Responses;
@@ -139,7 +138,7 @@ public class PopupEquipmentInfo : MonoBehaviour
 
             for (int i = 1; i <= equipment.upgradeValue; i++)
             {
-                attack += (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("EW_UpValue" + i), CultureInfo.InvariantCulture);
+                attack += (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("EW_UpValue" + i));
             }
 
             textAttack.text = attack.ToCommaString();
@@ -150,7 +149,7 @@ public class PopupEquipmentInfo : MonoBehaviour
 
             for (int i = 1; i <= equipment.upgradeValue; i++)
             {
-                ac += (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("ED_UpValue" + i), CultureInfo.InvariantCulture);
+                ac += (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("ED_UpValue" + i));
             }
 
             textAC.text = ac.ToCommaString();
@@ -161,7 +160,7 @@ public class PopupEquipmentInfo : MonoBehaviour
 
             for (int i = 1; i <= equipment.upgradeValue; i++)
             {
-                mr += (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("ED_UpValue" + i), CultureInfo.InvariantCulture);
+                mr += (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("ED_UpValue" + i));
             }
 
             textMR.text = mr.ToCommaString();
@@ -172,7 +171,7 @@ public class PopupEquipmentInfo : MonoBehaviour
 
             for (int i = 1; i <= equipment.upgradeValue; i++)
             {
-                hp += (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("ED_UpValue" + i), CultureInfo.InvariantCulture);
+                hp += (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("ED_UpValue" + i));
             }
 
             textHP.text = hp.ToCommaString();
