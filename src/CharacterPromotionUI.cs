@@ -94,12 +94,12 @@ public class CharacterPromotionUI : MonoBehaviour {
 			imageGrade2.sprite = ImageSupport.GetGradeSprite(info.grade + 1);
 			// The preview shows the level 2 skill icon for a next grade of 3, the level 3 icon for
 			// a next grade of 6, and the current icon otherwise.
-			if (characterData.grade + 1 == 3)
+			if (info.grade + 1 == 3)
 			{
 				SKILL_DATA skillData = MonoSingleton<DataManager>.Instance.GetSkillData(activeSkillData.skillID, 2);
 				imageSkill2.sprite = MonoSingleton<SpriteManager>.Instance.GetSprite("UI", skillData.iconImage);
 			}
-			else if (characterData.grade + 1 == 6)
+			else if (info.grade + 1 == 6)
 			{
 				SKILL_DATA skillData = MonoSingleton<DataManager>.Instance.GetSkillData(activeSkillData.skillID, 3);
 				imageSkill2.sprite = MonoSingleton<SpriteManager>.Instance.GetSprite("UI", skillData.iconImage);
@@ -512,7 +512,7 @@ public class CharacterPromotionUI : MonoBehaviour {
 							CHARACTER_DATA charData = MonoSingleton<DataManager>.Instance.GetCharacterData(info.dbNum);
 							for (int i = 0; i < charData.passiveSkill.Length; i++) {
 								int cur = Mathf.Max ((int)info.soulLevelValue, (int)info.levelValue);
-								if (charData.passiveSkill [i] != 0) {
+								if (charData.passiveSkill [i] > 0) {
 									int val = (int)float.Parse (MonoSingleton<DataManager>.Instance.GetGameScriptData ("P_Skill" + (i + 1) + "Lv"));
 									if (prevLevel < val && cur >= val) {
 										Debug.Log ("OpenPromotion");
@@ -650,7 +650,7 @@ public class CharacterPromotionUI : MonoBehaviour {
 					CHARACTER_DATA charData = MonoSingleton<DataManager>.Instance.GetCharacterData(info.dbNum);
 					for (int i = 0; i < charData.passiveSkill.Length; i++) {
 						int cur = Mathf.Max ((int)info.soulLevelValue, (int)info.levelValue);
-						if (charData.passiveSkill [i] != 0) {
+						if (charData.passiveSkill [i] > 0) {
 							int val = (int)float.Parse (MonoSingleton<DataManager>.Instance.GetGameScriptData ("P_Skill" + (i + 1) + "Lv"));
 							// A popup appears only when a threshold lies between the old and new
 							// level. For example, with a threshold of 10, a prevLevel of 8 and a
@@ -669,6 +669,7 @@ public class CharacterPromotionUI : MonoBehaviour {
 					Debug.Log(response.Errors.GetString ("error"));
 
 					request = false;
+					btnProcess.interactable = true;
 
 					if (response.Errors.GetString ("error") != string.Empty) {
 						foreach (KeyValuePair<string, object> error in response.Errors.BaseData)			            
