@@ -4,15 +4,15 @@ using System.Reflection;
 public class ObjectCopy
 {
     /// <summary>
-    /// Deep copy by reflection. A map from original to copy keeps shared and circular references
-    /// pointing at one copy. A null root throws.
+    /// Deep copy by reflection. A map from original to copy, keyed by reference, keeps shared and
+    /// circular references pointing at one copy. A null root throws.
     /// </summary>
     public static T DeepClone<T>(T obj)
     {
         if (obj == null)
             throw new ArgumentNullException("Object cannot be null.");
 
-        return (T)Process(obj, new Dictionary<object, object>());
+        return (T)Process(obj, new Dictionary<object, object>(ReferenceEqualityComparer.Instance));
     }
 
     static object Process(object obj, Dictionary<object, object> circular)
@@ -31,18 +31,24 @@ public class ObjectCopy
         else if (type.IsArray)
         {
             if (circular.ContainsKey(obj)) return circular[obj];
-            // The element type is found by stripping "[]" from the name, so "Foo[]" becomes "Foo",
-            // looked up in the array's own assembly.
-            string typeNoArray = type.FullName.Replace("[]", string.Empty);
-            Type elementType = Type.GetType(typeNoArray + ", " + type.Assembly.FullName);
+            // The element type is the array's own, so "Foo[][]" gives "Foo[]"; the copy has the
+            // same rank and lengths.
+            Type elementType = type.GetElementType();
             Array array = obj as Array;
-            Array arrayCopied = Array.CreateInstance(elementType, array.Length);
+            int[] lengths = new int[array.Rank];
+            for (int d = 0; d < array.Rank; d++)
+                lengths[d] = array.GetLength(d);
+            Array arrayCopied = Array.CreateInstance(elementType, lengths);
             // The copy is registered before it is filled, so an element that refers back to the
             // array gets the copy.
             circular[obj] = arrayCopied; // Keep track of the references to avoid StackOverflowException
             for (int i = 0; i < array.Length; i++)
             {
-                object element = array.GetValue(i);
+                // The i-th element in row order, as one index per dimension.
+                int[] index = new int[array.Rank];
+                for (int d = array.Rank - 1, rest = i; d >= 0; rest /= lengths[d], d--)
+                    index[d] = rest % lengths[d];
+                object element = array.GetValue(index);
                 object elementCopied = null;
                 if (element != null && circular.ContainsKey(element))
                 {
@@ -53,7 +59,7 @@ public class ObjectCopy
                     elementCopied = Process(element, circular);
                 }
 
-                arrayCopied.SetValue(elementCopied, i);
+                arrayCopied.SetValue(elementCopied, index);
             }
             return Convert.ChangeType(arrayCopied, obj.GetType());
         }
@@ -63,15 +69,20 @@ public class ObjectCopy
             // Needs a public parameterless constructor; Activator throws otherwise.
             object toret = Activator.CreateInstance(obj.GetType());
             circular[obj] = toret; // Keep track of the references to avoid StackOverflowException
-            // Private fields declared in base classes are not listed, so in the copy they keep
-            // whatever the constructor set.
-            FieldInfo[] fields = type.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+            // Each class up the chain lists its own fields, so base classes' private fields are
+            // copied too.
+            List<FieldInfo> fields = new List<FieldInfo>();
+            for (Type t = type; t != null; t = t.BaseType)
+                fields.AddRange(t.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly));
             foreach (FieldInfo field in fields)
             {
                 object fieldValue = field.GetValue(obj);
-                // Null fields are skipped, leaving the constructor's value in the copy.
+                // Null fields are copied as null, over whatever the constructor set.
                 if (fieldValue == null)
+                {
+                    field.SetValue(toret, null);
                     continue;
+                }
 
                 object fieldValueCopied = circular.ContainsKey(fieldValue) ? circular[fieldValue] : Process(fieldValue, circular);
                 field.SetValue(toret, fieldValueCopied);

@@ -57,6 +57,22 @@ public class StartTests
 		Assert.Equal("TitleScene", Play.Scene);
 	}
 
+	class Cell { public int n; public override bool Equals(object o) => o is Cell; public override int GetHashCode() => 0; }
+	class Base { int secret; public void Keep(int value) => secret = value; public int Secret => secret; }
+	class Holder : Base { public int[][] rows; public int[,] grid; public Cell a, b; }
+
+	[Fact]
+	public void DeepCloneCopiesNestedAndGridArraysEqualCellsAndBaseFields()
+	{
+		var holder = new Holder { rows = new[] { new[] { 1, 2 }, new[] { 3 } }, grid = new[,] { { 1, 2 }, { 3, 4 } }, a = new Cell { n = 1 }, b = new Cell { n = 2 } };
+		holder.Keep(7);
+		var copy = ObjectCopy.DeepClone(holder);
+		Assert.Equal(new[] { 3 }, copy.rows[1]);
+		Assert.NotSame(holder.rows[1], copy.rows[1]);
+		Assert.Equal(new[,] { { 1, 2 }, { 3, 4 } }, copy.grid);
+		Assert.Equal((1, 2, 7), (copy.a.n, copy.b.n, copy.Secret));
+	}
+
 	[Fact]
 	public void OnlyANewerServerVersionAsksForTheUpdate()
 	{
