@@ -28,11 +28,12 @@ public class MonoSingleton<T> : MonoBehaviour where T : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A second copy destroys its own GameObject. Overrides must call base to keep this rule.
+	/// A second copy destroys its own GameObject; the copy that Instance already found is kept.
+	/// Overrides must call base to keep this rule.
 	/// </summary>
 	public virtual void Awake()
 	{
-		if (instance != null)
+		if (instance != null && instance != this)
 			{
 			Debug.Log("InstanceNotNull : " + gameObject.name);
 			Destroy(gameObject);

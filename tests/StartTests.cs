@@ -57,6 +57,20 @@ public class StartTests
 		Assert.Equal("TitleScene", Play.Scene);
 	}
 
+	[Fact]
+	public void ASingletonReadBeforeItsAwakeKeepsItsSceneObject()
+	{
+		// The scene's sound manager is found by a script made before it wakes.
+		Engine.Reset();
+		SoundManager found = null;
+		Engine.RegisterScene("Scene", new[] { typeof(SoundManager) });
+		Engine.RegisterContent("Scene", "SoundManager.audioSource", typeof(UnityEngine.UI.Image), c => found = MonoSingleton<SoundManager>.Instance);
+		Engine.LoadScene("Scene");
+		Engine.RunFrames(2);
+		Assert.Same(found, MonoSingleton<SoundManager>.Instance);
+		Assert.NotNull(MonoSingleton<SoundManager>.Instance.mixer);
+	}
+
 	class Cell { public int n; public override bool Equals(object o) => o is Cell; public override int GetHashCode() => 0; }
 	class Base { int secret; public void Keep(int value) => secret = value; public int Secret => secret; }
 	class Holder : Base { public int[][] rows; public int[,] grid; public Cell a, b; }
