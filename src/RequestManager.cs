@@ -97,7 +97,7 @@ public class RequestManager : MonoSingleton<RequestManager>
                     Debug.Log(response.Errors.GetString("error"));
                     // When there is no "error" key the whole error JSON is passed on, which will
                     // not parse as an integer and so lands in the catch branch of HandleErrorCode.
-                    if (response.Errors.GetString("error") != string.Empty)
+                    if (!string.IsNullOrEmpty(response.Errors.GetString("error")))
                     {
                         foreach(var errorPair in response.Errors.BaseData)
                         {
@@ -339,6 +339,14 @@ public class RequestManager : MonoSingleton<RequestManager>
                         .SetErrorOnSwitch(false)
                         .SetRedirectUri("http://www.gamesparks.com/oauth2callback")
                         .Send((response) => {
+                            // A failed connect carries no script data: like a failed sign-in, it
+                            // sends the player to the title scene, with wait cleared.
+                            if (response.HasErrors)
+                            {
+                                wait = false;
+                                SceneManager.LoadScene("TitleSceneGameSpark");
+                                return;
+                            }
                             Debug.Log("LoginSuccess");
                             string authToken = response.AuthToken;
                             string displayName = response.DisplayName;

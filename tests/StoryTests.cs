@@ -250,6 +250,17 @@ public class StoryTests
 	}
 
 	[Fact]
+	public void AFailedResyncSignInGoesBackToTheTitle()
+	{
+		SignIn(u => { });
+		GSStandIn.SetError("GooglePlayConnectRequest", "{\"error\":\"timeout\"}");
+		GSStandIn.SetError("scenario_complete", "{\"error\":\"1\"}");
+		Play.Find<RequestManager>().ScenerioComplete();
+		Assert.True(Engine.RunUntil(() => Play.Scene == "TitleSceneGameSpark", 600));
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
 	public void ServerTimeAndItsDayDriveTheDailyResets()
 	{
 		long day = new DateTimeOffset(2030, 3, 15, 12, 0, 0, TimeSpan.Zero).ToUnixTimeMilliseconds(), next = day + 86400000;
