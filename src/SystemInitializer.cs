@@ -439,6 +439,9 @@ public class SystemInitializer : MonoSingleton<SystemInitializer> {
 			Debug.Log("Got user data:");
 			if(result.Data == null || result.Data.Count == 0){
 				Debug.Log("No user data available");
+				// Nothing to overwrite with: as for an account with no saved UserData, the
+				// new-server popup takes over.
+				ProcessOriginalLogin();
 			}
 			else{
 				foreach(var record in result.Data){

@@ -1,5 +1,7 @@
 using System.Linq;
 using GameSparks.Core;
+using PlayFab;
+using PlayFab.ClientModels;
 using UnityEngine;
 using Xunit;
 
@@ -69,6 +71,30 @@ public class StartTests
 		Engine.RunFrames(2);
 		Assert.Same(found, MonoSingleton<SoundManager>.Instance);
 		Assert.NotNull(MonoSingleton<SoundManager>.Instance.mixer);
+	}
+
+	/// <summary>The title scene of the PlayFab sign-in, its popups closed.</summary>
+	static SystemInitializer PlayFabTitle()
+	{
+		Engine.Reset();
+		Engine.RegisterScene("TitleScene", new[] { typeof(TitleUI), typeof(SystemInitializer) }, "nodeLoading", "popupUpdate", "popupServerCheck", "alertPopup", "checkSavePopup", "nicknamePopup", "notiPopup", "newServerPopup");
+		Engine.LoadScene("TitleScene");
+		Engine.RunFrames(2);
+		return Play.Find<SystemInitializer>();
+	}
+
+	[Fact]
+	public void AnOverwriteFlagWithNoSavedProfileOffersTheOriginalLogin()
+	{
+		var init = PlayFabTitle();
+		var flags = new GetUserDataResult();
+		foreach (var key in new[] { "Init", "Overwrite" }) flags.Data[key] = new UserDataRecord { Value = "true" };
+		PlayFabStandIn.SetResult("GetUserData", flags);
+		init.Init();
+		Assert.True(Engine.RunUntil(() => PlayFabStandIn.Calls.Count(c => c.Api == "GetUserData") == 2, 600));
+		PlayFabStandIn.SetResult("GetUserData", new GetUserDataResult());
+		Engine.RunFrames(2);
+		Assert.True(init.newServerPopup.gameObject.activeSelf);
 	}
 
 	class Cell { public int n; public override bool Equals(object o) => o is Cell; public override int GetHashCode() => 0; }
