@@ -61,8 +61,8 @@ public class SaveManager : MonoSingleton<SaveManager>
     public void Load()
     {
         Debug.Log("Load");
-        // Only isSaving is reset; if a delete is still pending, the open will run the delete
-        // instead of the read.
+        // Only isSaving is reset; if a delete is still on its way, the open will run the delete
+        // instead of the read. A delete whose open failed is no longer pending.
         isSaving = false;
         ((PlayGamesPlatform)Social.Active).SavedGame.OpenWithAutomaticConflictResolution(saveFileName, DataSource.ReadCacheOrNetwork,
             SavedGame.ConflictResolutionStrategy.UseLongestPlaytime, SavedGameOpened);
@@ -134,6 +134,8 @@ public class SaveManager : MonoSingleton<SaveManager>
         }
         else
         {
+            // A delete whose open failed is dropped, so a later load reads the save.
+            isDelete = false;
             if (callbackSave != null)
             {
                 callbackSave(false);

@@ -1,5 +1,6 @@
 using System.Linq;
 using GameSparks.Core;
+using GooglePlayGames;
 using PlayFab;
 using PlayFab.ClientModels;
 using UnityEngine;
@@ -95,6 +96,24 @@ public class StartTests
 		PlayFabStandIn.SetResult("GetUserData", new GetUserDataResult());
 		Engine.RunFrames(2);
 		Assert.True(init.newServerPopup.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void ADeleteWhoseOpenFailedLeavesTheCloudSaveToTheNextLoad()
+	{
+		var init = PlayFabTitle();
+		PlayGamesPlatform.Activate();
+		var save = MonoSingleton<SaveManager>.Instance;
+		save.Save("profile");
+		Engine.RunFrames(3);
+		GooglePlayStandIn.FailOpen = true;
+		save.Delete();
+		Engine.RunFrames(3);
+		GooglePlayStandIn.FailOpen = false;
+		save.Load();
+		Engine.RunFrames(3);
+		// The save is read and offered to the player.
+		Assert.True(init.checkSavePopup.gameObject.activeSelf);
 	}
 
 	class Cell { public int n; public override bool Equals(object o) => o is Cell; public override int GetHashCode() => 0; }

@@ -12,6 +12,8 @@ namespace GooglePlayGames
     public static class GooglePlayStandIn
     {
         public static bool FailAuthentication;
+        /// A saved game's open answers with an error while set, as when the platform cannot reach it.
+        public static bool FailOpen;
         public static List<long> ReportedScores { get; } = new List<long>();
 
         internal static PlayGamesPlatform platform;
@@ -23,6 +25,7 @@ namespace GooglePlayGames
         public static void Reset()
         {
             FailAuthentication = false;
+            FailOpen = false;
             ReportedScores.Clear();
             platform = null;
             active = null;
@@ -51,7 +54,7 @@ namespace GooglePlayGames
         {
             public void OpenWithAutomaticConflictResolution(string filename, DataSource source, ConflictResolutionStrategy resolutionStrategy, Action<SavedGameRequestStatus, ISavedGameMetadata> callback)
             {
-                Engine.Schedule(() => callback(SavedGameRequestStatus.Success, new Metadata { Filename = filename }));
+                Engine.Schedule(() => callback(FailOpen ? SavedGameRequestStatus.InternalError : SavedGameRequestStatus.Success, new Metadata { Filename = filename }));
             }
 
             public void CommitUpdate(ISavedGameMetadata metadata, SavedGameMetadataUpdate updateForMetadata, byte[] updatedBinaryData, Action<SavedGameRequestStatus, ISavedGameMetadata> callback)
