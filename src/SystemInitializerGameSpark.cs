@@ -322,7 +322,8 @@ public class SystemInitializerGameSpark : MonoSingleton<SystemInitializerGameSpa
 
     /// <summary>
     /// Takes the profile from serverUserData when one is held and otherwise starts a blank one;
-    /// LoginWithGameSparks clears serverUserData on every attempt.
+    /// LoginWithGameSparks clears serverUserData on every attempt and fills it with the profile
+    /// that the login brings.
     /// </summary>
     public void CheckDifferentDeviceID()
     {
@@ -440,6 +441,8 @@ public class SystemInitializerGameSpark : MonoSingleton<SystemInitializerGameSpa
 
                                     // 여기서 json파일로 유저 데이터를 불러온다.
                                     string str = response.ScriptData.GetGSData("player_Data").JSON;
+                                    // Kept, compressed as the device check reads it.
+                                    serverUserData = GameConfigManager.Compression(str);
                                     // The profile comes from the player_Data script data; if that
                                     // data is missing, the GetGSData call above it fails before
                                     // any profile is built.
@@ -477,15 +480,19 @@ public class SystemInitializerGameSpark : MonoSingleton<SystemInitializerGameSpa
                                             Debug.Log(string.Format("{0} : {1}", kvp.Key, kvp.Value));
 
                                             // Error code 31 shows a banned-account message and 27
-                                            // opens the server check popup; any other code leaves
-                                            // the screen as it is with no message.
-                                            if (kvp.Key == "error" && int.Parse(kvp.Value.ToString()) == 31)
+                                            // opens the server check popup; any other value, a
+                                            // number or a text such as a timeout, is shown as it is.
+                                            if (kvp.Key == "error" && kvp.Value.ToString() == "31")
                                             {
                                                 ShowSystemPopup("Login Error : ACCOUNT BANNED", false);
                                             }
-                                            else if(kvp.Key == "error" && int.Parse(kvp.Value.ToString()) == 27)
+                                            else if(kvp.Key == "error" && kvp.Value.ToString() == "27")
                                             {
                                                 popupServerCheck.gameObject.SetActive(true);
+                                            }
+                                            else if (kvp.Key == "error")
+                                            {
+                                                ShowSystemPopup("Login Error : " + kvp.Value, false);
                                             }
                                            
                                         }

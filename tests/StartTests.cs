@@ -58,6 +58,26 @@ public class StartTests
 		Engine.RunFrames(60);
 		Assert.True(Play.Find<SystemInitializerGameSpark>().popupServerCheck.activeSelf);
 		Assert.Equal("TitleScene", Play.Scene);
+
+		// Another value, even a text, is shown as it is.
+		GSStandIn.SetError("GooglePlayConnectRequest", "{\"error\":\"timeout\"}");
+		Play.Find<SystemInitializerGameSpark>().LoginWithGameSparks();
+		Engine.RunFrames(60);
+		Assert.Equal("Login Error : timeout", Play.Find<PopupNoti>().textDescription.text);
+		Assert.Empty(Engine.Exceptions);
+	}
+
+	[Fact]
+	public void TheDeviceCheckKeepsTheProfileThatTheSignInBrought()
+	{
+		Program.Boot();
+		GSStandIn.SetReply("GooglePlayConnectRequest", r => Program.SignInReply(u => { u.nickName = "Player"; u.tutorialIndex = int.MaxValue; u.goldStr = "5000"; }));
+		Engine.RunFrames(2);
+		Program.Execute("TitleUI.OnBtnStart");
+		Assert.True(Engine.RunUntil(() => Play.User != null, 600));
+
+		Play.Find<SystemInitializerGameSpark>().CheckDifferentDeviceID();
+		Assert.Equal(("Player", 5000d), (Play.User.nickName, (double)Play.User.gold));
 	}
 
 	[Fact]
