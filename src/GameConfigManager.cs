@@ -141,7 +141,8 @@ public class GameConfigManager : Singleton<GameConfigManager> {
         CHECK_SAVE_KEY = "check_user_save" + Social.localUser.id;
         PlayerPrefs.DeleteKey(CHARACTER_SLOT_KEY);
         PlayerPrefs.DeleteKey(CHECK_SAVE_KEY);
-
+        // The per-user file that SaveData writes goes too, or LoadData would restore the user.
+        File.Delete(pathForDocumentsFile(CHARACTER_SLOT_KEY + ".dat"));
     }
 
     /// <summary>

@@ -81,6 +81,18 @@ public class StartTests
 	}
 
 	[Fact]
+	public void DeletedDataIsNotRestoredFromTheUsersFile()
+	{
+		Play.Start();
+		var config = Singleton<GameConfigManager>.Instance;
+		config.SaveData(JsonUtility.ToJson(Play.User));
+		config.DeleteData();
+		var loaded = JsonUtility.FromJson<UserData>(GameConfigManager.DeCompression(config.LoadData()));
+		config.DeleteData();
+		Assert.Equal("", loaded.nickName);
+	}
+
+	[Fact]
 	public void ASingletonReadBeforeItsAwakeKeepsItsSceneObject()
 	{
 		// The scene's sound manager is found by a script made before it wakes.
