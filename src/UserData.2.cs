@@ -354,11 +354,11 @@ public class UserData
 
         // Parsing and re-formatting stores the start gold rounded to a whole number, matching the
         // PrepareSave format.
-        goldStr = double.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("StartGold"), System.Globalization.CultureInfo.InvariantCulture).ToString("0");
+        goldStr = double.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("StartGold")).ToString("0");
         magiStr = MonoSingleton<DataManager>.Instance.GetGameScriptData("StartSoul");
         featherStr = "0";
-        cash = (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("StartRuby"), System.Globalization.CultureInfo.InvariantCulture);
-        magi = double.Parse(magiStr, System.Globalization.CultureInfo.InvariantCulture);
+        cash = (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("StartRuby"));
+        magi = double.Parse(magiStr);
 
 		gold = double.Parse(goldStr);
 		feather = 0;
@@ -380,15 +380,14 @@ public class UserData
         vip = false;
 
         //Aspect 기사들 얻기
-        sp = float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("StartSp"), System.Globalization.CultureInfo.InvariantCulture);
-        // Config values are parsed as float with a period, then truncated to int, so "3.0" and "3"
-        // both work.
-        var _info = AcquireCharacter((int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("StartCharacter1"), System.Globalization.CultureInfo.InvariantCulture));
-        _info.activeSkill = (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("StartCharacter1Skill"), System.Globalization.CultureInfo.InvariantCulture);
-        _info = AcquireCharacter((int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("StartCharacter2"), System.Globalization.CultureInfo.InvariantCulture));
-        _info.activeSkill = (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("StartCharacter2Skill"), System.Globalization.CultureInfo.InvariantCulture);
-        _info = AcquireCharacter((int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("StartCharacter3"), System.Globalization.CultureInfo.InvariantCulture));
-        _info.activeSkill = (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("StartCharacter3Skill"), System.Globalization.CultureInfo.InvariantCulture);
+        sp = float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("StartSp"));
+        // Config values are parsed as float, then truncated to int, so "3.0" and "3" both work.
+        var _info = AcquireCharacter((int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("StartCharacter1")));
+        _info.activeSkill = (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("StartCharacter1Skill"));
+        _info = AcquireCharacter((int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("StartCharacter2")));
+        _info.activeSkill = (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("StartCharacter2Skill"));
+        _info = AcquireCharacter((int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("StartCharacter3")));
+        _info.activeSkill = (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("StartCharacter3Skill"));
         achievementLevel = new int[5];
         for (int i = 0; i < achievementLevel.Length; i++)
         {

@@ -549,9 +549,9 @@ public class RadarInfo
 
 
         // DataManager must already be initialized before any RadarInfo is built, JSON loading
-        // included; the setting is parsed as a float, with a period whatever the device's
-        // language, and the fraction is cut off, so "12.0" gives 12.
-        stoneInventoryCapacity = (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("StartStoneInventory"), System.Globalization.CultureInfo.InvariantCulture);
+        // included; the setting is parsed as a float and the fraction is cut off, so "12.0" gives
+        // 12.
+        stoneInventoryCapacity = (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("StartStoneInventory"));
     }
 
     /// <summary>
