@@ -255,9 +255,8 @@ public class UserData
 
         relicPointValue = relicPoint;
         relicPieceValue = relicPiece;
-        // Here the start time is converted only when the total is nonzero. LoadTime tests the
-        // start time instead.
-        if (autoBuftotalTime != 0)
+        // The start time is converted only when it is set, as for the gold buff.
+        if (autoBufStartTime != 0)
         {
             autoBufStartTimeValue = (CodeStage.AntiCheat.ObscuredTypes.ObscuredLong)TimeSupport.ConvertJSTimeToUnity(autoBufStartTime);
         }
