@@ -234,7 +234,8 @@ public class RebirthUI : MonoBehaviour
 	public void OnBtnRebirth()
 	{
 		// rebirth stays true until AnimationEndCallback clears it, so a second tap is ignored
-		// during the request and the animation. After a server error nothing shown here clears it.
+		// during the request and the animation. A server error clears it and gives the battle
+		// back its state.
 		if (this.rebirth)
 		{
 			return;
@@ -242,6 +243,7 @@ public class RebirthUI : MonoBehaviour
 		try
 		{
 			this.rebirth = true;
+			BattleState state = MonoSingleton<BattleManager>.Instance.state;
 			MonoSingleton<BattleManager>.Instance.state = BattleState.Wait;
 			MonoSingleton<BattleManager>.Instance._battleUI.ShowIndicator(true);
 			// The magi before the rebirth is captured so that, once the server answers, the
@@ -253,6 +255,8 @@ public class RebirthUI : MonoBehaviour
 				{
 					Debug.Log("Error Saving Player Data...");
 					Debug.Log(response.Errors.GetString("error"));
+					this.rebirth = false;
+					MonoSingleton<BattleManager>.Instance.state = state;
 					if (response.Errors.GetString("error") != string.Empty)
 					{
 						foreach (KeyValuePair<string, object> keyValuePair in response.Errors.BaseData)
@@ -357,6 +361,7 @@ public class RebirthUI : MonoBehaviour
 			return;
 		}
 		double magiValue = (double)UserDataAccessor.currentUser.magi;
+		BattleState state = MonoSingleton<BattleManager>.Instance.state;
 		MonoSingleton<BattleManager>.Instance.state = BattleState.Wait;
 		MonoSingleton<BattleManager>.Instance._battleUI.ShowIndicator(true);
 		new LogEventRequest().SetEventKey("rebirth").SetEventAttribute("useCash", 1).Send(delegate(LogEventResponse response)
@@ -365,6 +370,8 @@ public class RebirthUI : MonoBehaviour
 			{
 				Debug.Log("Error Saving Player Data...");
 				Debug.Log(response.Errors.GetString("error"));
+				this.rebirth = false;
+				MonoSingleton<BattleManager>.Instance.state = state;
 				if (response.Errors.GetString("error") != string.Empty)
 				{
 					foreach (KeyValuePair<string, object> keyValuePair in response.Errors.BaseData)

@@ -76,12 +76,18 @@ public class RebirthTests
 		Assert.Equal(1L, Play.Sent("rebirth").Single().Attributes["useCash"]);
 		Assert.Equal((0, 16d), ((int)Play.User.cashValue, (double)Play.User.magi));
 
-		SignIn();
+		battle = SignIn(u => u.cashValue = 100);
 		GSStandIn.SetError("rebirth", "{\"error\":\"2\"}"); // CODE_NOT_ENOUGH_CASH
 		Tap("BattleUI.OnBtnRebirth");
 		Tap("RebirthUI.OnBtnRebirth");
 		Assert.Equal(Text("Ares_89"), Toast);
 		Assert.Equal(30, (int)Play.User.currentStageValue);
+		Assert.Equal(BattleState.Battle, battle.state); // the error gives back the battle and the buttons
+		Tap("RebirthUI.OnBtnRebirthCash");
+		Assert.Equal((2, BattleState.Battle), (Play.Sent("rebirth").Count, battle.state));
+		GSStandIn.SetReply("rebirth", Reborn(300, 8));
+		Tap("RebirthUI.OnBtnRebirth");
+		Assert.Equal((3, 1), (Play.Sent("rebirth").Count, (int)Play.User.currentStageValue));
 
 		// The server calls for a rebirth: the screen opens by itself, and past stage 500 it stays open.
 		battle = SignIn(u => u.currentStageValue = 1);
