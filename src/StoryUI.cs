@@ -12,6 +12,7 @@ public class StoryUI : MonoBehaviour
 	private List<STORY_DATA> storyData = new List<STORY_DATA>();
 	public List<GameObject> imageList = new List<GameObject>();
 	float waitTime = 2f;
+	bool wait = false;
 
 	public void SetStoryUI(int stage)
 	{
@@ -23,6 +24,9 @@ public class StoryUI : MonoBehaviour
 		for (int i = 0; i < imageList.Count; i++) {
 			imageList [i].gameObject.SetActive (false);
 		}
+		if (storyData [storyIndex].imageIndex != 0) {
+			imageList [storyData [storyIndex].imageIndex-1].SetActive (true);
+		}
 		StartCoroutine (StoryCoroutine());
 	}
 
@@ -31,7 +35,7 @@ public class StoryUI : MonoBehaviour
 		// Waits one frame before the first fade step.
 		yield return null;
 		time = waitTime;
-		bool wait = false;
+		wait = false;
 		while (true) {
 			time -= Time.deltaTime;
 			// The first half of waitTime fades in: alpha goes from 0 at time 2 to 1 at time 1.
@@ -41,10 +45,11 @@ public class StoryUI : MonoBehaviour
 
 
                 if (!wait) {
-                    // Holds the text fully visible for 3 seconds once per stage, then fades out
-                    // over the remaining second.
-                    yield return new WaitForSeconds (3f);
+                    // Holds the text fully visible for 3 seconds once per entry, then fades out
+                    // over the remaining second. A tap during the hold or the fade clears the
+                    // flag, so the next entry gets its own hold.
                     wait = true;
+                    yield return new WaitForSeconds (3f);
                 }
                 canvasGroup.alpha = time / (waitTime * 0.5f);
 			}
@@ -58,8 +63,9 @@ public class StoryUI : MonoBehaviour
 
     public void OnBtn()
     {
-		// Resets the timer, so a manual tap restarts the fade for the next stage.
+		// Resets the timer and the hold, so a manual tap restarts the fade for the next entry.
 		time = waitTime;
+		wait = false;
 		if(storyIndex >= storyData.Count - 1)
         {
 			this.gameObject.SetActive (false);

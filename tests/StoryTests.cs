@@ -30,8 +30,13 @@ public class StoryTests
 		var battle = SignIn(u => Set(u, "maxStage", 0), b => b._battleUI.storyUI.gameObject.activeSelf);
 		var story = battle._battleUI.storyUI;
 		Assert.Equal(Text("Story_1"), story.textStory.text);
+		Assert.Equal(new[] { true, false, false }, story.imageList.Select(i => i.activeSelf)); // the first entry's picture
 		Assert.Single(Play.Sent("scenario_complete"));
+		Engine.RunFrames(270); // 1 s in, 3 s held, then half the fade out
+		Assert.InRange(story.canvasGroup.alpha, 0.01f, 0.99f);
 		Program.Execute("StoryUI.OnBtn");
+		Assert.Equal(Text("Story_2"), story.textStory.text);
+		Engine.RunFrames(240); // the tap did not take the next entry's hold
 		Assert.Equal(Text("Story_2"), story.textStory.text);
 		Assert.True(Engine.RunUntil(() => story.textStory.text == Text("Story_3"), 600)); // its timer moves on by itself
 		Program.Execute("StoryUI.OnBtn");
