@@ -343,14 +343,14 @@ public class TutorialManager : MonoBehaviour
     }
 
     /// <summary>
-    /// NextStep has already raised currentTutorialIndex, so the value sent is the new step plus
-    /// one. For example, clearing step 2 sends 4.
+    /// NextStep has already raised currentTutorialIndex, so the value sent is the next step, as
+    /// the user's tutorialIndex holds it. For example, clearing step 2 sends 3.
     /// </summary>
     public void NextStepRequest()
     {
         NextStep();
         new LogEventRequest().SetEventKey("tutorial_clear")
-            .SetEventAttribute("tutorialIndex", currentTutorialIndex + 1).Send((response) =>
+            .SetEventAttribute("tutorialIndex", currentTutorialIndex).Send((response) =>
             {
                 if (!response.HasErrors)
                 {

@@ -79,7 +79,7 @@ public class StoryTests
 		}
 		Assert.False(tutorial.gameObject.activeSelf || info.gameObject.activeSelf);
 		Assert.Equal(4u, Play.User.squad[3]); // step 10 put the drawn hero into the tapped slot
-		Assert.Equal(new long[] { 3, 4, 5, 6, 7, 8, 9, 10, 11, 13, 15, 16, 17, 18, 19, 20 }, Play.Sent("tutorial_clear").Select(r => (long)r.Attributes["tutorialIndex"]));
+		Assert.Equal(new long[] { 2, 3, 4, 5, 6, 7, 8, 9, 10, 12, 14, 15, 16, 17, 18, 19 }, Play.Sent("tutorial_clear").Select(r => (long)r.Attributes["tutorialIndex"])); // the step that comes next
 		Assert.True(Engine.RunUntil(() => battle.state == BattleState.Battle, 600));
 		Assert.Empty(Engine.Exceptions);
 	}
