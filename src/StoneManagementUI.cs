@@ -716,12 +716,12 @@ public class StoneSlotItem : MonoBehaviour
 		float stoneTime = float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("StoneTime"));
 		System.DateTime startTime = new System.DateTime(info.startTime);
 		System.TimeSpan timeSpan = TimeSupport.GetTimeSpan(startTime,TimeManager.Instance.GetTime());
-		// Counts down to startTime + StoneTime. Only Minutes and Seconds are printed, so hours are
-		// dropped for StoneTime of one hour or more.
+		// Counts down to startTime + StoneTime as whole minutes and seconds, so an hour or more
+		// reads as 60 minutes or more.
 		startTime = startTime.AddSeconds(stoneTime);
 		timeSpan = TimeSupport.GetTimeSpan(TimeManager.Instance.GetTime(), startTime);
 
-		textGage.text = string.Format("{0:00}:{1:00}", timeSpan.Minutes,
+		textGage.text = string.Format("{0:00}:{1:00}", (int)timeSpan.TotalMinutes,
 			 timeSpan.Seconds);
 	}
 
