@@ -69,6 +69,13 @@ public class SummaryUI : MonoBehaviour
     /// </summary>
     public int buffIndex = -1;
 
+    /// <summary>
+    /// The running hide timers of the stat explanation and the shop buff panel; each restarts only
+    /// its own.
+    /// </summary>
+    private Coroutine toastCoroutine;
+    private Coroutine hideBuffCoroutine;
+
     public void OnEnable()
     {
         UpdateUI();
@@ -350,10 +357,9 @@ public class SummaryUI : MonoBehaviour
         nodeToast.transform.localPosition = new Vector3(textTabAttack.transform.localPosition.x,
                                                         textTabAttack.transform.localPosition.y + 50,
                                                         0);
-        // Stopping all coroutines restarts the 2 second timer, but it also stops a running
-        // HideBuffCoroutine, which can leave the buff panel open and buffIndex set.
-        StopAllCoroutines();
-        StartCoroutine(ToastCoroutine());
+        // Restarts the 2 second timer; a running HideBuffCoroutine goes on.
+        if (toastCoroutine != null) StopCoroutine(toastCoroutine);
+        toastCoroutine = StartCoroutine(ToastCoroutine());
     }
 
     public void OnBtnExplainAC()
@@ -362,8 +368,8 @@ public class SummaryUI : MonoBehaviour
         nodeToast.transform.localPosition = new Vector3(textAC.transform.localPosition.x,
                                                         textAC.transform.localPosition.y + 50,
                                                         0);
-        StopAllCoroutines();
-        StartCoroutine(ToastCoroutine());
+        if (toastCoroutine != null) StopCoroutine(toastCoroutine);
+        toastCoroutine = StartCoroutine(ToastCoroutine());
     }
 
     public void OnBtnExplainMR()
@@ -372,8 +378,8 @@ public class SummaryUI : MonoBehaviour
         nodeToast.transform.localPosition = new Vector3(textMR.transform.localPosition.x,
                                                 textMR.transform.localPosition.y + 50,
                                                 0);
-        StopAllCoroutines();
-        StartCoroutine(ToastCoroutine());
+        if (toastCoroutine != null) StopCoroutine(toastCoroutine);
+        toastCoroutine = StartCoroutine(ToastCoroutine());
     }
 
     /// <summary>
@@ -414,8 +420,8 @@ public class SummaryUI : MonoBehaviour
             }
         }
         // Restarting keeps the panel open 2 seconds from the latest tap.
-        StopAllCoroutines();
-        StartCoroutine(HideBuffCoroutine());
+        if (hideBuffCoroutine != null) StopCoroutine(hideBuffCoroutine);
+        hideBuffCoroutine = StartCoroutine(HideBuffCoroutine());
     }
 
     public void OnBtnBuffVIP()
@@ -424,8 +430,8 @@ public class SummaryUI : MonoBehaviour
         textShopBuffTitle.text = TextManager.Instance.GetText("Ares_170");
         textShopBuffDescription.text = TextManager.Instance.GetText("Ares_171");
         textShopBuffTime.text = string.Empty;
-        StopAllCoroutines();
-        StartCoroutine(HideBuffCoroutine());
+        if (hideBuffCoroutine != null) StopCoroutine(hideBuffCoroutine);
+        hideBuffCoroutine = StartCoroutine(HideBuffCoroutine());
     }
 
     public void OnBtnBuffTap()
@@ -439,8 +445,8 @@ public class SummaryUI : MonoBehaviour
         textShopBuffDescription.text = data.description;
         textShopBuffTime.text = string.Format(TextManager.Instance.GetText("Ares_169"),
                         string.Format("({0:00}d:{1:00}h:{2:00}m)", timeSpan.Days, timeSpan.Hours, timeSpan.Minutes));
-        StopAllCoroutines();
-        StartCoroutine(HideBuffCoroutine());
+        if (hideBuffCoroutine != null) StopCoroutine(hideBuffCoroutine);
+        hideBuffCoroutine = StartCoroutine(HideBuffCoroutine());
     }
 
     public void OnBtnBuffGold()
@@ -454,8 +460,8 @@ public class SummaryUI : MonoBehaviour
         textShopBuffDescription.text = data.description;
         textShopBuffTime.text = string.Format(TextManager.Instance.GetText("Ares_169"),
                         string.Format("({0:00}d:{1:00}h:{2:00}m)", timeSpan.Days, timeSpan.Hours, timeSpan.Minutes));
-        StopAllCoroutines();
-        StartCoroutine(HideBuffCoroutine());
+        if (hideBuffCoroutine != null) StopCoroutine(hideBuffCoroutine);
+        hideBuffCoroutine = StartCoroutine(HideBuffCoroutine());
     }
 
     /// <summary>

@@ -125,6 +125,12 @@ public class ShopTests
 		Assert.Equal("VIP", Summary.textShopBuffTitle.text);
 		Program.Execute("SummaryUI.OnBtnBuffGold");
 		Assert.Equal("Time left (00d:00h:59m)", Summary.textShopBuffTime.text);
+		Program.Execute("SummaryUI.OnBtnExplainTap"); // the buff panel and the stat toast each close after their own 2 s
+		Assert.True(Engine.RunUntil(() => !Summary.nodeToast.activeSelf && !Summary.nodeBuffExplain.activeSelf, 300));
+		Assert.Equal(-1, Summary.buffIndex);
+		Program.Execute("SummaryUI.OnBtnExplainAC");
+		Program.Execute("SummaryUI.OnBtnBuffVIP");
+		Assert.True(Engine.RunUntil(() => !Summary.nodeToast.activeSelf && !Summary.nodeBuffExplain.activeSelf, 300));
 
 		// Double Speed runs out: back to 1, and the server drops it.
 		Play.User.shopPurchaseInfo.Single(p => p.dbnumValue == 9).recentBuyTimeValue -= Seconds(1799);
