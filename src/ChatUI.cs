@@ -129,11 +129,10 @@ public class ChatUI : MonoBehaviour, IChatClientListener
         textLine ++;
         if (textLine > 100)
         {
-            // If there is no Environment.NewLine in the text, IndexOf gives -1 and the substring
-            // keeps nearly all of it. Lines are appended with "\n", so on platforms where NewLine
-            // is "\r\n" no match is found.
-            var index = textChat.text.IndexOf(System.Environment.NewLine);
-            textChat.text = textChat.text.Substring(index + System.Environment.NewLine.Length);
+            // Lines are appended with "\n", so the first "\n" ends the oldest line on every
+            // platform.
+            var index = textChat.text.IndexOf("\n");
+            textChat.text = textChat.text.Substring(index + 1);
         }
         textChat.text += "\n" + str;
 
@@ -182,8 +181,11 @@ public class ChatUI : MonoBehaviour, IChatClientListener
         GameSparks.Api.Requests.SendTeamChatMessageRequest request = new GameSparks.Api.Requests.SendTeamChatMessageRequest();
         request.SetMessage(str);
         request.SetTeamId("GLOBAL_CHAT");
+        var sent = currentText;
         request.Send((response) => {
-            return;
+            // A failed send puts the message back in the input, so it is not lost.
+            if (response.HasErrors)
+                textInput.text = sent;
             });
 
         textInput.text = string.Empty;
