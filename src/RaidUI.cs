@@ -49,12 +49,18 @@ public class RaidUI : MonoBehaviour
 
     /// <summary>
     /// Guards RaidUpdateRequest so the per-frame Update check sends at most one request at a time.
+    /// After an error it stays set until the screen is opened again.
     /// </summary>
     bool request = false;
 
     private void Awake()
     {
         animRaidStart.gameObject.SetActive(false);
+    }
+
+    private void OnEnable()
+    {
+        request = false;
     }
 
     public void Initialize()
@@ -277,8 +283,8 @@ public class RaidUI : MonoBehaviour
                 }
                 else
                 {
-                    // The flag is also cleared on error so the next frame retries.
-                    request = false;
+                    // The flag stays set on error, so the next frame does not send again; opening
+                    // the screen again retries.
                     Debug.Log("Error Saving Player Data...");
                     Debug.Log(response.Errors.GetString("error"));
 
