@@ -55,8 +55,8 @@ public class RelicUI : MonoBehaviour {
         textGatcha.text = MonoSingleton<TextManager>.Instance.GetText( "Ares_4" );
         textGatchaCost.text = TextSupport.ToFormatString( gambleData.price );
 
-        // Showing the screen always leaves reset mode. Rows created below start with their reset
-        // buttons hidden.
+        // Showing the screen always leaves reset mode. Rows created or kept below have their
+        // reset buttons hidden.
         enableReset = false;
 
         if( resetList ) {
@@ -76,6 +76,11 @@ public class RelicUI : MonoBehaviour {
             // The empty node is kept as the first child of the scroll content.
             nodeEmpty.transform.SetAsFirstSibling();
             nodeEmpty.gameObject.SetActive( true );
+        }
+        else {
+            for( int i = 0; i < relicItem.Count; i++ ) {
+                relicItem[ i ].EnableReset( enableReset );
+            }
         }
 
         btnBack.gameObject.SetActive( false );
