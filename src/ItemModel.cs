@@ -56,8 +56,7 @@ public class ItemModel : MonoBehaviour
 		{
 			nodeGold.SetActive(true);
 			nodeTextGold.SetActive(false);
-			double obj = count;
-			textGold.text = TextSupport.ToFormatString(obj);
+			textGold.text = TextSupport.ToFormatString(count);
 			return;
 		}
 		nodeTextGold.SetActive(false);
@@ -133,8 +132,8 @@ public class ItemModel : MonoBehaviour
 			time += Time.deltaTime;
 			if (item != null || equipment)
 			{
-				float value = EasingSupport.EaseOutSin(time, 0f, 1f, moveTime);
-				base.transform.position = new Vector3(startPos.x, startPos.y + value, 0f);
+				float rise = EasingSupport.EaseOutSin(time, 0f, 1f, moveTime);
+				base.transform.position = new Vector3(startPos.x, startPos.y + rise, 0f);
 				base.transform.Rotate(Vector3.back * 1800f * Time.deltaTime);
 			}
 			else
@@ -166,8 +165,8 @@ public class ItemModel : MonoBehaviour
 			time += Time.deltaTime;
 			if (item != null || equipment)
 			{
-				float value2 = EasingSupport.EaseInSin(time, 0f, 1.15f, moveTime);
-				base.transform.position = new Vector3(startPos.x, startPos.y - value2, 0f);
+				float fall = EasingSupport.EaseInSin(time, 0f, 1.15f, moveTime);
+				base.transform.position = new Vector3(startPos.x, startPos.y - fall, 0f);
 				base.transform.Rotate(Vector3.back * 1800f * Time.deltaTime);
 			}
 			else
@@ -200,8 +199,8 @@ public class ItemModel : MonoBehaviour
 			time += Time.deltaTime;
 			if (item != null || equipment)
 			{
-				float value3 = EasingSupport.EaseOutSin(time, 0f, 0.15f, moveTime);
-				base.transform.position = new Vector3(startPos.x, startPos.y + value3, 0f);
+				float rise = EasingSupport.EaseOutSin(time, 0f, 0.15f, moveTime);
+				base.transform.position = new Vector3(startPos.x, startPos.y + rise, 0f);
 				nodeNormal.color = new Color(1f, 1f, 1f, 1f - time / moveTime * 1.2f);
 				nodeElite.color = new Color(1f, 1f, 1f, 1f - time / moveTime * 1.2f);
 				nodePromotion.color = new Color(1f, 1f, 1f, 1f - time / moveTime * 1.2f);
