@@ -55,8 +55,8 @@ public class MagiModel : MonoBehaviour
 		while (true)
 		{
 			time += Time.deltaTime;
-			float num = EasingSupport.EaseInSin(time, 0f, 1f, 1f);
-			base.transform.position = Vector3.Lerp(start, startUp, num);
+			float progress = EasingSupport.EaseInSin(time, 0f, 1f, 1f);
+			base.transform.position = Vector3.Lerp(start, startUp, progress);
 			if (time >= 1f)
 			{
 				break;
@@ -67,8 +67,8 @@ public class MagiModel : MonoBehaviour
 		while (true)
 		{
 			time += Time.deltaTime;
-			float num = EasingSupport.EaseInSin(time, 0f, 1f, 1f);
-			base.transform.position = Vector3.Lerp(startUp, end, num);
+			float progress = EasingSupport.EaseInSin(time, 0f, 1f, 1f);
+			base.transform.position = Vector3.Lerp(startUp, end, progress);
 			if (time >= 1f)
 			{
 				break;
@@ -79,8 +79,8 @@ public class MagiModel : MonoBehaviour
 		while (true)
 		{
 			time += Time.deltaTime;
-			float num = EasingSupport.EaseInSin(time, 0f, 1f, 0.5f);
-			base.transform.localScale = Vector3.Lerp(Vector3.one, Vector3.one * 1.2f, num);
+			float progress = EasingSupport.EaseInSin(time, 0f, 1f, 0.5f);
+			base.transform.localScale = Vector3.Lerp(Vector3.one, Vector3.one * 1.2f, progress);
 			if (time >= 0.5f)
 			{
 				break;
@@ -91,8 +91,8 @@ public class MagiModel : MonoBehaviour
 		while (true)
 		{
 			time += Time.deltaTime;
-			float num = EasingSupport.EaseInSin(time, 0f, 1f, 0.5f);
-			base.transform.localScale = Vector3.Lerp(Vector3.one, Vector3.zero, num);
+			float progress = EasingSupport.EaseInSin(time, 0f, 1f, 0.5f);
+			base.transform.localScale = Vector3.Lerp(Vector3.one, Vector3.zero, progress);
 			if (time >= 0.5f)
 			{
 				break;
