@@ -13,7 +13,7 @@ public class EnemyModel : BattleModelBase
 
 	private Coroutine scaleCoroutine;
 
-	private double bi;
+	private double burnDamage;
 
 	public Vector3 orgScale = Vector3.zero;
 
@@ -105,35 +105,35 @@ public class EnemyModel : BattleModelBase
 	public override void UpdateBattle(float dt)
 	{
 		base.UpdateBattle(dt);
-		bool flag = false;
+		bool stunned = false;
 		for (int i = 0; i < enemyData.ccList.Count; i++)
 		{
-			CC_DATA cCData = MonoSingleton<DataManager>.Instance.GetCCData(enemyData.ccList[i].ccDBNum);
-			if (cCData.num == 3)
+			CC_DATA ccData = MonoSingleton<DataManager>.Instance.GetCCData(enemyData.ccList[i].ccDBNum);
+			if (ccData.num == 3)
 			{
-				BattleManager.CCData cCData2 = enemyData.ccList[i];
-				if ((int)cCData2.remainTime + cCData2.count != (int)cCData.duration)
+				BattleManager.CCData cc = enemyData.ccList[i];
+				if ((int)cc.remainTime + cc.count != ccData.duration)
 				{
-					cCData2.count++;
-					bi = enemyData.maxHP * (int)cCData.value / 100 - enemyData.mr;
-					if (bi < 1.0)
+					cc.count++;
+					burnDamage = enemyData.maxHP * ccData.value / 100 - enemyData.mr;
+					if (burnDamage < 1.0)
 					{
-						bi = 1.0;
+						burnDamage = 1.0;
 					}
-					enemyData.currentHP -= bi;
-					MonoSingleton<BattleManager>.Instance._battleUI.EnemyReceiveDamage(bi, EAttackType.Dot, false, false, -1);
+					enemyData.currentHP -= burnDamage;
+					MonoSingleton<BattleManager>.Instance._battleUI.EnemyReceiveDamage(burnDamage, EAttackType.Dot, false, false, -1);
 				}
 			}
-			if (cCData.num == 1)
+			if (ccData.num == 1)
 			{
-				flag = true;
+				stunned = true;
 			}
-			if (cCData.num == 2)
+			if (ccData.num == 2)
 			{
 				dt *= 0.5f;
 			}
 		}
-		if (!flag)
+		if (!stunned)
 		{
 			_data.attackTimer -= dt;
 			if (_data.attackTimer <= 0f)
