@@ -41,32 +41,32 @@ public class GoldBoxModel : MonoBehaviour
 		FIELD_DATA fieldData = MonoSingleton<DataManager>.Instance.GetFieldData(DataCalculator.Common.GetFieldNum(UserDataAccessor.currentUser.currentStageValue));
 		SkillStat totalSkillStat = MonoSingleton<BattleManager>.Instance.playerData.totalSkillStat;
 		SkillStat totalRelicSkillStat = DataCalculator.Common.GetTotalRelicSkillStat();
-		double num = 0.0;
-		double value = DataCalculator.Common.GetTotalPassiveSkillStat().GetValue(ESkillTarget.Self, ESkillStat.GoldDrop) + totalRelicSkillStat.GetValue(ESkillTarget.Squad, ESkillStat.GoldDrop);
+		double baseGold = 0.0;
+		double goldDropBonus = DataCalculator.Common.GetTotalPassiveSkillStat().GetValue(ESkillTarget.Self, ESkillStat.GoldDrop) + totalRelicSkillStat.GetValue(ESkillTarget.Squad, ESkillStat.GoldDrop);
 		if (UserDataAccessor.currentUser.currentWave == fieldData.waveCount)
 		{
-			num = fieldData.bossGoldValue + fieldData.bossGoldValue * value / 100.0;
+			baseGold = fieldData.bossGoldValue + fieldData.bossGoldValue * goldDropBonus / 100.0;
 		}
 		else if (UserDataAccessor.currentUser.currentStageValue % 10 > 5)
 		{
-			num = fieldData.gold2Value + fieldData.gold2Value * value / 100.0;
+			baseGold = fieldData.gold2Value + fieldData.gold2Value * goldDropBonus / 100.0;
 		}
 		else
 		{
-			num = fieldData.gold1Value + fieldData.gold1Value * value / 100.0;
+			baseGold = fieldData.gold1Value + fieldData.gold1Value * goldDropBonus / 100.0;
 		}
-		int num2 = (int)(MonoSingleton<BattleManager>.Instance.GetPurchaseBuffValue("GoldUp") + (double)totalSkillStat.GetValue(ESkillTarget.Squad, ESkillStat.GoldDrop) + (float)MonoSingleton<BattleManager>.Instance.playerData.GetGoldRate()) + totalRelicSkillStat.GetValue(ESkillTarget.Squad, ESkillStat.GoldDrop);
-		num2 += totalSkillStat.GetValue(ESkillTarget.Self, ESkillStat.GoldDrop);
+		int goldRate = (int)(MonoSingleton<BattleManager>.Instance.GetPurchaseBuffValue("GoldUp") + (double)totalSkillStat.GetValue(ESkillTarget.Squad, ESkillStat.GoldDrop) + MonoSingleton<BattleManager>.Instance.playerData.GetGoldRate()) + totalRelicSkillStat.GetValue(ESkillTarget.Squad, ESkillStat.GoldDrop);
+		goldRate += totalSkillStat.GetValue(ESkillTarget.Self, ESkillStat.GoldDrop);
 		if (UserDataAccessor.currentUser.goldBufStartTimeValue != 0)
 		{
-			num2 += (int)MonoSingleton<DataManager>.Instance.GetShopData("G_Buff").count;
+			goldRate += (int)MonoSingleton<DataManager>.Instance.GetShopData("G_Buff").count;
 		}
 		PLAY_MODE_SKILL_DATA playModeSkillData = MonoSingleton<DataManager>.Instance.GetPlayModeSkillData(UserDataAccessor.currentUser.modeIndex);
 		if (playModeSkillData.type == ESkillStat.GoldDrop)
 		{
-			num2 += (int)((float)playModeSkillData.value + (float)playModeSkillData.ratio * (UserDataAccessor.currentUser.modeLevel - 1));
+			goldRate += (int)(playModeSkillData.value + playModeSkillData.ratio * (UserDataAccessor.currentUser.modeLevel - 1));
 		}
-		double gold = (num + num * (double)num2 / 100.0) * (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("GoldBox"));
+		double gold = (baseGold + baseGold * goldRate / 100.0) * (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("GoldBox"));
 		end = true;
 		item.state.SetAnimation(0, "touch", false);
 		textGold.text = TextSupport.ToFormatString(gold);
@@ -86,16 +86,16 @@ public class GoldBoxModel : MonoBehaviour
 				end = false;
 				if (response.Errors.GetString("error") != string.Empty)
 				{
-					foreach (KeyValuePair<string, object> baseDatum in (IEnumerable<KeyValuePair<string, object>>)response.Errors.BaseData)
+					foreach (KeyValuePair<string, object> kvPair in response.Errors.BaseData)
 					{
-						UnityEngine.Debug.Log($"{baseDatum.Key} : {baseDatum.Value}");
-						if (baseDatum.Key == "error")
+						UnityEngine.Debug.Log($"{kvPair.Key} : {kvPair.Value}");
+						if (kvPair.Key == "error")
 						{
-							MonoSingleton<RequestManager>.Instance.HandleErrorCode(baseDatum.Value.ToString());
+							MonoSingleton<RequestManager>.Instance.HandleErrorCode(kvPair.Value.ToString());
 						}
 						else
 						{
-							MonoSingleton<RequestManager>.Instance.HandleErrorCode(baseDatum.Value.ToString());
+							MonoSingleton<RequestManager>.Instance.HandleErrorCode(kvPair.Value.ToString());
 						}
 					}
 				}
