@@ -22,13 +22,13 @@ public class ObjectPoolManager : MonoSingleton<ObjectPoolManager> {
 	public EnemyModel PopEnemy(int dbnum, BattleManager.EnemyData enemyData) {
 		MONSTER_DATA data = DataManager.Instance.GetMonsterData(dbnum);
 		for (int i = 0; i < _enemyPool.Count; i++) {
-			MONSTER_DATA enemyData2 = DataManager.Instance.GetMonsterData(_enemyPool[i].DBNum);
-			if (enemyData2.index.Equals(data.index) && _enemyPool[i].State == EnemyState.Deactivate) {
-				EnemyModel enemyModel0 = _enemyPool [i];
-				enemyModel0.SetState(EnemyState.Activate);
-				enemyModel0.SetEnemy(dbnum);
-				enemyModel0.FillData(enemyData);
-				return enemyModel0;
+			MONSTER_DATA pooledData = DataManager.Instance.GetMonsterData(_enemyPool[i].DBNum);
+			if (pooledData.index.Equals(data.index) && _enemyPool[i].State == EnemyState.Deactivate) {
+				EnemyModel pooledEnemy = _enemyPool [i];
+				pooledEnemy.SetState(EnemyState.Activate);
+				pooledEnemy.SetEnemy(dbnum);
+				pooledEnemy.FillData(enemyData);
+				return pooledEnemy;
 			}
 		}
 		GameObject e = Instantiate(ResourceLoader.Instance.LoadEnemy(dbnum));
@@ -52,7 +52,7 @@ public class ObjectPoolManager : MonoSingleton<ObjectPoolManager> {
 	}
 
 	public EnemyModel PopForgottenDungeonBoss(int dbnum, BattleManager.EnemyData enemyData) {
-		FORGOTTEN_DUNGEON_BOSS_DATA raidBoss = DataManager.Instance.GetForgottenDungeonBossData(dbnum);
+		FORGOTTEN_DUNGEON_BOSS_DATA bossData = DataManager.Instance.GetForgottenDungeonBossData(dbnum);
 		GameObject e = Instantiate(ResourceLoader.Instance.LoadForgottenDungeonBoss(dbnum));
 		EnemyModel enemyModel = e.AddComponent<EnemyGardenModel>();
 		enemyModel.SetForgottenDungeonEnemy(dbnum);
@@ -63,7 +63,7 @@ public class ObjectPoolManager : MonoSingleton<ObjectPoolManager> {
 	}
 
 	public EnemyModel PopBifBoss(int dbnum, BattleManager.EnemyData enemyData) {
-		BIF_BOSS_DATA raidBoss = DataManager.Instance.GetBifBossData(dbnum);
+		BIF_BOSS_DATA bossData = DataManager.Instance.GetBifBossData(dbnum);
 		GameObject e = Instantiate(ResourceLoader.Instance.LoadBifBossData(dbnum));
 		EnemyModel enemyModel = e.AddComponent<EnemyGardenModel>();
 		enemyModel.SetBifBossEnemy(dbnum);
@@ -113,9 +113,9 @@ public class ObjectPoolManager : MonoSingleton<ObjectPoolManager> {
 			}
 		}
 
-		GameObject obj = ResourceLoader.Instance.LoadPrefab("DamageModel");
-		GameObject tmp = Instantiate(obj);
-		DamageModel model = tmp.GetComponent<DamageModel>();
+		GameObject prefab = ResourceLoader.Instance.LoadPrefab("DamageModel");
+		GameObject obj = Instantiate(prefab);
+		DamageModel model = obj.GetComponent<DamageModel>();
 		_damagePool.Add(model);
 
 		return model;
@@ -189,10 +189,10 @@ public class ObjectPoolManager : MonoSingleton<ObjectPoolManager> {
 		}
 
 		GameObject obj = Instantiate(ResourceLoader.Instance.LoadPrefab("ItemModel"));
-		ItemModel tmp = obj.GetComponent<ItemModel>();
-		_itemList.Add(tmp);
+		ItemModel item = obj.GetComponent<ItemModel>();
+		_itemList.Add(item);
 
-		return tmp;
+		return item;
 	}
 
 	public void ReturnItem(ItemModel model) {
