@@ -131,14 +131,14 @@ public class DamageModel : ObjectPoolBase
             _time -= Time.deltaTime;
             if (_textNormal.gameObject.activeSelf)
             {
-                Vector3 _pos = _textNormal.transform.localPosition;
+                Vector3 pos = _textNormal.transform.localPosition;
                 _textNormal.color = new Color(_textNormal.color.r, _textNormal.color.g, _textNormal.color.b, _textNormal.color.a - alpha * Time.deltaTime);
-                _textNormal.transform.localPosition = new Vector3(_pos.x, _pos.y + 80 * Time.deltaTime, _pos.z);
+                _textNormal.transform.localPosition = new Vector3(pos.x, pos.y + 80 * Time.deltaTime, pos.z);
             }
             else
             {
-                Vector3 _pos = _textDamage.transform.localPosition;
-                _textDamage.transform.localPosition = new Vector3(_pos.x, _pos.y + 80 * Time.deltaTime, _pos.z);
+                Vector3 pos = _textDamage.transform.localPosition;
+                _textDamage.transform.localPosition = new Vector3(pos.x, pos.y + 80 * Time.deltaTime, pos.z);
                 _textDamage.color = new Color(_textDamage.color.r, _textDamage.color.g, _textDamage.color.b, _textDamage.color.a - alpha * Time.deltaTime);
             }
             if (_time <= 0)
