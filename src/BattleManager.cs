@@ -166,7 +166,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
             // The gauge shows the tap count toward AutoTap while auto-tap is off, and the time
             // left out of AutoTime while it is on. The integer percentage uses integer division,
             // so 7 of 30 shows 23%.
-            _battleUI.SetPlayerGage(GetPlayerHpRate(), TextSupport.ToCommaString(playerData.currentHP) + "/" + TextSupport.ToCommaString(playerData.maxHP), playerData.sp / playerData.maxSp, playerData.sp + "/" + playerData.maxSp, playerData.tapCount / float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("AutoTap")), (int)playerData.tapCount * 100 / (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("AutoTap")) + "%", playerData);
+            _battleUI.SetPlayerGage(GetPlayerHpRate(), TextSupport.ToCommaString(playerData.currentHP) + "/" + TextSupport.ToCommaString(playerData.maxHP), playerData.sp / playerData.maxSp, playerData.sp + "/" + playerData.maxSp, playerData.tapCount / float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("AutoTap")), playerData.tapCount * 100 / (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("AutoTap")) + "%", playerData);
         }
         else
         {
@@ -321,7 +321,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
                     if (lv >= 1)
                     {
                         JOB_SKILL_DATA jd = MonoSingleton<DataManager>.Instance.GetJobSkillData(EJob.Priest, lv);
-                        spRegen += (int)jd.value;
+                        spRegen += jd.value;
                     }
 
                     playerData.sp = Mathf.Min(playerData.maxSp, playerData.sp + spRegen);
@@ -353,7 +353,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
 
                 if (playerData.autoTapTimer <= 0) 
                 {
-                    _battleUI.SetPlayerGage(GetPlayerHpRate(), TextSupport.ToCommaString(playerData.currentHP) + "/" + TextSupport.ToCommaString(playerData.maxHP), playerData.sp / playerData.maxSp, playerData.sp + "/" + playerData.maxSp, playerData.tapCount / float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("AutoTap")), (int)playerData.tapCount * 100 / (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("AutoTap")) + "%", playerData);
+                    _battleUI.SetPlayerGage(GetPlayerHpRate(), TextSupport.ToCommaString(playerData.currentHP) + "/" + TextSupport.ToCommaString(playerData.maxHP), playerData.sp / playerData.maxSp, playerData.sp + "/" + playerData.maxSp, playerData.tapCount / float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("AutoTap")), playerData.tapCount * 100 / (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("AutoTap")) + "%", playerData);
                 }
                 else
                 {
@@ -1278,7 +1278,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
             if (lv >= 1)
             {
                 JOB_SKILL_DATA jd = MonoSingleton<DataManager>.Instance.GetJobSkillData(EJob.Priest, lv);
-                spRegen += (int)jd.value;
+                spRegen += jd.value;
             }
 
             playerData.sp = Mathf.Min(playerData.maxSp, playerData.sp + spRegen);
@@ -1509,7 +1509,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
             RAID_BOSS_DATA rd = MonoSingleton<DataManager>.Instance.GetRaidBossData(dbnum);
             skillList = rd.activeSkill;
             attackTypeEnemy = rd.attackType;
-            attackPowerEnemy = (int)rd.attack;
+            attackPowerEnemy = rd.attack;
         }
         else if (IsForgottenDungeon())
         {
@@ -1567,16 +1567,16 @@ public class BattleManager : MonoSingleton<BattleManager> {
 
                 if (ccData.skillStat == ESkillStat.AcHole)
                 {
-                    hole += playerData.ac * (int)ccData.value / 100.0;
+                    hole += playerData.ac * ccData.value / 100.0;
                 }
                 else if (ccData.skillStat == ESkillStat.DefenceHole)
                 {
-                    hole += playerData.ac * (int)ccData.value / 100.0;
-                    holeMr += playerData.mr * (int)ccData.value / 100.0;
+                    hole += playerData.ac * ccData.value / 100.0;
+                    holeMr += playerData.mr * ccData.value / 100.0;
                 }
                 else if (ccData.skillStat == ESkillStat.MrHole)
                 {
-                    holeMr += playerData.mr * (int)ccData.value / 100.0;
+                    holeMr += playerData.mr * ccData.value / 100.0;
                 }
             }
 
@@ -1623,7 +1623,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
             if (lv >= 1)
             {
                 JOB_SKILL_DATA jd = MonoSingleton<DataManager>.Instance.GetJobSkillData(EJob.Tanker, lv);
-                defenceRate += (int)jd.value;
+                defenceRate += jd.value;
             }
 
             defenceRate += skillStat.GetValue(ESkillTarget.Self, ESkillStat.Damage);
@@ -1679,7 +1679,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
                     CC_DATA ccData = MonoSingleton<DataManager>.Instance.GetCCData(sd.ccNum);
                     BattleManager.CCData cc = new BattleManager.CCData();
                     cc.ccDBNum = sd.ccNum;
-                    cc.remainTime = (int)ccData.duration;
+                    cc.remainTime = ccData.duration;
                     playerData.AddCC(cc);
                 }
 
@@ -1808,7 +1808,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
             return;
 
         CharacterInfo c = UserDataAccessor.currentUser.GetCharacterInfo(id);
-        CHARACTER_DATA cd = MonoSingleton<DataManager>.Instance.GetCharacterData((int)c.dbNum);
+        CHARACTER_DATA cd = MonoSingleton<DataManager>.Instance.GetCharacterData(c.dbNum);
 
         int enemyAC = 0;
         int enemyMR = 0;
@@ -1817,8 +1817,8 @@ public class BattleManager : MonoSingleton<BattleManager> {
         if (IsBossRaid())
         {
             RAID_BOSS_DATA rd = MonoSingleton<DataManager>.Instance.GetRaidBossData(enemy.DBNum);
-            enemyAC = (int)rd.ac;
-            enemyMR = (int)rd.mr;
+            enemyAC = rd.ac;
+            enemyMR = rd.mr;
             em = rd.type;
         }
         else if (IsForgottenDungeon())
@@ -1867,16 +1867,16 @@ public class BattleManager : MonoSingleton<BattleManager> {
 
             if (ccData.skillStat == ESkillStat.AcHole)
             {
-                holeAC += enemyData.ac * (int)ccData.value / 100.0;
+                holeAC += enemyData.ac * ccData.value / 100.0;
             }
             else if (ccData.skillStat == ESkillStat.DefenceHole)
             {
-                holeAC += enemyData.ac * (int)ccData.value / 100.0;
-                holeMR += enemyData.mr * (int)ccData.value / 100.0;
+                holeAC += enemyData.ac * ccData.value / 100.0;
+                holeMR += enemyData.mr * ccData.value / 100.0;
             }
             else if (ccData.skillStat == ESkillStat.MrHole)
             {
-                holeMR += enemyData.mr * (int)ccData.value / 100.0;
+                holeMR += enemyData.mr * ccData.value / 100.0;
             }
         }
 
@@ -2019,7 +2019,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
 
         if (jd != null)
         {
-            critValue += (int)jd.value;
+            critValue += jd.value;
         }
 
 
@@ -2081,7 +2081,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
             if (jobRate >= 1)
             {
                 JOB_SKILL_DATA cd2 = MonoSingleton<DataManager>.Instance.GetJobSkillData(EJob.Ranger, jobRate);
-                addedCri += (int)cd2.value;
+                addedCri += cd2.value;
             }
 
             // Crit damage adds to the total as a percentage: the character's base crit damage plus
@@ -2148,8 +2148,8 @@ public class BattleManager : MonoSingleton<BattleManager> {
         if (IsBossRaid())
         {
             RAID_BOSS_DATA rd = MonoSingleton<DataManager>.Instance.GetRaidBossData(enemy.DBNum);
-            originEnemyAC = (int)rd.ac;
-            originEnemyMR = (int)rd.mr;
+            originEnemyAC = rd.ac;
+            originEnemyMR = rd.mr;
         }
         else if (IsForgottenDungeon())
         {
@@ -2185,16 +2185,16 @@ public class BattleManager : MonoSingleton<BattleManager> {
 
             if (ccData.skillStat == ESkillStat.AcHole)
             {
-                stabPowerAC += enemyData.ac * (int)ccData.value / 100.0;
+                stabPowerAC += enemyData.ac * ccData.value / 100.0;
             }
             else if (ccData.skillStat == ESkillStat.DefenceHole)
             {
-                stabPowerAC += enemyData.ac * (int)ccData.value / 100.0;
-                stabPowerMR += enemyData.mr * (int)ccData.value / 100.0;
+                stabPowerAC += enemyData.ac * ccData.value / 100.0;
+                stabPowerMR += enemyData.mr * ccData.value / 100.0;
             }
             else if (ccData.skillStat == ESkillStat.MrHole)
             {
-                stabPowerMR += enemyData.mr * (int)ccData.value / 100.0;
+                stabPowerMR += enemyData.mr * ccData.value / 100.0;
             }
         }
 
@@ -2284,12 +2284,12 @@ public class BattleManager : MonoSingleton<BattleManager> {
 
         for (int i = 0; i < rd.dropChance.Length; i++)
         {
-            if (DataCalculator.Common.GetRandomSuccess((int)rd.dropChance[i]))
+            if (DataCalculator.Common.GetRandomSuccess(rd.dropChance[i]))
             {
-                int num = (int)rd.dropDBNum[i];
-                int value = (int)rd.dropValue[i];
+                int num = rd.dropDBNum[i];
+                int value = rd.dropValue[i];
 
-                ITEM_DATA id = MonoSingleton<DataManager>.Instance.GetItemData((int)rd.dropDBNum[i]);
+                ITEM_DATA id = MonoSingleton<DataManager>.Instance.GetItemData(rd.dropDBNum[i]);
 
                 StartCoroutine(_battleUI.DropItem(num, value));
             }
@@ -2343,12 +2343,12 @@ public class BattleManager : MonoSingleton<BattleManager> {
 
         for (int i = 0; i < fd.dropChance.Length; i++)
         {
-            if (DataCalculator.Common.GetRandomSuccess((int)fd.dropChance[i]))
+            if (DataCalculator.Common.GetRandomSuccess(fd.dropChance[i]))
             {
-                int num = (int)fd.dropDBNum[i];
-                int value = (int)fd.dropValue[i];
+                int num = fd.dropDBNum[i];
+                int value = fd.dropValue[i];
 
-                ITEM_DATA id = MonoSingleton<DataManager>.Instance.GetItemData((int)fd.dropDBNum[i]);
+                ITEM_DATA id = MonoSingleton<DataManager>.Instance.GetItemData(fd.dropDBNum[i]);
 
                 if (id.index == "RelicChip")
                     continue;
@@ -2359,9 +2359,9 @@ public class BattleManager : MonoSingleton<BattleManager> {
 
         for (int i = 0; i < fd.dropEquipChance.Length; i++)
         {
-            if (DataCalculator.Common.GetRandomSuccess((int)fd.dropEquipChance[i]))
+            if (DataCalculator.Common.GetRandomSuccess(fd.dropEquipChance[i]))
             {
-                int num = (int)fd.dropEquipDBNum[i];
+                int num = fd.dropEquipDBNum[i];
 
                 if(num != 0)
                     StartCoroutine(_battleUI.DropEquipment(num, 0));
@@ -2392,7 +2392,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
             if (DataCalculator.Common.GetFeatherLevel() > 0)
             {
                 GOD_WING_PSKILL_DATA gd = MonoSingleton<DataManager>.Instance.GetGodWingPSkillData(DataCalculator.Common.GetFeatherLevel());
-                addedMagi += (int)gd.value;
+                addedMagi += gd.value;
             }
 
             int currentMagi = baseMagi + (int)(baseMagi * ((int)UserDataAccessor.currentUser.currentStageValue - 1) * ratio);
@@ -2401,11 +2401,11 @@ public class BattleManager : MonoSingleton<BattleManager> {
 
             if (pmd.type == ESkillStat.Magi)
             {
-                percent += (float)pmd.value + ((float)pmd.ratio * (UserDataAccessor.currentUser.modeLevel - 1));
+                percent += pmd.value + (pmd.ratio * (UserDataAccessor.currentUser.modeLevel - 1));
             }
 
             currentMagi += (int)(currentMagi * percent / 100);
-            _battleUI.AcquireFeather((int)currentMagi);
+            _battleUI.AcquireFeather(currentMagi);
         }
         else
         {
@@ -2432,7 +2432,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
 
         if (pmd.type == ESkillStat.GoldDrop)
         {
-            goldRate += (int)((float)pmd.value + ((float)pmd.ratio * (UserDataAccessor.currentUser.modeLevel - 1)));
+            goldRate += (int)(pmd.value + (pmd.ratio * (UserDataAccessor.currentUser.modeLevel - 1)));
         }
 
         gold += gold * goldRate / 100;
@@ -2682,7 +2682,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
                 CC_DATA ccData = MonoSingleton<DataManager>.Instance.GetCCData(skillData.ccNum);
                 CCData cc = new CCData();
                 cc.ccDBNum = skillData.ccNum;
-                cc.remainTime = (int)ccData.duration;
+                cc.remainTime = ccData.duration;
                 enemyData.AddCC(cc);
             }
 
@@ -3168,10 +3168,10 @@ public class BattleManager : MonoSingleton<BattleManager> {
                 if (ccData.num == 3)
                 {
                     CCData cd = ccList[i];
-                    if ((int)cd.remainTime + cd.count != (int)ccData.duration)
+                    if ((int)cd.remainTime + cd.count != ccData.duration)
                     {
                         cd.count++;
-                        currentHP -= maxHP * (int)ccData.value / 100.0;
+                        currentHP -= maxHP * ccData.value / 100.0;
                     }
                 }
 
@@ -3829,7 +3829,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
 
                     if (pd.target == ESkillTarget.Squad && pd.skillStat == ESkillStat.HPRes)
                     {
-                        ignoreHp += (int)pd.value;
+                        ignoreHp += pd.value;
                     }
                 }
             }
@@ -3866,7 +3866,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
             isBifBoss = false;
             dbnum = dbnum_;
             RAID_BOSS_DATA md = MonoSingleton<DataManager>.Instance.GetRaidBossData(dbnum);
-            maxHP = (int)md.hp;
+            maxHP = md.hp;
 
             if (skillStat == null)
             {
@@ -3898,7 +3898,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
 
                     if (pd.target == ESkillTarget.Squad && pd.skillStat == ESkillStat.HPRes)
                     {
-                        ignoreHp += (int)pd.value;
+                        ignoreHp += pd.value;
                     }
                 }
             }
@@ -3922,8 +3922,8 @@ public class BattleManager : MonoSingleton<BattleManager> {
                 this.md = GetMD();
             }
 
-            ac = (int)md.ac;
-            mr = (int)md.mr;
+            ac = md.ac;
+            mr = md.mr;
         }
 
         public void InitializeForgottenDungeonBoss(int dbnum_)
@@ -3965,7 +3965,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
 
                     if (pd.target == ESkillTarget.Squad && pd.skillStat == ESkillStat.HPRes)
                     {
-                        ignoreHp += (int)pd.value;
+                        ignoreHp += pd.value;
                     }
                 }
             }
@@ -4032,7 +4032,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
 
                     if (pd.target == ESkillTarget.Squad && pd.skillStat == ESkillStat.HPRes)
                     {
-                        ignoreHp += (int)pd.value;
+                        ignoreHp += pd.value;
                     }
                 }
             }
@@ -4155,10 +4155,10 @@ public class BattleManager : MonoSingleton<BattleManager> {
                 if (ccData.num == 3)
                 {
                     CCData cd = ccList[i];
-                    if ((int)cd.remainTime + cd.count != (int)ccData.duration)
+                    if ((int)cd.remainTime + cd.count != ccData.duration)
                     {
                         cd.count++;
-                        currentHP -= maxHP * (int)ccData.value / 100.0;
+                        currentHP -= maxHP * ccData.value / 100.0;
                     }
                 }
 
@@ -4302,7 +4302,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
             if (isRaidBoss)
             {
                 RAID_BOSS_DATA md = MonoSingleton<DataManager>.Instance.GetRaidBossData(dbnum);
-                orign = (int)md.attack;
+                orign = md.attack;
             }
             else if (isForgottenBoss)
             {
@@ -4383,7 +4383,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
             if (isRaidBoss)
             {
                 RAID_BOSS_DATA md = MonoSingleton<DataManager>.Instance.GetRaidBossData(dbnum);
-                orign = (int)md.attack;
+                orign = md.attack;
             }
             else if (isForgottenBoss)
             {
@@ -4459,7 +4459,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
             if (isRaidBoss)
             {
                 RAID_BOSS_DATA md = MonoSingleton<DataManager>.Instance.GetRaidBossData(dbnum);
-                orign =(int) md.ac;
+                orign = md.ac;
             }
             else if (isForgottenBoss)
             {
@@ -4527,7 +4527,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
             if (isRaidBoss)
             {
                 RAID_BOSS_DATA md = MonoSingleton<DataManager>.Instance.GetRaidBossData(dbnum);
-                orign = (int)md.mr;
+                orign = md.mr;
             }
             else if (isForgottenBoss)
             {
@@ -4634,7 +4634,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
 
                         if (pd.target == ESkillTarget.Squad && pd.skillStat == ESkillStat.HPRes)
                         {
-                            ignoreHp += (int)pd.value;
+                            ignoreHp += pd.value;
                         }
                     }
                 }
@@ -4650,7 +4650,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
 
                         if (pd.target == ESkillTarget.Squad && pd.skillStat == ESkillStat.HPRes)
                         {
-                            ignoreHp += (int)pd.value;
+                            ignoreHp += pd.value;
                         }
                     }
                 }
@@ -4666,7 +4666,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
 
                         if (pd.target == ESkillTarget.Squad && pd.skillStat == ESkillStat.HPRes)
                         {
-                            ignoreHp += (int)pd.value;
+                            ignoreHp += pd.value;
                         }
                     }
                 }
@@ -4683,7 +4683,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
 
                         if (pd.target == ESkillTarget.Squad && pd.skillStat == ESkillStat.HPRes)
                         {
-                            ignoreHp += (int)pd.value;
+                            ignoreHp += pd.value;
                         }
                     }
                 }
