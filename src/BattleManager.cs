@@ -1964,12 +1964,12 @@ public class BattleManager : MonoSingleton<BattleManager> {
         }
 
         bool isCrit = false;
-        int jobRate = GetJobSkillLevel( EJob.Ranger);
+        int rangerLevel = GetJobSkillLevel( EJob.Ranger);
         // The lookup runs even at level 0, so the null check on jd further down guards the
         // crit-chance use.
-        JOB_SKILL_DATA jd = MonoSingleton<DataManager>.Instance.GetJobSkillData(EJob.Ranger, jobRate);
+        JOB_SKILL_DATA jd = MonoSingleton<DataManager>.Instance.GetJobSkillData(EJob.Ranger, rangerLevel);
 
-        bool ad = false;
+        bool attackTypeSwapped = false;
         for (int i = 0; i < playerData.buffList.Count; i++)
         {
             SKILL_DATA sData = MonoSingleton<DataManager>.Instance.GetSkillData(playerData.buffList[i].skillDBnum);
@@ -1978,13 +1978,13 @@ public class BattleManager : MonoSingleton<BattleManager> {
             // damage is measured against, and which type the UI shows.
             if ((sData.target == ESkillTarget.AllyAD && cd.attackType == EAttackType.AD && sData.skillStat == ESkillStat.Attack_Type) || (sData.target == ESkillTarget.AllyMD && cd.attackType == EAttackType.MD && sData.skillStat == ESkillStat.Attack_Type))
             {
-                ad = true;
+                attackTypeSwapped = true;
             }
         }
 
         if (cd.attackType == EAttackType.AD)
         {
-            if (ad)
+            if (attackTypeSwapped)
             {
                 // Damage is the character's AD plus the buff bonus in tempBI, scaled by the
                 // two-decimal rate, minus the enemy defence left after holes. Example: AD 1000,
@@ -1998,7 +1998,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
         }
         else
         {
-            if (ad)
+            if (attackTypeSwapped)
             {
                 realInflictDamage = (DataCalculator.Character.GetMD(id, totalStat, relicStat) + tempBI) * (int)(rate * 100) / 10000.0 - (enemyAC - holeAC);
             }
@@ -2078,10 +2078,10 @@ public class BattleManager : MonoSingleton<BattleManager> {
 
             // The Ranger job skill value here adds to crit damage, on top of the same value added
             // to crit chance above.
-            if (jobRate >= 1)
+            if (rangerLevel >= 1)
             {
-                JOB_SKILL_DATA cd2 = MonoSingleton<DataManager>.Instance.GetJobSkillData(EJob.Ranger, jobRate);
-                addedCri += cd2.value;
+                JOB_SKILL_DATA rangerSkillData = MonoSingleton<DataManager>.Instance.GetJobSkillData(EJob.Ranger, rangerLevel);
+                addedCri += rangerSkillData.value;
             }
 
             // Crit damage adds to the total as a percentage: the character's base crit damage plus
@@ -2096,7 +2096,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
             realInflictDamage = 1;
         }
 
-        if (ad)
+        if (attackTypeSwapped)
         {
             if (cd.attackType == EAttackType.AD)
             {
