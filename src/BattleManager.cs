@@ -2688,8 +2688,8 @@ public class BattleManager : MonoSingleton<BattleManager> {
 
             // Each hit of an instant enemy skill grants AtkSp, on top of the SP PlayerAttack adds
             // for each hit.
-            float script_atkSp = float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("AtkSp"));
-            playerData.sp = Mathf.Min(playerData.maxSp, playerData.sp + script_atkSp * skillData.manyAtk);
+            float atkSp = float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("AtkSp"));
+            playerData.sp = Mathf.Min(playerData.maxSp, playerData.sp + atkSp * skillData.manyAtk);
             UserDataAccessor.currentUser.sp = playerData.sp;
 
             double damage = 0;
