@@ -3715,7 +3715,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
         /// </summary>
         public void AddBuf(BuffData data)
         {
-            bool isAdd = false;
+            bool duplicate = false;
             SKILL_DATA sd = MonoSingleton<DataManager>.Instance.GetSkillData(data.skillDBnum);
             for (int i = 0; i < buffList.Count; i++)
             {
@@ -3724,11 +3724,11 @@ public class BattleManager : MonoSingleton<BattleManager> {
                 if (data.useCharacter == buffList[i].useCharacter || sd.skillID == sd2.skillID)
                 {
                     buffList[i] = data;
-                    isAdd = true;
+                    duplicate = true;
                 }
             }
 
-            if (!isAdd)
+            if (!duplicate)
             {
                 buffList.Add(data);
             }
