@@ -1364,11 +1364,11 @@ public class BattleManager : MonoSingleton<BattleManager> {
             MonoSingleton<ObjectPoolManager>.Instance.ReturnAllEnemy();
 
             FORGOTTEN_DUNGEON_DATA dungeonData = MonoSingleton<DataManager>.Instance.GetForgottenDungeonData((int)selectedForgottenDungeonIndex);
-            FORGOTTEN_DUNGEON_BOSS_DATA rd = MonoSingleton<DataManager>.Instance.GetForgottenDungeonBossData(dungeonData.bossDBNum);
+            FORGOTTEN_DUNGEON_BOSS_DATA bossData = MonoSingleton<DataManager>.Instance.GetForgottenDungeonBossData(dungeonData.bossDBNum);
 
             const bool bossEnemy = true;
-            enemyData.InitializeForgottenDungeonBoss(rd.num);
-            EnemyModel em = MonoSingleton<ObjectPoolManager>.Instance.PopForgottenDungeonBoss(rd.num, enemyData);
+            enemyData.InitializeForgottenDungeonBoss(bossData.num);
+            EnemyModel em = MonoSingleton<ObjectPoolManager>.Instance.PopForgottenDungeonBoss(bossData.num, enemyData);
             em.SetState(EnemyState.Activate);
             em.Init();
             enemyData.isBoss = bossEnemy;
@@ -1378,11 +1378,11 @@ public class BattleManager : MonoSingleton<BattleManager> {
         {
             MonoSingleton<ObjectPoolManager>.Instance.ReturnAllEnemy();
 
-            BIF_BOSS_DATA rd = MonoSingleton<DataManager>.Instance.GetBifBossData((int)selectedBifSlaveIndex);
+            BIF_BOSS_DATA bossData = MonoSingleton<DataManager>.Instance.GetBifBossData((int)selectedBifSlaveIndex);
 
             const bool bossEnemy = true;
-            enemyData.InitializeBifBoss(rd.num);
-            EnemyModel em = MonoSingleton<ObjectPoolManager>.Instance.PopBifBoss(rd.num, enemyData);
+            enemyData.InitializeBifBoss(bossData.num);
+            EnemyModel em = MonoSingleton<ObjectPoolManager>.Instance.PopBifBoss(bossData.num, enemyData);
             em.SetState(EnemyState.Activate);
             em.Init();
             enemyData.isBoss = bossEnemy;
@@ -1812,35 +1812,35 @@ public class BattleManager : MonoSingleton<BattleManager> {
 
         int enemyAC = 0;
         int enemyMR = 0;
-        EMonsterType em = EMonsterType.None;
+        EMonsterType monsterType = EMonsterType.None;
 
         if (IsBossRaid())
         {
             RAID_BOSS_DATA rd = MonoSingleton<DataManager>.Instance.GetRaidBossData(enemy.DBNum);
             enemyAC = rd.ac;
             enemyMR = rd.mr;
-            em = rd.type;
+            monsterType = rd.type;
         }
         else if (IsForgottenDungeon())
         {
             FORGOTTEN_DUNGEON_BOSS_DATA fd = MonoSingleton<DataManager>.Instance.GetForgottenDungeonBossData(enemy.DBNum);
             enemyAC = fd.ac;
             enemyMR = fd.mr;
-            em = fd.type;
+            monsterType = fd.type;
         }
         else if (IsBifSlave())
         {
             BIF_BOSS_DATA bd = MonoSingleton<DataManager>.Instance.GetBifBossData(enemy.DBNum);
             enemyAC = bd.ac;
             enemyMR = bd.mr;
-            em = bd.type;
+            monsterType = bd.type;
         }
         else
         {
             MONSTER_DATA md = MonoSingleton<DataManager>.Instance.GetMonsterData(enemy.DBNum);
             enemyAC = md.ac;
             enemyMR = md.mr;
-            em = md.type;
+            monsterType = md.type;
         }
 
         SkillStat skillStat = DataCalculator.Character.skillStat;
@@ -2032,7 +2032,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
         // Boss and half-boss bonuses apply before the stun, ice and fire bonuses, and each one
         // multiplies the running total. Example: 1000 with +20% boss and +10% stun gives 1200 and
         // then 1320.
-        if (em == EMonsterType.Boss || enemyData.isHalfBoss)
+        if (monsterType == EMonsterType.Boss || enemyData.isHalfBoss)
         {
             realInflictDamage += realInflictDamage * (skillStat.GetValue(ESkillTarget.Self, ESkillStat.Boss_Attack) + totalStat.GetValue(ESkillTarget.Squad, ESkillStat.Boss_Attack) + relicStat.GetValue(ESkillTarget.Squad, ESkillStat.Boss_Attack)) / 100.0;
         }
@@ -2336,19 +2336,19 @@ public class BattleManager : MonoSingleton<BattleManager> {
         SkillStat totalStat = playerData.totalSkillStat;
         SkillStat relicStat = DataCalculator.Common.GetTotalRelicSkillStat();
 
-        BIF_BOSS_DATA fd = MonoSingleton<DataManager>.Instance.GetBifBossData(slaveIndex);
+        BIF_BOSS_DATA bd = MonoSingleton<DataManager>.Instance.GetBifBossData(slaveIndex);
         EquipmentOption eo = DataCalculator.Common.GetTotalEquipmentOption();
 
         PLAY_MODE_SKILL_DATA pmd = MonoSingleton<DataManager>.Instance.GetPlayModeSkillData(UserDataAccessor.currentUser.modeIndex);
 
-        for (int i = 0; i < fd.dropChance.Length; i++)
+        for (int i = 0; i < bd.dropChance.Length; i++)
         {
-            if (DataCalculator.Common.GetRandomSuccess(fd.dropChance[i]))
+            if (DataCalculator.Common.GetRandomSuccess(bd.dropChance[i]))
             {
-                int num = fd.dropDBNum[i];
-                int value = fd.dropValue[i];
+                int num = bd.dropDBNum[i];
+                int value = bd.dropValue[i];
 
-                ITEM_DATA id = MonoSingleton<DataManager>.Instance.GetItemData(fd.dropDBNum[i]);
+                ITEM_DATA id = MonoSingleton<DataManager>.Instance.GetItemData(bd.dropDBNum[i]);
 
                 if (id.index == "RelicChip")
                     continue;
@@ -2357,11 +2357,11 @@ public class BattleManager : MonoSingleton<BattleManager> {
             }
         }
 
-        for (int i = 0; i < fd.dropEquipChance.Length; i++)
+        for (int i = 0; i < bd.dropEquipChance.Length; i++)
         {
-            if (DataCalculator.Common.GetRandomSuccess(fd.dropEquipChance[i]))
+            if (DataCalculator.Common.GetRandomSuccess(bd.dropEquipChance[i]))
             {
-                int num = fd.dropEquipDBNum[i];
+                int num = bd.dropEquipDBNum[i];
 
                 if(num != 0)
                     StartCoroutine(_battleUI.DropEquipment(num, 0));
@@ -2378,12 +2378,12 @@ public class BattleManager : MonoSingleton<BattleManager> {
         SkillStat totalStat = playerData.totalSkillStat;
         SkillStat relicStat = DataCalculator.Common.GetTotalRelicSkillStat();
 
-        FIELD_DATA md = MonoSingleton<DataManager>.Instance.GetFieldData(DataCalculator.Common.GetFieldNum((int)UserDataAccessor.currentUser.currentStageValue));
+        FIELD_DATA fd = MonoSingleton<DataManager>.Instance.GetFieldData(DataCalculator.Common.GetFieldNum((int)UserDataAccessor.currentUser.currentStageValue));
         EquipmentOption eo = DataCalculator.Common.GetTotalEquipmentOption();
 
         PLAY_MODE_SKILL_DATA pmd = MonoSingleton<DataManager>.Instance.GetPlayModeSkillData(UserDataAccessor.currentUser.modeIndex);
 
-        if (UserDataAccessor.currentUser.currentWave == md.waveCount)
+        if (UserDataAccessor.currentUser.currentWave == fd.waveCount)
         {
             int baseMagi = (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("StageMagi"));
             float ratio = float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("StageMagiRatio"));
@@ -2414,12 +2414,12 @@ public class BattleManager : MonoSingleton<BattleManager> {
 
         double gold = 0;
 
-        if (UserDataAccessor.currentUser.currentWave == md.waveCount)
-            gold = md.bossGoldValue + md.bossGoldValue * DataCalculator.Common.GetTotalEquipmentOption().option[20] * 100 / 10000.0;
+        if (UserDataAccessor.currentUser.currentWave == fd.waveCount)
+            gold = fd.bossGoldValue + fd.bossGoldValue * DataCalculator.Common.GetTotalEquipmentOption().option[20] * 100 / 10000.0;
         else if (UserDataAccessor.currentUser.currentStageValue % 10 > 5)
-            gold = md.gold2Value + md.gold2Value * DataCalculator.Common.GetTotalEquipmentOption().option[20] * 100 / 10000.0;
+            gold = fd.gold2Value + fd.gold2Value * DataCalculator.Common.GetTotalEquipmentOption().option[20] * 100 / 10000.0;
         else
-            gold = md.gold1Value + md.gold1Value * DataCalculator.Common.GetTotalEquipmentOption().option[20] * 100 / 10000.0;
+            gold = fd.gold1Value + fd.gold1Value * DataCalculator.Common.GetTotalEquipmentOption().option[20] * 100 / 10000.0;
 
         int goldRate = (int)(MonoSingleton<BattleManager>.Instance.GetPurchaseBuffValue ("GoldUp") + totalStat.GetValue(ESkillTarget.Squad, ESkillStat.GoldDrop) + MonoSingleton<BattleManager>.Instance.playerData.GetGoldRate()) + relicStat.GetValue(ESkillTarget.Squad, ESkillStat.GoldDrop);
 
@@ -2440,16 +2440,16 @@ public class BattleManager : MonoSingleton<BattleManager> {
         StartCoroutine(_battleUI.DropItem(0, gold));
         _battleUI.SetGold(gold);
 
-        if (UserDataAccessor.currentUser.currentWave == md.waveCount)
+        if (UserDataAccessor.currentUser.currentWave == fd.waveCount)
         {
             if (UserDataAccessor.currentUser.currentStageValue % 10 == 0)
             {
-                for (int i = 0; i < md.bossDropChance.Length; i++)
+                for (int i = 0; i < fd.bossDropChance.Length; i++)
                 {
-                    if (DataCalculator.Common.GetRandomSuccess((int)md.bossDropChance[i]))
+                    if (DataCalculator.Common.GetRandomSuccess((int)fd.bossDropChance[i]))
                     {
-                        int num = (int)md.bossDropDBNum[i];
-                        int value = (int)md.bossDropValue[i];
+                        int num = (int)fd.bossDropDBNum[i];
+                        int value = (int)fd.bossDropValue[i];
 
                         StartCoroutine(_battleUI.DropItem(num, value));
                     }
@@ -2457,12 +2457,12 @@ public class BattleManager : MonoSingleton<BattleManager> {
             }
             else
             {
-                for (int i = 0; i < md.halfBossDropChance.Length; i++)
+                for (int i = 0; i < fd.halfBossDropChance.Length; i++)
                 {
-                    if (DataCalculator.Common.GetRandomSuccess((int)md.halfBossDropChance[i]))
+                    if (DataCalculator.Common.GetRandomSuccess((int)fd.halfBossDropChance[i]))
                     {
-                        int num = (int)md.halfBossDropDBNum[i];
-                        int value = (int)md.halfBossDropValue[i];
+                        int num = (int)fd.halfBossDropDBNum[i];
+                        int value = (int)fd.halfBossDropValue[i];
 
                         StartCoroutine(_battleUI.DropItem(num, value));
                     }
@@ -2471,12 +2471,12 @@ public class BattleManager : MonoSingleton<BattleManager> {
         }
         else
         {
-            for (int i = 0; i < md.dropChance.Length; i++)
+            for (int i = 0; i < fd.dropChance.Length; i++)
             {
-                if (DataCalculator.Common.GetRandomSuccess((int)md.dropChance[i]))
+                if (DataCalculator.Common.GetRandomSuccess((int)fd.dropChance[i]))
                 {
-                    int num = (int)md.dropDBNum[i];
-                    int value = (int)md.dropValue[i];
+                    int num = (int)fd.dropDBNum[i];
+                    int value = (int)fd.dropValue[i];
 
                     StartCoroutine(_battleUI.DropItem(num, value));
                 }
