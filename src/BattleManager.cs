@@ -166,7 +166,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
             // The gauge shows the tap count toward AutoTap while auto-tap is off, and the time
             // left out of AutoTime while it is on. The integer percentage uses integer division,
             // so 7 of 30 shows 23%.
-            _battleUI.SetPlayerGage(GetPlayerHpRate(), TextSupport.ToCommaString(playerData.currentHP) + "/" + TextSupport.ToCommaString(playerData.maxHP), playerData.sp / playerData.maxSp, playerData.sp + "/" + playerData.maxSp, playerData.tapCount / float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("AutoTap")), (int)playerData.tapCount * 100 / (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("AutoTap")) + "%", playerData);
+            _battleUI.SetPlayerGage(GetPlayerHpRate(), TextSupport.ToCommaString(playerData.currentHP) + "/" + TextSupport.ToCommaString(playerData.maxHP), playerData.sp / playerData.maxSp, playerData.sp + "/" + playerData.maxSp, playerData.tapCount / float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("AutoTap")), playerData.tapCount * 100 / (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("AutoTap")) + "%", playerData);
         }
         else
         {
@@ -321,7 +321,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
                     if (lv >= 1)
                     {
                         JOB_SKILL_DATA jd = MonoSingleton<DataManager>.Instance.GetJobSkillData(EJob.Priest, lv);
-                        spRegen += (int)jd.value;
+                        spRegen += jd.value;
                     }
 
                     playerData.sp = Mathf.Min(playerData.maxSp, playerData.sp + spRegen);
@@ -353,7 +353,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
 
                 if (playerData.autoTapTimer <= 0) 
                 {
-                    _battleUI.SetPlayerGage(GetPlayerHpRate(), TextSupport.ToCommaString(playerData.currentHP) + "/" + TextSupport.ToCommaString(playerData.maxHP), playerData.sp / playerData.maxSp, playerData.sp + "/" + playerData.maxSp, playerData.tapCount / float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("AutoTap")), (int)playerData.tapCount * 100 / (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("AutoTap")) + "%", playerData);
+                    _battleUI.SetPlayerGage(GetPlayerHpRate(), TextSupport.ToCommaString(playerData.currentHP) + "/" + TextSupport.ToCommaString(playerData.maxHP), playerData.sp / playerData.maxSp, playerData.sp + "/" + playerData.maxSp, playerData.tapCount / float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("AutoTap")), playerData.tapCount * 100 / (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("AutoTap")) + "%", playerData);
                 }
                 else
                 {
@@ -1278,7 +1278,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
             if (lv >= 1)
             {
                 JOB_SKILL_DATA jd = MonoSingleton<DataManager>.Instance.GetJobSkillData(EJob.Priest, lv);
-                spRegen += (int)jd.value;
+                spRegen += jd.value;
             }
 
             playerData.sp = Mathf.Min(playerData.maxSp, playerData.sp + spRegen);
@@ -1364,11 +1364,11 @@ public class BattleManager : MonoSingleton<BattleManager> {
             MonoSingleton<ObjectPoolManager>.Instance.ReturnAllEnemy();
 
             FORGOTTEN_DUNGEON_DATA dungeonData = MonoSingleton<DataManager>.Instance.GetForgottenDungeonData((int)selectedForgottenDungeonIndex);
-            FORGOTTEN_DUNGEON_BOSS_DATA rd = MonoSingleton<DataManager>.Instance.GetForgottenDungeonBossData(dungeonData.bossDBNum);
+            FORGOTTEN_DUNGEON_BOSS_DATA bossData = MonoSingleton<DataManager>.Instance.GetForgottenDungeonBossData(dungeonData.bossDBNum);
 
             const bool bossEnemy = true;
-            enemyData.InitializeForgottenDungeonBoss(rd.num);
-            EnemyModel em = MonoSingleton<ObjectPoolManager>.Instance.PopForgottenDungeonBoss(rd.num, enemyData);
+            enemyData.InitializeForgottenDungeonBoss(bossData.num);
+            EnemyModel em = MonoSingleton<ObjectPoolManager>.Instance.PopForgottenDungeonBoss(bossData.num, enemyData);
             em.SetState(EnemyState.Activate);
             em.Init();
             enemyData.isBoss = bossEnemy;
@@ -1378,11 +1378,11 @@ public class BattleManager : MonoSingleton<BattleManager> {
         {
             MonoSingleton<ObjectPoolManager>.Instance.ReturnAllEnemy();
 
-            BIF_BOSS_DATA rd = MonoSingleton<DataManager>.Instance.GetBifBossData((int)selectedBifSlaveIndex);
+            BIF_BOSS_DATA bossData = MonoSingleton<DataManager>.Instance.GetBifBossData((int)selectedBifSlaveIndex);
 
             const bool bossEnemy = true;
-            enemyData.InitializeBifBoss(rd.num);
-            EnemyModel em = MonoSingleton<ObjectPoolManager>.Instance.PopBifBoss(rd.num, enemyData);
+            enemyData.InitializeBifBoss(bossData.num);
+            EnemyModel em = MonoSingleton<ObjectPoolManager>.Instance.PopBifBoss(bossData.num, enemyData);
             em.SetState(EnemyState.Activate);
             em.Init();
             enemyData.isBoss = bossEnemy;
@@ -1509,7 +1509,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
             RAID_BOSS_DATA rd = MonoSingleton<DataManager>.Instance.GetRaidBossData(dbnum);
             skillList = rd.activeSkill;
             attackTypeEnemy = rd.attackType;
-            attackPowerEnemy = (int)rd.attack;
+            attackPowerEnemy = rd.attack;
         }
         else if (IsForgottenDungeon())
         {
@@ -1567,16 +1567,16 @@ public class BattleManager : MonoSingleton<BattleManager> {
 
                 if (ccData.skillStat == ESkillStat.AcHole)
                 {
-                    hole += playerData.ac * (int)ccData.value / 100.0;
+                    hole += playerData.ac * ccData.value / 100.0;
                 }
                 else if (ccData.skillStat == ESkillStat.DefenceHole)
                 {
-                    hole += playerData.ac * (int)ccData.value / 100.0;
-                    holeMr += playerData.mr * (int)ccData.value / 100.0;
+                    hole += playerData.ac * ccData.value / 100.0;
+                    holeMr += playerData.mr * ccData.value / 100.0;
                 }
                 else if (ccData.skillStat == ESkillStat.MrHole)
                 {
-                    holeMr += playerData.mr * (int)ccData.value / 100.0;
+                    holeMr += playerData.mr * ccData.value / 100.0;
                 }
             }
 
@@ -1623,7 +1623,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
             if (lv >= 1)
             {
                 JOB_SKILL_DATA jd = MonoSingleton<DataManager>.Instance.GetJobSkillData(EJob.Tanker, lv);
-                defenceRate += (int)jd.value;
+                defenceRate += jd.value;
             }
 
             defenceRate += skillStat.GetValue(ESkillTarget.Self, ESkillStat.Damage);
@@ -1679,7 +1679,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
                     CC_DATA ccData = MonoSingleton<DataManager>.Instance.GetCCData(sd.ccNum);
                     BattleManager.CCData cc = new BattleManager.CCData();
                     cc.ccDBNum = sd.ccNum;
-                    cc.remainTime = (int)ccData.duration;
+                    cc.remainTime = ccData.duration;
                     playerData.AddCC(cc);
                 }
 
@@ -1808,39 +1808,39 @@ public class BattleManager : MonoSingleton<BattleManager> {
             return;
 
         CharacterInfo c = UserDataAccessor.currentUser.GetCharacterInfo(id);
-        CHARACTER_DATA cd = MonoSingleton<DataManager>.Instance.GetCharacterData((int)c.dbNum);
+        CHARACTER_DATA cd = MonoSingleton<DataManager>.Instance.GetCharacterData(c.dbNum);
 
         int enemyAC = 0;
         int enemyMR = 0;
-        EMonsterType em = EMonsterType.None;
+        EMonsterType monsterType = EMonsterType.None;
 
         if (IsBossRaid())
         {
             RAID_BOSS_DATA rd = MonoSingleton<DataManager>.Instance.GetRaidBossData(enemy.DBNum);
-            enemyAC = (int)rd.ac;
-            enemyMR = (int)rd.mr;
-            em = rd.type;
+            enemyAC = rd.ac;
+            enemyMR = rd.mr;
+            monsterType = rd.type;
         }
         else if (IsForgottenDungeon())
         {
             FORGOTTEN_DUNGEON_BOSS_DATA fd = MonoSingleton<DataManager>.Instance.GetForgottenDungeonBossData(enemy.DBNum);
             enemyAC = fd.ac;
             enemyMR = fd.mr;
-            em = fd.type;
+            monsterType = fd.type;
         }
         else if (IsBifSlave())
         {
             BIF_BOSS_DATA bd = MonoSingleton<DataManager>.Instance.GetBifBossData(enemy.DBNum);
             enemyAC = bd.ac;
             enemyMR = bd.mr;
-            em = bd.type;
+            monsterType = bd.type;
         }
         else
         {
             MONSTER_DATA md = MonoSingleton<DataManager>.Instance.GetMonsterData(enemy.DBNum);
             enemyAC = md.ac;
             enemyMR = md.mr;
-            em = md.type;
+            monsterType = md.type;
         }
 
         SkillStat skillStat = DataCalculator.Character.skillStat;
@@ -1867,16 +1867,16 @@ public class BattleManager : MonoSingleton<BattleManager> {
 
             if (ccData.skillStat == ESkillStat.AcHole)
             {
-                holeAC += enemyData.ac * (int)ccData.value / 100.0;
+                holeAC += enemyData.ac * ccData.value / 100.0;
             }
             else if (ccData.skillStat == ESkillStat.DefenceHole)
             {
-                holeAC += enemyData.ac * (int)ccData.value / 100.0;
-                holeMR += enemyData.mr * (int)ccData.value / 100.0;
+                holeAC += enemyData.ac * ccData.value / 100.0;
+                holeMR += enemyData.mr * ccData.value / 100.0;
             }
             else if (ccData.skillStat == ESkillStat.MrHole)
             {
-                holeMR += enemyData.mr * (int)ccData.value / 100.0;
+                holeMR += enemyData.mr * ccData.value / 100.0;
             }
         }
 
@@ -1964,12 +1964,12 @@ public class BattleManager : MonoSingleton<BattleManager> {
         }
 
         bool isCrit = false;
-        int jobRate = GetJobSkillLevel( EJob.Ranger);
+        int rangerLevel = GetJobSkillLevel( EJob.Ranger);
         // The lookup runs even at level 0, so the null check on jd further down guards the
         // crit-chance use.
-        JOB_SKILL_DATA jd = MonoSingleton<DataManager>.Instance.GetJobSkillData(EJob.Ranger, jobRate);
+        JOB_SKILL_DATA jd = MonoSingleton<DataManager>.Instance.GetJobSkillData(EJob.Ranger, rangerLevel);
 
-        bool ad = false;
+        bool attackTypeSwapped = false;
         for (int i = 0; i < playerData.buffList.Count; i++)
         {
             SKILL_DATA sData = MonoSingleton<DataManager>.Instance.GetSkillData(playerData.buffList[i].skillDBnum);
@@ -1978,13 +1978,13 @@ public class BattleManager : MonoSingleton<BattleManager> {
             // damage is measured against, and which type the UI shows.
             if ((sData.target == ESkillTarget.AllyAD && cd.attackType == EAttackType.AD && sData.skillStat == ESkillStat.Attack_Type) || (sData.target == ESkillTarget.AllyMD && cd.attackType == EAttackType.MD && sData.skillStat == ESkillStat.Attack_Type))
             {
-                ad = true;
+                attackTypeSwapped = true;
             }
         }
 
         if (cd.attackType == EAttackType.AD)
         {
-            if (ad)
+            if (attackTypeSwapped)
             {
                 // Damage is the character's AD plus the buff bonus in tempBI, scaled by the
                 // two-decimal rate, minus the enemy defence left after holes. Example: AD 1000,
@@ -1998,7 +1998,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
         }
         else
         {
-            if (ad)
+            if (attackTypeSwapped)
             {
                 realInflictDamage = (DataCalculator.Character.GetMD(id, totalStat, relicStat) + tempBI) * (int)(rate * 100) / 10000.0 - (enemyAC - holeAC);
             }
@@ -2019,7 +2019,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
 
         if (jd != null)
         {
-            critValue += (int)jd.value;
+            critValue += jd.value;
         }
 
 
@@ -2032,7 +2032,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
         // Boss and half-boss bonuses apply before the stun, ice and fire bonuses, and each one
         // multiplies the running total. Example: 1000 with +20% boss and +10% stun gives 1200 and
         // then 1320.
-        if (em == EMonsterType.Boss || enemyData.isHalfBoss)
+        if (monsterType == EMonsterType.Boss || enemyData.isHalfBoss)
         {
             realInflictDamage += realInflictDamage * (skillStat.GetValue(ESkillTarget.Self, ESkillStat.Boss_Attack) + totalStat.GetValue(ESkillTarget.Squad, ESkillStat.Boss_Attack) + relicStat.GetValue(ESkillTarget.Squad, ESkillStat.Boss_Attack)) / 100.0;
         }
@@ -2078,10 +2078,10 @@ public class BattleManager : MonoSingleton<BattleManager> {
 
             // The Ranger job skill value here adds to crit damage, on top of the same value added
             // to crit chance above.
-            if (jobRate >= 1)
+            if (rangerLevel >= 1)
             {
-                JOB_SKILL_DATA cd2 = MonoSingleton<DataManager>.Instance.GetJobSkillData(EJob.Ranger, jobRate);
-                addedCri += (int)cd2.value;
+                JOB_SKILL_DATA rangerSkillData = MonoSingleton<DataManager>.Instance.GetJobSkillData(EJob.Ranger, rangerLevel);
+                addedCri += rangerSkillData.value;
             }
 
             // Crit damage adds to the total as a percentage: the character's base crit damage plus
@@ -2096,7 +2096,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
             realInflictDamage = 1;
         }
 
-        if (ad)
+        if (attackTypeSwapped)
         {
             if (cd.attackType == EAttackType.AD)
             {
@@ -2148,8 +2148,8 @@ public class BattleManager : MonoSingleton<BattleManager> {
         if (IsBossRaid())
         {
             RAID_BOSS_DATA rd = MonoSingleton<DataManager>.Instance.GetRaidBossData(enemy.DBNum);
-            originEnemyAC = (int)rd.ac;
-            originEnemyMR = (int)rd.mr;
+            originEnemyAC = rd.ac;
+            originEnemyMR = rd.mr;
         }
         else if (IsForgottenDungeon())
         {
@@ -2185,16 +2185,16 @@ public class BattleManager : MonoSingleton<BattleManager> {
 
             if (ccData.skillStat == ESkillStat.AcHole)
             {
-                stabPowerAC += enemyData.ac * (int)ccData.value / 100.0;
+                stabPowerAC += enemyData.ac * ccData.value / 100.0;
             }
             else if (ccData.skillStat == ESkillStat.DefenceHole)
             {
-                stabPowerAC += enemyData.ac * (int)ccData.value / 100.0;
-                stabPowerMR += enemyData.mr * (int)ccData.value / 100.0;
+                stabPowerAC += enemyData.ac * ccData.value / 100.0;
+                stabPowerMR += enemyData.mr * ccData.value / 100.0;
             }
             else if (ccData.skillStat == ESkillStat.MrHole)
             {
-                stabPowerMR += enemyData.mr * (int)ccData.value / 100.0;
+                stabPowerMR += enemyData.mr * ccData.value / 100.0;
             }
         }
 
@@ -2284,12 +2284,12 @@ public class BattleManager : MonoSingleton<BattleManager> {
 
         for (int i = 0; i < rd.dropChance.Length; i++)
         {
-            if (DataCalculator.Common.GetRandomSuccess((int)rd.dropChance[i]))
+            if (DataCalculator.Common.GetRandomSuccess(rd.dropChance[i]))
             {
-                int num = (int)rd.dropDBNum[i];
-                int value = (int)rd.dropValue[i];
+                int num = rd.dropDBNum[i];
+                int value = rd.dropValue[i];
 
-                ITEM_DATA id = MonoSingleton<DataManager>.Instance.GetItemData((int)rd.dropDBNum[i]);
+                ITEM_DATA id = MonoSingleton<DataManager>.Instance.GetItemData(rd.dropDBNum[i]);
 
                 StartCoroutine(_battleUI.DropItem(num, value));
             }
@@ -2336,19 +2336,19 @@ public class BattleManager : MonoSingleton<BattleManager> {
         SkillStat totalStat = playerData.totalSkillStat;
         SkillStat relicStat = DataCalculator.Common.GetTotalRelicSkillStat();
 
-        BIF_BOSS_DATA fd = MonoSingleton<DataManager>.Instance.GetBifBossData(slaveIndex);
+        BIF_BOSS_DATA bd = MonoSingleton<DataManager>.Instance.GetBifBossData(slaveIndex);
         EquipmentOption eo = DataCalculator.Common.GetTotalEquipmentOption();
 
         PLAY_MODE_SKILL_DATA pmd = MonoSingleton<DataManager>.Instance.GetPlayModeSkillData(UserDataAccessor.currentUser.modeIndex);
 
-        for (int i = 0; i < fd.dropChance.Length; i++)
+        for (int i = 0; i < bd.dropChance.Length; i++)
         {
-            if (DataCalculator.Common.GetRandomSuccess((int)fd.dropChance[i]))
+            if (DataCalculator.Common.GetRandomSuccess(bd.dropChance[i]))
             {
-                int num = (int)fd.dropDBNum[i];
-                int value = (int)fd.dropValue[i];
+                int num = bd.dropDBNum[i];
+                int value = bd.dropValue[i];
 
-                ITEM_DATA id = MonoSingleton<DataManager>.Instance.GetItemData((int)fd.dropDBNum[i]);
+                ITEM_DATA id = MonoSingleton<DataManager>.Instance.GetItemData(bd.dropDBNum[i]);
 
                 if (id.index == "RelicChip")
                     continue;
@@ -2357,11 +2357,11 @@ public class BattleManager : MonoSingleton<BattleManager> {
             }
         }
 
-        for (int i = 0; i < fd.dropEquipChance.Length; i++)
+        for (int i = 0; i < bd.dropEquipChance.Length; i++)
         {
-            if (DataCalculator.Common.GetRandomSuccess((int)fd.dropEquipChance[i]))
+            if (DataCalculator.Common.GetRandomSuccess(bd.dropEquipChance[i]))
             {
-                int num = (int)fd.dropEquipDBNum[i];
+                int num = bd.dropEquipDBNum[i];
 
                 if(num != 0)
                     StartCoroutine(_battleUI.DropEquipment(num, 0));
@@ -2378,12 +2378,12 @@ public class BattleManager : MonoSingleton<BattleManager> {
         SkillStat totalStat = playerData.totalSkillStat;
         SkillStat relicStat = DataCalculator.Common.GetTotalRelicSkillStat();
 
-        FIELD_DATA md = MonoSingleton<DataManager>.Instance.GetFieldData(DataCalculator.Common.GetFieldNum((int)UserDataAccessor.currentUser.currentStageValue));
+        FIELD_DATA fd = MonoSingleton<DataManager>.Instance.GetFieldData(DataCalculator.Common.GetFieldNum((int)UserDataAccessor.currentUser.currentStageValue));
         EquipmentOption eo = DataCalculator.Common.GetTotalEquipmentOption();
 
         PLAY_MODE_SKILL_DATA pmd = MonoSingleton<DataManager>.Instance.GetPlayModeSkillData(UserDataAccessor.currentUser.modeIndex);
 
-        if (UserDataAccessor.currentUser.currentWave == md.waveCount)
+        if (UserDataAccessor.currentUser.currentWave == fd.waveCount)
         {
             int baseMagi = (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("StageMagi"));
             float ratio = float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("StageMagiRatio"));
@@ -2392,7 +2392,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
             if (DataCalculator.Common.GetFeatherLevel() > 0)
             {
                 GOD_WING_PSKILL_DATA gd = MonoSingleton<DataManager>.Instance.GetGodWingPSkillData(DataCalculator.Common.GetFeatherLevel());
-                addedMagi += (int)gd.value;
+                addedMagi += gd.value;
             }
 
             int currentMagi = baseMagi + (int)(baseMagi * ((int)UserDataAccessor.currentUser.currentStageValue - 1) * ratio);
@@ -2401,11 +2401,11 @@ public class BattleManager : MonoSingleton<BattleManager> {
 
             if (pmd.type == ESkillStat.Magi)
             {
-                percent += (float)pmd.value + ((float)pmd.ratio * (UserDataAccessor.currentUser.modeLevel - 1));
+                percent += pmd.value + (pmd.ratio * (UserDataAccessor.currentUser.modeLevel - 1));
             }
 
             currentMagi += (int)(currentMagi * percent / 100);
-            _battleUI.AcquireFeather((int)currentMagi);
+            _battleUI.AcquireFeather(currentMagi);
         }
         else
         {
@@ -2414,12 +2414,12 @@ public class BattleManager : MonoSingleton<BattleManager> {
 
         double gold = 0;
 
-        if (UserDataAccessor.currentUser.currentWave == md.waveCount)
-            gold = md.bossGoldValue + md.bossGoldValue * DataCalculator.Common.GetTotalEquipmentOption().option[20] * 100 / 10000.0;
+        if (UserDataAccessor.currentUser.currentWave == fd.waveCount)
+            gold = fd.bossGoldValue + fd.bossGoldValue * DataCalculator.Common.GetTotalEquipmentOption().option[20] * 100 / 10000.0;
         else if (UserDataAccessor.currentUser.currentStageValue % 10 > 5)
-            gold = md.gold2Value + md.gold2Value * DataCalculator.Common.GetTotalEquipmentOption().option[20] * 100 / 10000.0;
+            gold = fd.gold2Value + fd.gold2Value * DataCalculator.Common.GetTotalEquipmentOption().option[20] * 100 / 10000.0;
         else
-            gold = md.gold1Value + md.gold1Value * DataCalculator.Common.GetTotalEquipmentOption().option[20] * 100 / 10000.0;
+            gold = fd.gold1Value + fd.gold1Value * DataCalculator.Common.GetTotalEquipmentOption().option[20] * 100 / 10000.0;
 
         int goldRate = (int)(MonoSingleton<BattleManager>.Instance.GetPurchaseBuffValue ("GoldUp") + totalStat.GetValue(ESkillTarget.Squad, ESkillStat.GoldDrop) + MonoSingleton<BattleManager>.Instance.playerData.GetGoldRate()) + relicStat.GetValue(ESkillTarget.Squad, ESkillStat.GoldDrop);
 
@@ -2432,7 +2432,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
 
         if (pmd.type == ESkillStat.GoldDrop)
         {
-            goldRate += (int)((float)pmd.value + ((float)pmd.ratio * (UserDataAccessor.currentUser.modeLevel - 1)));
+            goldRate += (int)(pmd.value + (pmd.ratio * (UserDataAccessor.currentUser.modeLevel - 1)));
         }
 
         gold += gold * goldRate / 100;
@@ -2440,16 +2440,16 @@ public class BattleManager : MonoSingleton<BattleManager> {
         StartCoroutine(_battleUI.DropItem(0, gold));
         _battleUI.SetGold(gold);
 
-        if (UserDataAccessor.currentUser.currentWave == md.waveCount)
+        if (UserDataAccessor.currentUser.currentWave == fd.waveCount)
         {
             if (UserDataAccessor.currentUser.currentStageValue % 10 == 0)
             {
-                for (int i = 0; i < md.bossDropChance.Length; i++)
+                for (int i = 0; i < fd.bossDropChance.Length; i++)
                 {
-                    if (DataCalculator.Common.GetRandomSuccess((int)md.bossDropChance[i]))
+                    if (DataCalculator.Common.GetRandomSuccess((int)fd.bossDropChance[i]))
                     {
-                        int num = (int)md.bossDropDBNum[i];
-                        int value = (int)md.bossDropValue[i];
+                        int num = (int)fd.bossDropDBNum[i];
+                        int value = (int)fd.bossDropValue[i];
 
                         StartCoroutine(_battleUI.DropItem(num, value));
                     }
@@ -2457,12 +2457,12 @@ public class BattleManager : MonoSingleton<BattleManager> {
             }
             else
             {
-                for (int i = 0; i < md.halfBossDropChance.Length; i++)
+                for (int i = 0; i < fd.halfBossDropChance.Length; i++)
                 {
-                    if (DataCalculator.Common.GetRandomSuccess((int)md.halfBossDropChance[i]))
+                    if (DataCalculator.Common.GetRandomSuccess((int)fd.halfBossDropChance[i]))
                     {
-                        int num = (int)md.halfBossDropDBNum[i];
-                        int value = (int)md.halfBossDropValue[i];
+                        int num = (int)fd.halfBossDropDBNum[i];
+                        int value = (int)fd.halfBossDropValue[i];
 
                         StartCoroutine(_battleUI.DropItem(num, value));
                     }
@@ -2471,12 +2471,12 @@ public class BattleManager : MonoSingleton<BattleManager> {
         }
         else
         {
-            for (int i = 0; i < md.dropChance.Length; i++)
+            for (int i = 0; i < fd.dropChance.Length; i++)
             {
-                if (DataCalculator.Common.GetRandomSuccess((int)md.dropChance[i]))
+                if (DataCalculator.Common.GetRandomSuccess((int)fd.dropChance[i]))
                 {
-                    int num = (int)md.dropDBNum[i];
-                    int value = (int)md.dropValue[i];
+                    int num = (int)fd.dropDBNum[i];
+                    int value = (int)fd.dropValue[i];
 
                     StartCoroutine(_battleUI.DropItem(num, value));
                 }
@@ -2682,14 +2682,14 @@ public class BattleManager : MonoSingleton<BattleManager> {
                 CC_DATA ccData = MonoSingleton<DataManager>.Instance.GetCCData(skillData.ccNum);
                 CCData cc = new CCData();
                 cc.ccDBNum = skillData.ccNum;
-                cc.remainTime = (int)ccData.duration;
+                cc.remainTime = ccData.duration;
                 enemyData.AddCC(cc);
             }
 
             // Each hit of an instant enemy skill grants AtkSp, on top of the SP PlayerAttack adds
             // for each hit.
-            float script_atkSp = float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("AtkSp"));
-            playerData.sp = Mathf.Min(playerData.maxSp, playerData.sp + script_atkSp * skillData.manyAtk);
+            float atkSp = float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("AtkSp"));
+            playerData.sp = Mathf.Min(playerData.maxSp, playerData.sp + atkSp * skillData.manyAtk);
             UserDataAccessor.currentUser.sp = playerData.sp;
 
             double damage = 0;
@@ -3168,10 +3168,10 @@ public class BattleManager : MonoSingleton<BattleManager> {
                 if (ccData.num == 3)
                 {
                     CCData cd = ccList[i];
-                    if ((int)cd.remainTime + cd.count != (int)ccData.duration)
+                    if ((int)cd.remainTime + cd.count != ccData.duration)
                     {
                         cd.count++;
-                        currentHP -= maxHP * (int)ccData.value / 100.0;
+                        currentHP -= maxHP * ccData.value / 100.0;
                     }
                 }
 
@@ -3715,7 +3715,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
         /// </summary>
         public void AddBuf(BuffData data)
         {
-            bool isAdd = false;
+            bool duplicate = false;
             SKILL_DATA sd = MonoSingleton<DataManager>.Instance.GetSkillData(data.skillDBnum);
             for (int i = 0; i < buffList.Count; i++)
             {
@@ -3724,11 +3724,11 @@ public class BattleManager : MonoSingleton<BattleManager> {
                 if (data.useCharacter == buffList[i].useCharacter || sd.skillID == sd2.skillID)
                 {
                     buffList[i] = data;
-                    isAdd = true;
+                    duplicate = true;
                 }
             }
 
-            if (!isAdd)
+            if (!duplicate)
             {
                 buffList.Add(data);
             }
@@ -3829,7 +3829,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
 
                     if (pd.target == ESkillTarget.Squad && pd.skillStat == ESkillStat.HPRes)
                     {
-                        ignoreHp += (int)pd.value;
+                        ignoreHp += pd.value;
                     }
                 }
             }
@@ -3866,7 +3866,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
             isBifBoss = false;
             dbnum = dbnum_;
             RAID_BOSS_DATA md = MonoSingleton<DataManager>.Instance.GetRaidBossData(dbnum);
-            maxHP = (int)md.hp;
+            maxHP = md.hp;
 
             if (skillStat == null)
             {
@@ -3898,7 +3898,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
 
                     if (pd.target == ESkillTarget.Squad && pd.skillStat == ESkillStat.HPRes)
                     {
-                        ignoreHp += (int)pd.value;
+                        ignoreHp += pd.value;
                     }
                 }
             }
@@ -3922,8 +3922,8 @@ public class BattleManager : MonoSingleton<BattleManager> {
                 this.md = GetMD();
             }
 
-            ac = (int)md.ac;
-            mr = (int)md.mr;
+            ac = md.ac;
+            mr = md.mr;
         }
 
         public void InitializeForgottenDungeonBoss(int dbnum_)
@@ -3965,7 +3965,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
 
                     if (pd.target == ESkillTarget.Squad && pd.skillStat == ESkillStat.HPRes)
                     {
-                        ignoreHp += (int)pd.value;
+                        ignoreHp += pd.value;
                     }
                 }
             }
@@ -4032,7 +4032,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
 
                     if (pd.target == ESkillTarget.Squad && pd.skillStat == ESkillStat.HPRes)
                     {
-                        ignoreHp += (int)pd.value;
+                        ignoreHp += pd.value;
                     }
                 }
             }
@@ -4155,10 +4155,10 @@ public class BattleManager : MonoSingleton<BattleManager> {
                 if (ccData.num == 3)
                 {
                     CCData cd = ccList[i];
-                    if ((int)cd.remainTime + cd.count != (int)ccData.duration)
+                    if ((int)cd.remainTime + cd.count != ccData.duration)
                     {
                         cd.count++;
-                        currentHP -= maxHP * (int)ccData.value / 100.0;
+                        currentHP -= maxHP * ccData.value / 100.0;
                     }
                 }
 
@@ -4302,7 +4302,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
             if (isRaidBoss)
             {
                 RAID_BOSS_DATA md = MonoSingleton<DataManager>.Instance.GetRaidBossData(dbnum);
-                orign = (int)md.attack;
+                orign = md.attack;
             }
             else if (isForgottenBoss)
             {
@@ -4383,7 +4383,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
             if (isRaidBoss)
             {
                 RAID_BOSS_DATA md = MonoSingleton<DataManager>.Instance.GetRaidBossData(dbnum);
-                orign = (int)md.attack;
+                orign = md.attack;
             }
             else if (isForgottenBoss)
             {
@@ -4459,7 +4459,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
             if (isRaidBoss)
             {
                 RAID_BOSS_DATA md = MonoSingleton<DataManager>.Instance.GetRaidBossData(dbnum);
-                orign =(int) md.ac;
+                orign = md.ac;
             }
             else if (isForgottenBoss)
             {
@@ -4527,7 +4527,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
             if (isRaidBoss)
             {
                 RAID_BOSS_DATA md = MonoSingleton<DataManager>.Instance.GetRaidBossData(dbnum);
-                orign = (int)md.mr;
+                orign = md.mr;
             }
             else if (isForgottenBoss)
             {
@@ -4634,7 +4634,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
 
                         if (pd.target == ESkillTarget.Squad && pd.skillStat == ESkillStat.HPRes)
                         {
-                            ignoreHp += (int)pd.value;
+                            ignoreHp += pd.value;
                         }
                     }
                 }
@@ -4650,7 +4650,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
 
                         if (pd.target == ESkillTarget.Squad && pd.skillStat == ESkillStat.HPRes)
                         {
-                            ignoreHp += (int)pd.value;
+                            ignoreHp += pd.value;
                         }
                     }
                 }
@@ -4666,7 +4666,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
 
                         if (pd.target == ESkillTarget.Squad && pd.skillStat == ESkillStat.HPRes)
                         {
-                            ignoreHp += (int)pd.value;
+                            ignoreHp += pd.value;
                         }
                     }
                 }
@@ -4683,7 +4683,7 @@ public class BattleManager : MonoSingleton<BattleManager> {
 
                         if (pd.target == ESkillTarget.Squad && pd.skillStat == ESkillStat.HPRes)
                         {
-                            ignoreHp += (int)pd.value;
+                            ignoreHp += pd.value;
                         }
                     }
                 }
