@@ -107,8 +107,8 @@ public class AutoRebirthUI : MonoBehaviour
 
             // Skill strength grows linearly with mode level: value 10, ratio 2 and modeLevel 3
             // give 10 + 2*2 = 14%.
-            int abilityValue_ = (int)((float)data.value + (float)data.ratio * (UserDataAccessor.currentUser.modeLevel - 1));
-            textSkill[i].text = data.description + " " + abilityValue_ + "%";
+            int abilityValue = (int)(data.value + data.ratio * (UserDataAccessor.currentUser.modeLevel - 1));
+            textSkill[i].text = data.description + " " + abilityValue + "%";
 
             nodeEnable[i].text = MonoSingleton<TextManager>.Instance.GetText("Ares_236");
             textSelect[i].text = MonoSingleton<TextManager>.Instance.GetText("Ares_103");
