@@ -24,6 +24,6 @@ public class GambleLevelUI : MonoBehaviour
         
 		// With 30 exp of a 120-exp level, the gauge fills to 0.25 and the label reads "25%"; the
 		// percentage is truncated.
-		gage.SetGageValue((float)(UserDataAccessor.currentUser.gambleExp / (double)gambleData.exp), (int)(UserDataAccessor.currentUser.gambleExp * 100.0 / (double)gambleData.exp) + "%");
+		gage.SetGageValue((float)(UserDataAccessor.currentUser.gambleExp / gambleData.exp), (int)(UserDataAccessor.currentUser.gambleExp * 100.0 / gambleData.exp) + "%");
 	}
 }
