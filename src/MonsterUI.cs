@@ -26,7 +26,7 @@ public class MonsterUI : MonoBehaviour
 
     private EnemyModel enemyModel;
     private float attackTime;
-    private int selecteBuffIndex = -1;
+    private int selectedBuffIndex = -1;
     private string hptext = string.Empty;
     public Text textCC;
 
@@ -269,7 +269,7 @@ public class MonsterUI : MonoBehaviour
     /// </summary>
     public void OnBtnBuff(int buffListIndex)
     {
-        selecteBuffIndex = buffListIndex;
+        selectedBuffIndex = buffListIndex;
 
         SKILL_DATA skill = MonoSingleton<DataManager>.Instance.GetSkillData(bufList[buffListIndex].bufData.skillDBnum);
 
@@ -295,9 +295,9 @@ public class MonsterUI : MonoBehaviour
     {            
         // 버프 아이콘의 정보창 남은 시간 업데이트 
         if (nodeBuffToast.gameObject.activeSelf) {
-            textRemainTime.text = string.Format(MonoSingleton<TextManager>.Instance.GetText("Ares_159"), (int)bufList[selecteBuffIndex].bufData.remainTime);
+            textRemainTime.text = string.Format(MonoSingleton<TextManager>.Instance.GetText("Ares_159"), (int)bufList[selectedBuffIndex].bufData.remainTime);
             // The popup closes by itself once the selected buff has run out.
-            if (bufList[selecteBuffIndex].bufData.remainTime <= 0) {
+            if (bufList[selectedBuffIndex].bufData.remainTime <= 0) {
                 nodeBuffToast.gameObject.gameObject.SetActive(false);
             }
         }

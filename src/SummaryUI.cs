@@ -38,7 +38,7 @@ public class SummaryUI : MonoBehaviour
     /// Index into bufList of the buff whose toast is open; UpdateBuff reads it only while
     /// nodeBuffToast is active.
     /// </summary>
-    private int selecteBuffIndex = -1;
+    private int selectedBuffIndex = -1;
 
     public Button btnBuffPremium;
     public Button btnBuffVIP;
@@ -86,7 +86,7 @@ public class SummaryUI : MonoBehaviour
     /// </summary>
     public void OnBtnBuff(int buffListIndex)
     {
-        selecteBuffIndex = buffListIndex;
+        selectedBuffIndex = buffListIndex;
         SKILL_DATA skilldata = DataManager.Instance.GetSkillData(bufList[buffListIndex].bufData.skillDBnum);
         nodeBuffToast.gameObject.SetActive(true);
         float xx = 0;
@@ -113,9 +113,9 @@ public class SummaryUI : MonoBehaviour
         if(nodeBuffToast.gameObject.activeSelf)
         {
             textRemainTime.text = string.Format(TextManager.Instance.GetText("Ares_159"),
-                            (int)bufList[selecteBuffIndex].bufData.remainTime);
+                            (int)bufList[selectedBuffIndex].bufData.remainTime);
             // Closes the toast once its buff runs out so it never shows a zero or negative count.
-            if (bufList[selecteBuffIndex].bufData.remainTime <= 0)
+            if (bufList[selectedBuffIndex].bufData.remainTime <= 0)
             {
                 nodeBuffToast.gameObject.gameObject.SetActive(false);
             }
