@@ -298,7 +298,7 @@ public class MonsterUI : MonoBehaviour
             textRemainTime.text = string.Format(MonoSingleton<TextManager>.Instance.GetText("Ares_159"), (int)bufList[selectedBuffIndex].bufData.remainTime);
             // The popup closes by itself once the selected buff has run out.
             if (bufList[selectedBuffIndex].bufData.remainTime <= 0) {
-                nodeBuffToast.gameObject.gameObject.SetActive(false);
+                nodeBuffToast.gameObject.SetActive(false);
             }
         }
 

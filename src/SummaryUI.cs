@@ -117,7 +117,7 @@ public class SummaryUI : MonoBehaviour
             // Closes the toast once its buff runs out so it never shows a zero or negative count.
             if (bufList[selectedBuffIndex].bufData.remainTime <= 0)
             {
-                nodeBuffToast.gameObject.gameObject.SetActive(false);
+                nodeBuffToast.gameObject.SetActive(false);
             }
         }
 
