@@ -163,9 +163,9 @@ public class MonsterUI : MonoBehaviour
         }
         else
         {
-            MONSTER_DATA raidBossData = MonoSingleton<DataManager>.Instance.GetMonsterData(dbnum);
-            attackTime = raidBossData.attackSpeed;
-            if ((int)raidBossData.attackType == 0)
+            MONSTER_DATA monsterData = MonoSingleton<DataManager>.Instance.GetMonsterData(dbnum);
+            attackTime = monsterData.attackSpeed;
+            if ((int)monsterData.attackType == 0)
             {
                 imageAD.gameObject.SetActive(true);
                 imageMD.gameObject.SetActive(false);
@@ -176,16 +176,16 @@ public class MonsterUI : MonoBehaviour
                 imageMD.gameObject.SetActive(true);
             }
             hpGage.SetGageValue(1f, "HP " + enemyModel.enemyData.maxHP);
-            textMonsterName.text = "Lv." + raidBossData.level + "\n" + raidBossData.name;
+            textMonsterName.text = "Lv." + monsterData.level + "\n" + monsterData.name;
             int adR = 0;
             int mdR = 0;
             int hpR = 0;
 
-            for (int i = 0; i < raidBossData.passiveSkill.Length; i++)
+            for (int i = 0; i < monsterData.passiveSkill.Length; i++)
             {
-                if (raidBossData.passiveSkill[i] != 0 && raidBossData.passiveSkill[i] != -1)
+                if (monsterData.passiveSkill[i] != 0 && monsterData.passiveSkill[i] != -1)
                 {
-                    PASSIVE_DATA pSkill = MonoSingleton<DataManager>.Instance.GetPassiveData(raidBossData.passiveSkill[i]);
+                    PASSIVE_DATA pSkill = MonoSingleton<DataManager>.Instance.GetPassiveData(monsterData.passiveSkill[i]);
                     if (pSkill.skillStat == ESkillStat.ADRes && pSkill.target == ESkillTarget.Enemy)
                         adR += (int)pSkill.value;
                     else if (pSkill.skillStat == ESkillStat.MDRes && pSkill.target == ESkillTarget.Enemy)
