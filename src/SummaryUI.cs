@@ -89,15 +89,15 @@ public class SummaryUI : MonoBehaviour
         selectedBuffIndex = buffListIndex;
         SKILL_DATA skilldata = DataManager.Instance.GetSkillData(bufList[buffListIndex].bufData.skillDBnum);
         nodeBuffToast.gameObject.SetActive(true);
-        float xx = 0;
+        float adjustX = 0;
         // Icons at or left of world x 1.2 get the toast shifted 1.2 to the right so it is not
         // pushed off the left edge.
         if(bufList[buffListIndex].image.transform.position.x <= 1.2f)
         {
-            xx = 1.2f;
+            adjustX = 1.2f;
         }
         nodeBuffToastMove.transform.position = bufList[buffListIndex].image.transform.position +
-                                            new Vector3(xx, 0.3f, 0);
+                                            new Vector3(adjustX, 0.3f, 0);
         textBuffName.text = skilldata.name;
         textBuffDescription.text = skilldata.description;
         textRemainTime.text = string.Format(TextManager.Instance.GetText("Ares_159"),
