@@ -145,11 +145,10 @@ public class PlayModeUI : MonoBehaviour
             if (!response.HasErrors)
             {
                 request = false;
-                var scriptData = response.ScriptData.JSON;
-                ResponseModeSelect json = JsonUtility.FromJson<ResponseModeSelect>(scriptData);
+                ResponseModeSelect result = JsonUtility.FromJson<ResponseModeSelect>(response.ScriptData.JSON);
 
                 // Only the server-returned mode index is stored, not the tapped one.
-                UserDataAccessor.currentUser.modeIndex = json.modeIndex;
+                UserDataAccessor.currentUser.modeIndex = result.modeIndex;
                 UpdateUI();
                 MonoSingleton<BattleManager>.Instance.WaitSelectPlayModeEnd();
                 nodeInfo.gameObject.SetActive(false);
