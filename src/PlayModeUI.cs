@@ -56,9 +56,9 @@ public class PlayModeUI : MonoBehaviour
         nodeNormal.gameObject.SetActive(true);
         btnBack.interactable = true;
         PLAY_MODE_DATA playData = MonoSingleton<DataManager>.Instance.GetPlayModeData(UserDataAccessor.currentUser.modeLevel);
-        // Progress is modeStage / stage as a float; the int cast on stage keeps the division in
-        // float because the numerator is already float.
-        gage.SetGageValue((float)UserDataAccessor.currentUser.modeStage / (int)playData.stage, UserDataAccessor.currentUser.modeStage + "/" + playData.stage);
+        // Progress is modeStage / stage as a float; the float cast on modeStage keeps the division
+        // from being an integer one.
+        gage.SetGageValue((float)UserDataAccessor.currentUser.modeStage / playData.stage, UserDataAccessor.currentUser.modeStage + "/" + playData.stage);
        
         // Buttons map to mode index i + 1; index 0 is never offered here.
         for(int i=0; i<nodeEnable.Length; ++i)
