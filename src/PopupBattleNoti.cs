@@ -11,10 +11,10 @@ public class PopupBattleNoti : MonoBehaviour
     /// <summary>
     /// notice true means confirm only closes the popup; false means confirm quits the application.
     /// </summary>
-    public void SetPopup(string str, bool notice_)
+    public void SetPopup(string str, bool isNotice)
     {
         textConfirm.text = TextManager.Instance.GetText("Ares_234");
-        notice = notice_;
+        notice = isNotice;
         textDescription.text = str;
         gameObject.SetActive(true);
     }
