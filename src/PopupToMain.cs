@@ -33,11 +33,11 @@ public class PopupToMain : MonoBehaviour
 
             // Quit waits one frame so the save notice in nodeSave can be drawn before the
             // application exits.
-            StartCoroutine(cor());
+            StartCoroutine(QuitCoroutine());
         }
     }
 
-    IEnumerator cor()
+    IEnumerator QuitCoroutine()
     {
         yield return null;
 
