@@ -65,13 +65,11 @@ public class PopupToLastField : MonoBehaviour
         StageInfo stageInfo = UserDataAccessor.currentUser.GetStageInfo((int)UserDataAccessor.currentUser.currentStageValue);
         // bossKillTime is read as DateTime ticks; the respawn moment is that time plus "BossRegen"
         // seconds.
-        System.DateTime curTime = new System.DateTime(stageInfo.bossKillTime);
+        System.DateTime respawnTime = new System.DateTime(stageInfo.bossKillTime);
         int bossTime = (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("BossRegen"));
-        curTime = curTime.AddSeconds(bossTime);
+        respawnTime = respawnTime.AddSeconds(bossTime);
 
-        System.TimeSpan remainTS = TimeSupport.GetTimeSpan(TimeManager.Instance.GetTime(), curTime);
-
-        return remainTS;
+        return TimeSupport.GetTimeSpan(TimeManager.Instance.GetTime(), respawnTime);
     }
 
     public void OnBtnConfirm()

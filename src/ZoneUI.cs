@@ -64,11 +64,10 @@ public class ZoneUI : MonoBehaviour
 	System.TimeSpan GetRemainTime()
 	{
 		var stageInfo = UserDataAccessor.currentUser.GetStageInfo(fieldNum);
-		System.DateTime dt = new System.DateTime(stageInfo.bossKillTime);
+		System.DateTime respawnTime = new System.DateTime(stageInfo.bossKillTime);
 		var regen = (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("BossRegen"));
-		dt = dt.AddSeconds(regen);
-		System.TimeSpan remainTS = TimeSupport.GetTimeSpan(TimeManager.Instance.GetTime(), dt);
-		return remainTS;
+		respawnTime = respawnTime.AddSeconds(regen);
+		return TimeSupport.GetTimeSpan(TimeManager.Instance.GetTime(), respawnTime);
 	}
 
 
