@@ -8,14 +8,12 @@ using Spine.Unity;
 using UnityEngine;
 using UnityEngine.UI;
 
-// Token: 0x0200037C RID: 892
 public class RebirthUI : MonoBehaviour
 {
 	public void Awake()
 	{
 	}
 
-	// Token: 0x06001A59 RID: 6745 RVA: 0x0000E689 File Offset: 0x0000C889
 	public void OnEnable()
 	{
 		this.upgradeHideTime = 0f;
@@ -24,7 +22,6 @@ public class RebirthUI : MonoBehaviour
 		this.autoRebirthUI.gameObject.SetActive(false);
 	}
 
-	// Token: 0x06001A5A RID: 6746 RVA: 0x0005BC10 File Offset: 0x00059E10
 	public void Initialize()
 	{
 		if (!this.init)
@@ -85,7 +82,6 @@ public class RebirthUI : MonoBehaviour
 		this.btnRebirth2x.interactable = false;
 	}
 
-	// Token: 0x06001A5B RID: 6747 RVA: 0x0000E6C8 File Offset: 0x0000C8C8
 	private IEnumerator InitCoroutine()
 	{
 		yield return null;
@@ -99,13 +95,11 @@ public class RebirthUI : MonoBehaviour
 		yield break;
 	}
 
-	// Token: 0x06001A5C RID: 6748 RVA: 0x0000E6D7 File Offset: 0x0000C8D7
 	public double GetFeather()
 	{
 		return (double)UserDataAccessor.currentUser.feather;
 	}
 
-	// Token: 0x06001A5D RID: 6749 RVA: 0x0000E6E9 File Offset: 0x0000C8E9
 	public int GetMaxFeather()
 	{
 		// Feather cap grows linearly with wing level: MaxLv1 + MaxRatio * (wingLevel - 1). With
@@ -113,27 +107,23 @@ public class RebirthUI : MonoBehaviour
 		return (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("GodWingMaxLv1")) + (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("GodWingMaxRatio")) * (UserDataAccessor.currentUser.wingLevel - 1);
 	}
 
-	// Token: 0x06001A5E RID: 6750 RVA: 0x0005BFB0 File Offset: 0x0005A1B0
 	public int GetPassivePurity()
 	{
 		SkillStat totalPassiveSkillStat = DataCalculator.Common.GetTotalPassiveSkillStat();
 		return totalPassiveSkillStat.GetValue(ESkillTarget.Self, ESkillStat.Purity);
 	}
 
-	// Token: 0x06001A5F RID: 6751 RVA: 0x0005BFD0 File Offset: 0x0005A1D0
 	public int GetRelicPurity()
 	{
 		SkillStat totalRelicSkillStat = DataCalculator.Common.GetTotalRelicSkillStat();
 		return totalRelicSkillStat.GetValue(ESkillTarget.Squad, ESkillStat.Purity);
 	}
 
-	// Token: 0x06001A60 RID: 6752 RVA: 0x0005BFF0 File Offset: 0x0005A1F0
 	public int GetPurity()
 	{
 		return (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("StartPurity")) + MonoSingleton<BattleManager>.Instance.GetPurchaseBuffValue("PurityUp");
 	}
 
-	// Token: 0x06001A61 RID: 6753 RVA: 0x0005C028 File Offset: 0x0005A228
 	public void OnBtnFeatherUpgrade()
 	{
 		int num = (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("GodWingPriceLv1")) + (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("GodWingPriceRatio")) * (UserDataAccessor.currentUser.wingLevel - 1);
@@ -145,7 +135,6 @@ public class RebirthUI : MonoBehaviour
 		MonoSingleton<BattleManager>.Instance.ShowToast(MonoSingleton<TextManager>.Instance.GetText("Ares_88"), 2f);
 	}
 
-	// Token: 0x06001A62 RID: 6754 RVA: 0x0000E716 File Offset: 0x0000C916
 	private IEnumerator HideUpgrade10()
 	{
 		this.upgradeHideTime = 3f;
@@ -155,7 +144,6 @@ public class RebirthUI : MonoBehaviour
 		yield break;
 	}
 
-	// Token: 0x06001A63 RID: 6755 RVA: 0x0005C0B4 File Offset: 0x0005A2B4
 	public void OnBtnFeatherUpgrade10()
 	{
 		double num = 0.0;
@@ -172,7 +160,6 @@ public class RebirthUI : MonoBehaviour
 		MonoSingleton<BattleManager>.Instance.ShowToast(MonoSingleton<TextManager>.Instance.GetText("Ares_88"), 2f);
 	}
 
-	// Token: 0x06001A64 RID: 6756 RVA: 0x0005C178 File Offset: 0x0005A378
 	public void RequestUpgrade(int count)
 	{
 		// request is never set to true in this class, so this guard does not block repeated taps.
@@ -230,7 +217,6 @@ public class RebirthUI : MonoBehaviour
 		});
 	}
 
-	// Token: 0x06001A65 RID: 6757 RVA: 0x0005C2C4 File Offset: 0x0005A4C4
 	public void OnBtnRebirth()
 	{
 		// rebirth stays true until AnimationEndCallback clears it, so a second tap is ignored
@@ -341,7 +327,6 @@ public class RebirthUI : MonoBehaviour
 		}
 	}
 
-	// Token: 0x06001A66 RID: 6758 RVA: 0x0005C2F4 File Offset: 0x0005A4F4
 	public void OnBtnRebirthCash()
 	{
 		if (this.rebirth)
@@ -437,7 +422,6 @@ public class RebirthUI : MonoBehaviour
 		});
 	}
 
-	// Token: 0x06001A67 RID: 6759 RVA: 0x0000E725 File Offset: 0x0000C925
 	public void OnBtnClose()
 	{
 		// Closing is refused past stage 500. When the auto-rebirth panel is open, close returns to
@@ -457,7 +441,6 @@ public class RebirthUI : MonoBehaviour
 		MonoSingleton<BattleManager>.Instance._battleUI.btnRebirth.gameObject.SetActive(true);
 	}
 
-	// Token: 0x06001A68 RID: 6760 RVA: 0x0005C69C File Offset: 0x0005A89C
 	public void AnimationEndCallback(TrackEntry entry)
 	{
 		// This runs when the rebirth animation completes. It clears gold and feathers again,
@@ -474,7 +457,6 @@ public class RebirthUI : MonoBehaviour
 		this.rebirth = false;
 	}
 
-	// Token: 0x06001A69 RID: 6761 RVA: 0x0000E746 File Offset: 0x0000C946
 	public void OnBtnAutoRebirth()
 	{
 		this.nodeArtifact.gameObject.SetActive(false);
@@ -482,7 +464,6 @@ public class RebirthUI : MonoBehaviour
 		this.autoRebirthUI.Initialize();
 	}
 
-	// Token: 0x06001A6A RID: 6762 RVA: 0x0000E76F File Offset: 0x0000C96F
 	private IEnumerator AnimationStartCoroutine()
 	{
 		// Waits until InitCoroutine has attached the Complete handler. Starting the animation
@@ -499,96 +480,65 @@ public class RebirthUI : MonoBehaviour
 		yield break;
 	}
 
-	// Token: 0x04001860 RID: 6240
 	public Text textUpgradeLv;
 
-	// Token: 0x04001861 RID: 6241
 	public Text textUpgradeMagi;
 
-	// Token: 0x04001862 RID: 6242
 	public Text textUpgradeLv10;
 
-	// Token: 0x04001863 RID: 6243
 	public Text textUpgradeMagi10;
 
-	// Token: 0x04001864 RID: 6244
 	public Text textFeatherCount;
 
-	// Token: 0x04001865 RID: 6245
 	public Button btnUpgrade10;
 
-	// Token: 0x04001866 RID: 6246
 	public Text textUpgrade;
 
-	// Token: 0x04001867 RID: 6247
 	public Text textUpgrade10;
 
-	// Token: 0x04001868 RID: 6248
 	public Text textRebirth;
 
-	// Token: 0x04001869 RID: 6249
 	public Text textRebirth10;
 
-	// Token: 0x0400186A RID: 6250
 	public Text textPassive;
 
-	// Token: 0x0400186B RID: 6251
 	public Text textRelic;
 
-	// Token: 0x0400186C RID: 6252
 	public Text textPurity;
 
-	// Token: 0x0400186D RID: 6253
 	public Text textPassiveMagi;
 
-	// Token: 0x0400186E RID: 6254
 	public Text textRelicMagi;
 
-	// Token: 0x0400186F RID: 6255
 	public Text textPurityMagi;
 
-	// Token: 0x04001870 RID: 6256
 	public Text textGainMagi;
 
-	// Token: 0x04001871 RID: 6257
 	public Text textRebirthCash;
 
-	// Token: 0x04001872 RID: 6258
 	public Text textExplain;
 
-	// Token: 0x04001873 RID: 6259
 	public Text textExplain2;
 
-	// Token: 0x04001874 RID: 6260
 	public Text textAutoRebirth;
 
-	// Token: 0x04001875 RID: 6261
 	public Button btnRebirth;
 
-	// Token: 0x04001876 RID: 6262
 	public Button btnRebirth2x;
 
-	// Token: 0x04001877 RID: 6263
 	public SkeletonAnimation anim;
 
-	// Token: 0x04001878 RID: 6264
 	public GameObject nodeAnimation;
 
-	// Token: 0x04001879 RID: 6265
 	public GameObject nodeArtifact;
 
-	// Token: 0x0400187A RID: 6266
 	public AutoRebirthUI autoRebirthUI;
 
-	// Token: 0x0400187B RID: 6267
 	private bool init;
 
-	// Token: 0x0400187C RID: 6268
 	private bool rebirth;
 
-	// Token: 0x0400187D RID: 6269
 	private bool request;
 
-	// Token: 0x0400187E RID: 6270
 	private float upgradeHideTime;
 }
