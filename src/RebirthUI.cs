@@ -39,17 +39,17 @@ public class RebirthUI : MonoBehaviour
 		// PriceLv1 100, ratio 20 and wingLevel 3 this is 100 + 20*2 = 140. The ratio is truncated
 		// to int here, while the base is parsed as double.
 		this.textUpgradeMagi.text = TextSupport.ToFormatString(double.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("GodWingPriceLv1")) + (double)((int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("GodWingPriceRatio")) * (UserDataAccessor.currentUser.wingLevel - 1)));
-		double num = 0.0;
+		double price10 = 0.0;
 		// Sum of the next ten level prices, level by level. With PriceLv1 100, ratio 20 and
 		// wingLevel 3: 140 + 160 + ... + 320 = 2300. This must stay in step with the loops in
 		// OnBtnFeatherUpgrade10 and RequestUpgrade, or the shown price will differ from what is
 		// charged.
 		for (int i = 0; i < 10; i++)
 		{
-			num += (double)((int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("GodWingPriceLv1")) + (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("GodWingPriceRatio")) * (UserDataAccessor.currentUser.wingLevel - 1 + i));
+			price10 += (double)((int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("GodWingPriceLv1")) + (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("GodWingPriceRatio")) * (UserDataAccessor.currentUser.wingLevel - 1 + i));
 		}
 		this.textUpgradeLv10.text = "Lv" + UserDataAccessor.currentUser.wingLevel;
-		this.textUpgradeMagi10.text = TextSupport.ToFormatString(num);
+		this.textUpgradeMagi10.text = TextSupport.ToFormatString(price10);
 		this.textAutoRebirth.text = MonoSingleton<TextManager>.Instance.GetText("Ares_237");
 		this.textPassive.text = MonoSingleton<TextManager>.Instance.GetText("Ares_11") + "\n<color=yellow>" + this.GetPassivePurity() + "%</color>";
 		this.textRelic.text = MonoSingleton<TextManager>.Instance.GetText("Ares_5") + "\n<color=yellow>" + this.GetRelicPurity() + "%</color>";
@@ -68,8 +68,8 @@ public class RebirthUI : MonoBehaviour
 		// the three per-source lines above. For example, 1,000 feathers at 10% + 5% + 20% gives
 		// 350.
 		this.textGainMagi.text = TextSupport.ToCommaString(this.GetFeather() * (double)(this.GetPassivePurity() + this.GetRelicPurity() + this.GetPurity()) / 100.0);
-		int num2 = (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("RebirthPrice"));
-		this.textRebirthCash.text = TextSupport.ToCommaString((double)num2);
+		int rebirthPrice = (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("RebirthPrice"));
+		this.textRebirthCash.text = TextSupport.ToCommaString((double)rebirthPrice);
 		// Rebirth is only offered once the current stage reaches the RebirthStage setting; below
 		// it, both the free and the cash button stay disabled.
 		if ((int)UserDataAccessor.currentUser.currentStageValue >= (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("RebirthStage")))
@@ -126,8 +126,8 @@ public class RebirthUI : MonoBehaviour
 
 	public void OnBtnFeatherUpgrade()
 	{
-		int num = (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("GodWingPriceLv1")) + (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("GodWingPriceRatio")) * (UserDataAccessor.currentUser.wingLevel - 1);
-		if ((double)UserDataAccessor.currentUser.magi >= (double)num)
+		int price = (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("GodWingPriceLv1")) + (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("GodWingPriceRatio")) * (UserDataAccessor.currentUser.wingLevel - 1);
+		if ((double)UserDataAccessor.currentUser.magi >= price)
 		{
 			this.RequestUpgrade(1);
 			return;
@@ -146,13 +146,13 @@ public class RebirthUI : MonoBehaviour
 
 	public void OnBtnFeatherUpgrade10()
 	{
-		double num = 0.0;
+		double price = 0.0;
 		int num2 = 10;
 		for (int i = 0; i < num2; i++)
 		{
-			num += (double)((int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("GodWingPriceLv1")) + (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("GodWingPriceRatio")) * (UserDataAccessor.currentUser.wingLevel - 1 + i));
+			price += (double)((int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("GodWingPriceLv1")) + (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("GodWingPriceRatio")) * (UserDataAccessor.currentUser.wingLevel - 1 + i));
 		}
-		if ((double)UserDataAccessor.currentUser.magi >= num)
+		if ((double)UserDataAccessor.currentUser.magi >= price)
 		{
 			this.RequestUpgrade(10);
 			return;
@@ -167,17 +167,17 @@ public class RebirthUI : MonoBehaviour
 		{
 			return;
 		}
-		double num = 0.0;
+		double price = 0.0;
 		int num2 = count;
 		for (int i = 0; i < num2; i++)
 		{
-			num += (double)((int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("GodWingPriceLv1")) + (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("GodWingPriceRatio")) * (UserDataAccessor.currentUser.wingLevel - 1 + i));
+			price += (double)((int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("GodWingPriceLv1")) + (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("GodWingPriceRatio")) * (UserDataAccessor.currentUser.wingLevel - 1 + i));
 		}
 		// Level and magi change locally before the server logs the event. An error reply only
 		// routes to HandleErrorCode and does not roll these values back.
 		UserDataAccessor.currentUser.wingLevel += count;
 		UserData currentUser = UserDataAccessor.currentUser;
-		currentUser.magi = (double)currentUser.magi - num;
+		currentUser.magi = (double)currentUser.magi - price;
 		this.Initialize();
 		MonoSingleton<SoundManager>.Instance.PlaySound(SoundType.levelup);
 		// StopAllCoroutines restarts the 3-second hide timer so that rapid upgrades keep the x10
