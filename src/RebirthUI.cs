@@ -147,8 +147,7 @@ public class RebirthUI : MonoBehaviour
 	public void OnBtnFeatherUpgrade10()
 	{
 		double price = 0.0;
-		int num2 = 10;
-		for (int i = 0; i < num2; i++)
+		for (int i = 0; i < 10; i++)
 		{
 			price += (double)((int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("GodWingPriceLv1")) + (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("GodWingPriceRatio")) * (UserDataAccessor.currentUser.wingLevel - 1 + i));
 		}
@@ -168,8 +167,7 @@ public class RebirthUI : MonoBehaviour
 			return;
 		}
 		double price = 0.0;
-		int num2 = count;
-		for (int i = 0; i < num2; i++)
+		for (int i = 0; i < count; i++)
 		{
 			price += (double)((int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("GodWingPriceLv1")) + (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("GodWingPriceRatio")) * (UserDataAccessor.currentUser.wingLevel - 1 + i));
 		}
