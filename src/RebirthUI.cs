@@ -263,8 +263,7 @@ public class RebirthUI : MonoBehaviour
 				}
 				else
 				{
-					string json = response.ScriptData.JSON;
-					ResponseRebirth responseRebirth = JsonUtility.FromJson<ResponseRebirth>(json);
+					ResponseRebirth responseRebirth = JsonUtility.FromJson<ResponseRebirth>(response.ScriptData.JSON);
 					// Local progress is reset to the rebirth start state. Cash, magi, passive
 					// level and total magi come from the server's reply rather than being computed
 					// on the client.
@@ -285,10 +284,10 @@ public class RebirthUI : MonoBehaviour
 						// The leaderboard takes an integer score. Parse or convert failures are
 						// swallowed so the rest of the reset still runs, and a zero total is not
 						// reported.
-						long num = Convert.ToInt64(double.Parse(responseRebirth.totalAcquireMagi));
-						if (num != 0L)
+						long score = Convert.ToInt64(double.Parse(responseRebirth.totalAcquireMagi));
+						if (score != 0L)
 						{
-							Social.ReportScore(num, "LEADERBOARD_ID_PLACEHOLDER_1", delegate(bool success)
+							Social.ReportScore(score, "LEADERBOARD_ID_PLACEHOLDER_1", delegate(bool success)
 							{
 							});
 						}
@@ -377,8 +376,7 @@ public class RebirthUI : MonoBehaviour
 			}
 			else
 			{
-				string json = response.ScriptData.JSON;
-				ResponseRebirth responseRebirth = JsonUtility.FromJson<ResponseRebirth>(json);
+				ResponseRebirth responseRebirth = JsonUtility.FromJson<ResponseRebirth>(response.ScriptData.JSON);
 				UserDataAccessor.currentUser.feather = 0.0;
 				UserDataAccessor.currentUser.gold = 0.0;
 				UserDataAccessor.currentUser.currentStageValue = 1;
@@ -392,10 +390,10 @@ public class RebirthUI : MonoBehaviour
 				MonoSingleton<BattleManager>.Instance._battleUI.playModeUI.acquireMagi = magiValue;
 				try
 				{
-					long num = Convert.ToInt64(double.Parse(responseRebirth.totalAcquireMagi));
-					if (num != 0L)
+					long score = Convert.ToInt64(double.Parse(responseRebirth.totalAcquireMagi));
+					if (score != 0L)
 					{
-						Social.ReportScore(num, "LEADERBOARD_ID_PLACEHOLDER_2", delegate(bool success)
+						Social.ReportScore(score, "LEADERBOARD_ID_PLACEHOLDER_2", delegate(bool success)
 						{
 						});
 					}
