@@ -308,7 +308,7 @@ public class RebirthUI : MonoBehaviour
 					// in InitCoroutine then finishes the reset when the single non-looping play
 					// ends.
 					this.nodeAnimation.SetActive(true);
-					TrackEntry entry = this.anim.state.SetAnimation(0, "animation", false);
+					this.anim.state.SetAnimation(0, "animation", false);
 					MonoSingleton<SoundManager>.Instance.PlaySound(SoundType.Rebirth);
 					MonoSingleton<BattleManager>.Instance._battleUI.CheckAchievement();
 					MonoSingleton<BattleManager>.Instance._battleUI.ShowIndicator(false);
@@ -409,7 +409,7 @@ public class RebirthUI : MonoBehaviour
 				Singleton<GameConfigManager>.Instance.SaveCharacterSlot(true);
 				MonoSingleton<BattleManager>.Instance._battleUI.RemoveGoldBox();
 				this.nodeAnimation.SetActive(true);
-				TrackEntry entry = this.anim.state.SetAnimation(0, "animation", false);
+				this.anim.state.SetAnimation(0, "animation", false);
 				MonoSingleton<SoundManager>.Instance.PlaySound(SoundType.Rebirth);
 				MonoSingleton<BattleManager>.Instance._battleUI.CheckAchievement();
 				MonoSingleton<BattleManager>.Instance._battleUI.ShowIndicator(false);
@@ -472,7 +472,7 @@ public class RebirthUI : MonoBehaviour
 		this.nodeAnimation.SetActive(true);
 		yield return null;
 		Debug.Log("Init : " + this.init);
-		TrackEntry entry = this.anim.state.SetAnimation(0, "animation", false);
+		this.anim.state.SetAnimation(0, "animation", false);
 		yield break;
 	}
 
