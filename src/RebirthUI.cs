@@ -38,7 +38,7 @@ public class RebirthUI : MonoBehaviour
 		// Price of the next single wing level: PriceLv1 + PriceRatio * (wingLevel - 1). With
 		// PriceLv1 100, ratio 20 and wingLevel 3 this is 100 + 20*2 = 140. The ratio is truncated
 		// to int here, while the base is parsed as double.
-		this.textUpgradeMagi.text = TextSupport.ToFormatString(double.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("GodWingPriceLv1")) + (double)((int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("GodWingPriceRatio")) * (UserDataAccessor.currentUser.wingLevel - 1)));
+		this.textUpgradeMagi.text = TextSupport.ToFormatString(double.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("GodWingPriceLv1")) + (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("GodWingPriceRatio")) * (UserDataAccessor.currentUser.wingLevel - 1));
 		double price10 = 0.0;
 		// Sum of the next ten level prices, level by level. With PriceLv1 100, ratio 20 and
 		// wingLevel 3: 140 + 160 + ... + 320 = 2300. This must stay in step with the loops in
@@ -46,7 +46,7 @@ public class RebirthUI : MonoBehaviour
 		// charged.
 		for (int i = 0; i < 10; i++)
 		{
-			price10 += (double)((int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("GodWingPriceLv1")) + (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("GodWingPriceRatio")) * (UserDataAccessor.currentUser.wingLevel - 1 + i));
+			price10 += (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("GodWingPriceLv1")) + (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("GodWingPriceRatio")) * (UserDataAccessor.currentUser.wingLevel - 1 + i);
 		}
 		this.textUpgradeLv10.text = "Lv" + UserDataAccessor.currentUser.wingLevel;
 		this.textUpgradeMagi10.text = TextSupport.ToFormatString(price10);
@@ -55,9 +55,9 @@ public class RebirthUI : MonoBehaviour
 		this.textRelic.text = MonoSingleton<TextManager>.Instance.GetText("Ares_5") + "\n<color=yellow>" + this.GetRelicPurity() + "%</color>";
 		this.textPurity.text = MonoSingleton<TextManager>.Instance.GetText("Ares_12") + "\n<color=yellow>" + this.GetPurity() + "%</color>";
 		this.textFeatherCount.text = TextSupport.ToCommaString(this.GetFeather()) + " / " + TextSupport.ToCommaString((double)this.GetMaxFeather());
-		this.textPassiveMagi.text = "<color=cyan>" + TextSupport.ToCommaString((double)this.GetPassivePurity() * this.GetFeather() / 100.0) + "</color>";
-		this.textRelicMagi.text = "<color=cyan>" + TextSupport.ToCommaString((double)this.GetRelicPurity() * this.GetFeather() / 100.0) + "</color>";
-		this.textPurityMagi.text = "<color=cyan>" + TextSupport.ToCommaString((double)this.GetPurity() * this.GetFeather() / 100.0) + "</color>";
+		this.textPassiveMagi.text = "<color=cyan>" + TextSupport.ToCommaString(this.GetPassivePurity() * this.GetFeather() / 100.0) + "</color>";
+		this.textRelicMagi.text = "<color=cyan>" + TextSupport.ToCommaString(this.GetRelicPurity() * this.GetFeather() / 100.0) + "</color>";
+		this.textPurityMagi.text = "<color=cyan>" + TextSupport.ToCommaString(this.GetPurity() * this.GetFeather() / 100.0) + "</color>";
 		this.textExplain.text = MonoSingleton<TextManager>.Instance.GetText("Ares_153");
 		this.textExplain2.text = MonoSingleton<TextManager>.Instance.GetText("Ares_154");
 		this.textRebirth.text = MonoSingleton<TextManager>.Instance.GetText("Ares_87");
@@ -67,7 +67,7 @@ public class RebirthUI : MonoBehaviour
 		// Total gain shown is feather * (passive + relic + base purity) / 100, which is the sum of
 		// the three per-source lines above. For example, 1,000 feathers at 10% + 5% + 20% gives
 		// 350.
-		this.textGainMagi.text = TextSupport.ToCommaString(this.GetFeather() * (double)(this.GetPassivePurity() + this.GetRelicPurity() + this.GetPurity()) / 100.0);
+		this.textGainMagi.text = TextSupport.ToCommaString(this.GetFeather() * (this.GetPassivePurity() + this.GetRelicPurity() + this.GetPurity()) / 100.0);
 		int rebirthPrice = (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("RebirthPrice"));
 		this.textRebirthCash.text = TextSupport.ToCommaString((double)rebirthPrice);
 		// Rebirth is only offered once the current stage reaches the RebirthStage setting; below
@@ -149,7 +149,7 @@ public class RebirthUI : MonoBehaviour
 		double price = 0.0;
 		for (int i = 0; i < 10; i++)
 		{
-			price += (double)((int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("GodWingPriceLv1")) + (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("GodWingPriceRatio")) * (UserDataAccessor.currentUser.wingLevel - 1 + i));
+			price += (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("GodWingPriceLv1")) + (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("GodWingPriceRatio")) * (UserDataAccessor.currentUser.wingLevel - 1 + i);
 		}
 		if ((double)UserDataAccessor.currentUser.magi >= price)
 		{
@@ -169,7 +169,7 @@ public class RebirthUI : MonoBehaviour
 		double price = 0.0;
 		for (int i = 0; i < count; i++)
 		{
-			price += (double)((int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("GodWingPriceLv1")) + (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("GodWingPriceRatio")) * (UserDataAccessor.currentUser.wingLevel - 1 + i));
+			price += (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("GodWingPriceLv1")) + (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("GodWingPriceRatio")) * (UserDataAccessor.currentUser.wingLevel - 1 + i);
 		}
 		// Level and magi change locally before the server logs the event. An error reply only
 		// routes to HandleErrorCode and does not roll these values back.
