@@ -1308,7 +1308,7 @@ public class BattleUI : MonoBehaviour {
     {
         CharacterInfo slotInfo = UserDataAccessor.currentUser.GetCharacterInfo(id);
         CHARACTER_DATA addedData = MonoSingleton<DataManager>.Instance.GetCharacterData(slotInfo.dbNum);
-        int p_passiveLevel = MonoSingleton<BattleManager>.Instance.GetJobSkillLevel(addedData.job);
+        int prevPassiveLevel = MonoSingleton<BattleManager>.Instance.GetJobSkillLevel(addedData.job);
 
         bool Issame = false;
         for (int i = 0; i < UserDataAccessor.currentUser.squad.Length; i++)
@@ -1351,9 +1351,9 @@ public class BattleUI : MonoBehaviour {
                     UserDataAccessor.currentUser.squadAuto[i] = result.squadAuto[i];
                 }
                 _suqadUI.portraits[selectedSlotIndex - 1].SquadIn();
-                // p_passiveLevel was read before the change, so comparing it with the new job
+                // prevPassiveLevel was read before the change, so comparing it with the new job
                 // level shows the passive popup only when adding this hero raised it.
-                CheckPassiveLevel(addedData.job, p_passiveLevel);
+                CheckPassiveLevel(addedData.job, prevPassiveLevel);
                 OnBtnCharacter();
                 MonoSingleton<BattleManager>.Instance.SquadChange();
 
@@ -1402,7 +1402,7 @@ public class BattleUI : MonoBehaviour {
     {
         CharacterInfo slotInfo = UserDataAccessor.currentUser.GetCharacterInfo(selectedID);
         CHARACTER_DATA addedData = MonoSingleton<DataManager>.Instance.GetCharacterData(slotInfo.dbNum);
-        int p_passiveLevel = MonoSingleton<BattleManager>.Instance.GetJobSkillLevel(addedData.job);
+        int prevPassiveLevel = MonoSingleton<BattleManager>.Instance.GetJobSkillLevel(addedData.job);
         bool Issame = false;
         for (int i = 0; i < UserDataAccessor.currentUser.squad.Length; i++)
         {
@@ -1430,7 +1430,7 @@ public class BattleUI : MonoBehaviour {
             UserDataAccessor.currentUser.squadAuto[index - 1] = false;
             
             _suqadUI.portraits[index - 1].SquadIn();
-            CheckPassiveLevel(addedData.job, p_passiveLevel);
+            CheckPassiveLevel(addedData.job, prevPassiveLevel);
         }
 
         SquadChange();
