@@ -1310,7 +1310,7 @@ public class BattleUI : MonoBehaviour {
         CHARACTER_DATA addedData = MonoSingleton<DataManager>.Instance.GetCharacterData(slotInfo.dbNum);
         int prevPassiveLevel = MonoSingleton<BattleManager>.Instance.GetJobSkillLevel(addedData.job);
 
-        bool Issame = false;
+        bool isSameName = false;
         for (int i = 0; i < UserDataAccessor.currentUser.squad.Length; i++)
         {
             if (UserDataAccessor.currentUser.squad[i] != 0)
@@ -1321,13 +1321,13 @@ public class BattleUI : MonoBehaviour {
                     CHARACTER_DATA characterData = MonoSingleton<DataManager>.Instance.GetCharacterData(equippedInfo.dbNum);
                     if(characterData.name == addedData.name)
                     {
-                        Issame = true;
+                        isSameName = true;
                     }
                 }
             }
         }
 
-        if (Issame)
+        if (isSameName)
         {
             ShowToast(MonoSingleton<TextManager>.Instance.GetText("Ares_243"));// 동명의 용사는 한 명만 출전시킬 수 있습니다.
             return;
@@ -1403,7 +1403,7 @@ public class BattleUI : MonoBehaviour {
         CharacterInfo slotInfo = UserDataAccessor.currentUser.GetCharacterInfo(selectedID);
         CHARACTER_DATA addedData = MonoSingleton<DataManager>.Instance.GetCharacterData(slotInfo.dbNum);
         int prevPassiveLevel = MonoSingleton<BattleManager>.Instance.GetJobSkillLevel(addedData.job);
-        bool Issame = false;
+        bool isSameName = false;
         for (int i = 0; i < UserDataAccessor.currentUser.squad.Length; i++)
         {
             if (UserDataAccessor.currentUser.squad[i] != 0)
@@ -1414,13 +1414,13 @@ public class BattleUI : MonoBehaviour {
                     CHARACTER_DATA characterData = MonoSingleton<DataManager>.Instance.GetCharacterData(equippedInfo.dbNum);
                     if (characterData.name == addedData.name)
                     {
-                        Issame = true;
+                        isSameName = true;
                     }
                 }
             }
         }
 
-        if (Issame)
+        if (isSameName)
         {
             ShowToast(MonoSingleton<TextManager>.Instance.GetText("Ares_243"));// 동명의 용사는 한 명만 출전시킬 수 있습니다.
         }
