@@ -1306,8 +1306,8 @@ public class BattleUI : MonoBehaviour {
     /// </summary>
     public void OnSquadAdd(uint id)
     {
-        CharacterInfo slotInfo = UserDataAccessor.currentUser.GetCharacterInfo(id);
-        CHARACTER_DATA addedData = MonoSingleton<DataManager>.Instance.GetCharacterData(slotInfo.dbNum);
+        CharacterInfo addedInfo = UserDataAccessor.currentUser.GetCharacterInfo(id);
+        CHARACTER_DATA addedData = MonoSingleton<DataManager>.Instance.GetCharacterData(addedInfo.dbNum);
         int prevPassiveLevel = MonoSingleton<BattleManager>.Instance.GetJobSkillLevel(addedData.job);
 
         bool isSameName = false;
@@ -1400,8 +1400,8 @@ public class BattleUI : MonoBehaviour {
     /// </summary>
     public void OnSquadInsert(int index)
     {
-        CharacterInfo slotInfo = UserDataAccessor.currentUser.GetCharacterInfo(selectedID);
-        CHARACTER_DATA addedData = MonoSingleton<DataManager>.Instance.GetCharacterData(slotInfo.dbNum);
+        CharacterInfo addedInfo = UserDataAccessor.currentUser.GetCharacterInfo(selectedID);
+        CHARACTER_DATA addedData = MonoSingleton<DataManager>.Instance.GetCharacterData(addedInfo.dbNum);
         int prevPassiveLevel = MonoSingleton<BattleManager>.Instance.GetJobSkillLevel(addedData.job);
         bool isSameName = false;
         for (int i = 0; i < UserDataAccessor.currentUser.squad.Length; i++)
