@@ -1340,8 +1340,7 @@ public class BattleUI : MonoBehaviour {
         {
             if (!response.HasErrors)
             {
-                string jsonstr = response.ScriptData.JSON;
-                var result = JsonUtility.FromJson<ResponseSquadChange>(jsonstr);
+                var result = JsonUtility.FromJson<ResponseSquadChange>(response.ScriptData.JSON);
                 
                 // The server response replaces every squad slot and its auto flag, not only the
                 // changed slot, so local and server state end up the same.
