@@ -15,7 +15,7 @@ public class SkillDescriptionUI : MonoBehaviour {
     public CanvasGroup group;
 
     public readonly Vector3 startMonsterPos = new Vector3(-200f,-39f,0f);
-    public readonly Vector3 targeMonstertPos = new Vector3(131f, -39f, 0f);
+    public readonly Vector3 targetMonsterPos = new Vector3(131f, -39f, 0f);
     public readonly Vector3 startPos = new Vector3(463f, -442f, 0f);
     public readonly Vector3 targetPos = new Vector3(463f, -442f, 0f);
 
@@ -128,7 +128,7 @@ public class SkillDescriptionUI : MonoBehaviour {
             // Time is normalized, so the slide-in lasts 0.25s and Lerp reaches the target exactly
             // at 1.
             time += Time.deltaTime / 0.25f;
-            transform.localPosition = Vector3.Lerp(startMonsterPos, targeMonstertPos, time);
+            transform.localPosition = Vector3.Lerp(startMonsterPos, targetMonsterPos, time);
             if(time >= 1f) {
                 break;
             }
@@ -141,7 +141,7 @@ public class SkillDescriptionUI : MonoBehaviour {
             // Here time is in seconds: alpha fades over 3s, but Lerp clamps at 1, so the slide-out
             // finishes after 1s while the fade continues.
             group.alpha = 1 - (time / 3f);
-            transform.localPosition = Vector3.Lerp(targeMonstertPos, startMonsterPos, time);
+            transform.localPosition = Vector3.Lerp(targetMonsterPos, startMonsterPos, time);
             if(time >= 3f) {
                 gameObject.SetActive(false);
                 yield break;
