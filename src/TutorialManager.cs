@@ -156,14 +156,12 @@ public class TutorialManager : MonoBehaviour
             yield return new WaitForSeconds(2.0f);
             nodeCircle.gameObject.SetActive(true);
         }
-        string str = story;
         
         // At 0.01 s per character, an 80-character line takes at least 0.8 s, and longer when
         // frames run slower than that.
-        for (int i = 0; i < str.Length; i++)
+        for (int i = 0; i < story.Length; i++)
         {
-            char _char = str[i];
-            textDescription.text = textDescription.text + _char;
+            textDescription.text = textDescription.text + story[i];
             yield return new WaitForSeconds(0.01f);
         }
         dialogEnd = true;
