@@ -1899,18 +1899,18 @@ public class BattleUI : MonoBehaviour {
         }
     }
 
-    public void ShowGatchaResult(List<CharacterInfo> infoList, bool gameblelevelup)
+    public void ShowGatchaResult(List<CharacterInfo> infoList, bool gambleLevelUp)
     {
         MonoSingleton<SoundManager>.Instance.PlaySound(SoundType.GatchaResult);
         gatchaResultUI.gameObject.SetActive(true);
 
         if (infoList.Count == 1)
         {
-            gatchaResultUI.Initialize(infoList[0], gameblelevelup);
+            gatchaResultUI.Initialize(infoList[0], gambleLevelUp);
         }
         else
         {
-            gatchaResultUI.Initialize(infoList, gameblelevelup);        
+            gatchaResultUI.Initialize(infoList, gambleLevelUp);        
         }
 
         string s = string.Empty;
