@@ -1306,11 +1306,11 @@ public class BattleUI : MonoBehaviour {
     /// </summary>
     public void OnSquadAdd(uint id)
     {
-        CharacterInfo slotInfo = UserDataAccessor.currentUser.GetCharacterInfo(id);
-        CHARACTER_DATA addedData = MonoSingleton<DataManager>.Instance.GetCharacterData(slotInfo.dbNum);
-        int p_passiveLevel = MonoSingleton<BattleManager>.Instance.GetJobSkillLevel(addedData.job);
+        CharacterInfo addedInfo = UserDataAccessor.currentUser.GetCharacterInfo(id);
+        CHARACTER_DATA addedData = MonoSingleton<DataManager>.Instance.GetCharacterData(addedInfo.dbNum);
+        int prevPassiveLevel = MonoSingleton<BattleManager>.Instance.GetJobSkillLevel(addedData.job);
 
-        bool Issame = false;
+        bool isSameName = false;
         for (int i = 0; i < UserDataAccessor.currentUser.squad.Length; i++)
         {
             if (UserDataAccessor.currentUser.squad[i] != 0)
@@ -1321,13 +1321,13 @@ public class BattleUI : MonoBehaviour {
                     CHARACTER_DATA characterData = MonoSingleton<DataManager>.Instance.GetCharacterData(equippedInfo.dbNum);
                     if(characterData.name == addedData.name)
                     {
-                        Issame = true;
+                        isSameName = true;
                     }
                 }
             }
         }
 
-        if (Issame)
+        if (isSameName)
         {
             ShowToast(MonoSingleton<TextManager>.Instance.GetText("Ares_243"));// 동명의 용사는 한 명만 출전시킬 수 있습니다.
             return;
@@ -1340,8 +1340,7 @@ public class BattleUI : MonoBehaviour {
         {
             if (!response.HasErrors)
             {
-                string jsonstr = response.ScriptData.JSON;
-                var result = JsonUtility.FromJson<ResponseSquadChange>(jsonstr);
+                var result = JsonUtility.FromJson<ResponseSquadChange>(response.ScriptData.JSON);
                 
                 // The server response replaces every squad slot and its auto flag, not only the
                 // changed slot, so local and server state end up the same.
@@ -1351,9 +1350,9 @@ public class BattleUI : MonoBehaviour {
                     UserDataAccessor.currentUser.squadAuto[i] = result.squadAuto[i];
                 }
                 _suqadUI.portraits[selectedSlotIndex - 1].SquadIn();
-                // p_passiveLevel was read before the change, so comparing it with the new job
+                // prevPassiveLevel was read before the change, so comparing it with the new job
                 // level shows the passive popup only when adding this hero raised it.
-                CheckPassiveLevel(addedData.job, p_passiveLevel);
+                CheckPassiveLevel(addedData.job, prevPassiveLevel);
                 OnBtnCharacter();
                 MonoSingleton<BattleManager>.Instance.SquadChange();
 
@@ -1400,10 +1399,10 @@ public class BattleUI : MonoBehaviour {
     /// </summary>
     public void OnSquadInsert(int index)
     {
-        CharacterInfo slotInfo = UserDataAccessor.currentUser.GetCharacterInfo(selectedID);
-        CHARACTER_DATA addedData = MonoSingleton<DataManager>.Instance.GetCharacterData(slotInfo.dbNum);
-        int p_passiveLevel = MonoSingleton<BattleManager>.Instance.GetJobSkillLevel(addedData.job);
-        bool Issame = false;
+        CharacterInfo addedInfo = UserDataAccessor.currentUser.GetCharacterInfo(selectedID);
+        CHARACTER_DATA addedData = MonoSingleton<DataManager>.Instance.GetCharacterData(addedInfo.dbNum);
+        int prevPassiveLevel = MonoSingleton<BattleManager>.Instance.GetJobSkillLevel(addedData.job);
+        bool isSameName = false;
         for (int i = 0; i < UserDataAccessor.currentUser.squad.Length; i++)
         {
             if (UserDataAccessor.currentUser.squad[i] != 0)
@@ -1414,13 +1413,13 @@ public class BattleUI : MonoBehaviour {
                     CHARACTER_DATA characterData = MonoSingleton<DataManager>.Instance.GetCharacterData(equippedInfo.dbNum);
                     if (characterData.name == addedData.name)
                     {
-                        Issame = true;
+                        isSameName = true;
                     }
                 }
             }
         }
 
-        if (Issame)
+        if (isSameName)
         {
             ShowToast(MonoSingleton<TextManager>.Instance.GetText("Ares_243"));// 동명의 용사는 한 명만 출전시킬 수 있습니다.
         }
@@ -1430,7 +1429,7 @@ public class BattleUI : MonoBehaviour {
             UserDataAccessor.currentUser.squadAuto[index - 1] = false;
             
             _suqadUI.portraits[index - 1].SquadIn();
-            CheckPassiveLevel(addedData.job, p_passiveLevel);
+            CheckPassiveLevel(addedData.job, prevPassiveLevel);
         }
 
         SquadChange();
@@ -1900,18 +1899,18 @@ public class BattleUI : MonoBehaviour {
         }
     }
 
-    public void ShowGatchaResult(List<CharacterInfo> infoList, bool gameblelevelup)
+    public void ShowGatchaResult(List<CharacterInfo> infoList, bool gambleLevelUp)
     {
         MonoSingleton<SoundManager>.Instance.PlaySound(SoundType.GatchaResult);
         gatchaResultUI.gameObject.SetActive(true);
 
         if (infoList.Count == 1)
         {
-            gatchaResultUI.Initialize(infoList[0], gameblelevelup);
+            gatchaResultUI.Initialize(infoList[0], gambleLevelUp);
         }
         else
         {
-            gatchaResultUI.Initialize(infoList, gameblelevelup);        
+            gatchaResultUI.Initialize(infoList, gambleLevelUp);        
         }
 
         string s = string.Empty;

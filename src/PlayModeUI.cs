@@ -56,9 +56,9 @@ public class PlayModeUI : MonoBehaviour
         nodeNormal.gameObject.SetActive(true);
         btnBack.interactable = true;
         PLAY_MODE_DATA playData = MonoSingleton<DataManager>.Instance.GetPlayModeData(UserDataAccessor.currentUser.modeLevel);
-        // Progress is modeStage / stage as a float; the int cast on stage keeps the division in
-        // float because the numerator is already float.
-        gage.SetGageValue((float)UserDataAccessor.currentUser.modeStage / (int)playData.stage, UserDataAccessor.currentUser.modeStage + "/" + playData.stage);
+        // Progress is modeStage / stage as a float; the float cast on modeStage keeps the division
+        // from being an integer one.
+        gage.SetGageValue((float)UserDataAccessor.currentUser.modeStage / playData.stage, UserDataAccessor.currentUser.modeStage + "/" + playData.stage);
        
         // Buttons map to mode index i + 1; index 0 is never offered here.
         for(int i=0; i<nodeEnable.Length; ++i)
@@ -145,11 +145,10 @@ public class PlayModeUI : MonoBehaviour
             if (!response.HasErrors)
             {
                 request = false;
-                var scriptData = response.ScriptData.JSON;
-                ResponseModeSelect json = JsonUtility.FromJson<ResponseModeSelect>(scriptData);
+                ResponseModeSelect result = JsonUtility.FromJson<ResponseModeSelect>(response.ScriptData.JSON);
 
                 // Only the server-returned mode index is stored, not the tapped one.
-                UserDataAccessor.currentUser.modeIndex = json.modeIndex;
+                UserDataAccessor.currentUser.modeIndex = result.modeIndex;
                 UpdateUI();
                 MonoSingleton<BattleManager>.Instance.WaitSelectPlayModeEnd();
                 nodeInfo.gameObject.SetActive(false);

@@ -38,7 +38,7 @@ public class SummaryUI : MonoBehaviour
     /// Index into bufList of the buff whose toast is open; UpdateBuff reads it only while
     /// nodeBuffToast is active.
     /// </summary>
-    private int selecteBuffIndex = -1;
+    private int selectedBuffIndex = -1;
 
     public Button btnBuffPremium;
     public Button btnBuffVIP;
@@ -86,18 +86,18 @@ public class SummaryUI : MonoBehaviour
     /// </summary>
     public void OnBtnBuff(int buffListIndex)
     {
-        selecteBuffIndex = buffListIndex;
+        selectedBuffIndex = buffListIndex;
         SKILL_DATA skilldata = DataManager.Instance.GetSkillData(bufList[buffListIndex].bufData.skillDBnum);
         nodeBuffToast.gameObject.SetActive(true);
-        float xx = 0;
+        float adjustX = 0;
         // Icons at or left of world x 1.2 get the toast shifted 1.2 to the right so it is not
         // pushed off the left edge.
         if(bufList[buffListIndex].image.transform.position.x <= 1.2f)
         {
-            xx = 1.2f;
+            adjustX = 1.2f;
         }
         nodeBuffToastMove.transform.position = bufList[buffListIndex].image.transform.position +
-                                            new Vector3(xx, 0.3f, 0);
+                                            new Vector3(adjustX, 0.3f, 0);
         textBuffName.text = skilldata.name;
         textBuffDescription.text = skilldata.description;
         textRemainTime.text = string.Format(TextManager.Instance.GetText("Ares_159"),
@@ -113,11 +113,11 @@ public class SummaryUI : MonoBehaviour
         if(nodeBuffToast.gameObject.activeSelf)
         {
             textRemainTime.text = string.Format(TextManager.Instance.GetText("Ares_159"),
-                            (int)bufList[selecteBuffIndex].bufData.remainTime);
+                            (int)bufList[selectedBuffIndex].bufData.remainTime);
             // Closes the toast once its buff runs out so it never shows a zero or negative count.
-            if (bufList[selecteBuffIndex].bufData.remainTime <= 0)
+            if (bufList[selectedBuffIndex].bufData.remainTime <= 0)
             {
-                nodeBuffToast.gameObject.gameObject.SetActive(false);
+                nodeBuffToast.gameObject.SetActive(false);
             }
         }
 
