@@ -49,8 +49,8 @@ public class CharacterInfoDetailUI : MonoBehaviour
         imageGrade.sprite = ImageSupport.GetGradeSprite(info.grade);
         textSoulLevel.text = info.soulLevelValue.ToString();
 
-        // attackType 0 is shown with the AD icon and colour; any other value uses MD.
-        if ((int)data.attackType == 0)
+        // AD is shown with the AD icon and colour; any other attack type uses MD.
+        if (data.attackType == EAttackType.AD)
         {
             imageAD.gameObject.SetActive(true);
             imageMD.gameObject.SetActive(false);
