@@ -114,20 +114,20 @@ public class CharacterInfoDetailUI : MonoBehaviour
         {
             // A passive unlocks on whichever is higher, soul level or normal level, compared with
             // the P_SkillNLv threshold, where N is the passive's position counted from 1.
-            int value_ = Mathf.Max((int)info.soulLevelValue, (int)info.levelValue);
+            int level = Mathf.Max((int)info.soulLevelValue, (int)info.levelValue);
 
             if (data.passiveSkill[i] > 0)
             {
-                var item2 = SkillInfoItem.Create(data.passiveSkill[i], false, info);
-                item2.transform.SetParent(nodeSkillContent.transform);
-                item2.transform.localScale = Vector3.one;
-                item2.transform.localPosition = Vector3.zero;
+                var passiveItem = SkillInfoItem.Create(data.passiveSkill[i], false, info);
+                passiveItem.transform.SetParent(nodeSkillContent.transform);
+                passiveItem.transform.localScale = Vector3.one;
+                passiveItem.transform.localPosition = Vector3.zero;
 
                 int targetLv = (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("P_Skill" + (i + 1) + "Lv"));
 
-                if (value_ < targetLv)
+                if (level < targetLv)
                 {
-                    item2.Disable(targetLv);
+                    passiveItem.Disable(targetLv);
                 }
             }
         }
