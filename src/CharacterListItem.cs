@@ -160,15 +160,15 @@ public class CharacterListItem : MonoBehaviour
 	public void Initialize(uint characterID)
 	{
 		this.id = characterID;
-		this.info = (CharacterInfo)UserDataAccessor.currentUser.GetCharacterInfo(this.id);
+		this.info = UserDataAccessor.currentUser.GetCharacterInfo(this.id);
 		this.Refresh();
 		this.InitStat(null, null);
 		this.SetUIType(CharacterListItem.CharacterUIType.Normal);
 		// The lock icons and label are set here without comparing to the cached flag, so the first
 		// build always matches the stored value.
-		this.imageLock.gameObject.SetActive((bool)this.info.isLock);
-		this.imageUnlock.gameObject.SetActive(!(bool)this.info.isLock);
-		this.isLock = (bool)this.info.isLock;
+		this.imageLock.gameObject.SetActive(this.info.isLock);
+		this.imageUnlock.gameObject.SetActive(!this.info.isLock);
+		this.isLock = this.info.isLock;
 		if (this.isLock)
 		{
 			this.textLock.text = MonoSingleton<TextManager>.Instance.GetText("Ares_195");
@@ -186,12 +186,12 @@ public class CharacterListItem : MonoBehaviour
 	/// </summary>
 	public void Refresh()
 	{
-		this.info = (CharacterInfo)UserDataAccessor.currentUser.GetCharacterInfo(this.id);
+		this.info = UserDataAccessor.currentUser.GetCharacterInfo(this.id);
 		if (this.anim.gameObject.activeSelf)
 		{
 			this.anim.gameObject.SetActive(false);
 		}
-		CHARACTER_DATA characterData = MonoSingleton<DataManager>.Instance.GetCharacterData((int)this.info.dbNum);
+		CHARACTER_DATA characterData = MonoSingleton<DataManager>.Instance.GetCharacterData(this.info.dbNum);
 		if (UserDataAccessor.currentUser.IsCharacterEnter(this.id))
 		{
 			if (!this.nodeEnter.activeSelf)
@@ -222,9 +222,9 @@ public class CharacterListItem : MonoBehaviour
 			this.iconImageName = characterData.iconImage;
 			this.imageIcon.sprite = MonoSingleton<SpriteManager>.Instance.GetSprite("UI", characterData.iconImage, false);
 		}
-		if (this.upgrade != (int)this.info.upgrade)
+		if (this.upgrade != this.info.upgrade)
 		{
-			this.upgrade = (int)this.info.upgrade;
+			this.upgrade = this.info.upgrade;
 			this.textName.text = characterData.name + " +" + this.info.upgrade;
 		}
 		// Upgrade starts at 0, so a +0 hero would never pass the upgrade check above. This check
@@ -247,7 +247,7 @@ public class CharacterListItem : MonoBehaviour
 			this.nodeMagic.SetActive(true);
 			this.textName.color = Defines.COLOR_MD;
 		}
-		SKILL_DATA skillData = MonoSingleton<DataManager>.Instance.GetSkillData((int)this.info.activeSkill);
+		SKILL_DATA skillData = MonoSingleton<DataManager>.Instance.GetSkillData(this.info.activeSkill);
 		if (this.activeSkill != skillData.num)
 		{
 			this.imageSkillIcon.sprite = MonoSingleton<SpriteManager>.Instance.GetSprite("UI", skillData.iconImage, false);
@@ -274,11 +274,11 @@ public class CharacterListItem : MonoBehaviour
 			LEVEL_DATA levelData = MonoSingleton<DataManager>.Instance.GetLevelData((int)this.info.levelValue);
 			this.buttonText.text = TextSupport.ToFormatString(levelData.gold);
 		}
-		if (this.isLock != (bool)this.info.isLock)
+		if (this.isLock != this.info.isLock)
 		{
-			this.imageLock.gameObject.SetActive((bool)this.info.isLock);
-			this.imageUnlock.gameObject.SetActive(!(bool)this.info.isLock);
-			this.isLock = (bool)this.info.isLock;
+			this.imageLock.gameObject.SetActive(this.info.isLock);
+			this.imageUnlock.gameObject.SetActive(!this.info.isLock);
+			this.isLock = this.info.isLock;
 			if (this.isLock)
 			{
 				this.textLock.text = MonoSingleton<TextManager>.Instance.GetText("Ares_195");
@@ -653,7 +653,7 @@ public class CharacterListItem : MonoBehaviour
 			{
 				break;
 			}
-			CharacterListItem.tempAC += (double)levelData.gold;
+			CharacterListItem.tempAC += levelData.gold;
 			num++;
 		}
 		this.text10.text = TextSupport.ToFormatString(CharacterListItem.tempAC);
@@ -693,7 +693,7 @@ public class CharacterListItem : MonoBehaviour
 		{
 		case CharacterListItem.CharacterUIType.Normal:
 		{
-			this.info = (CharacterInfo)UserDataAccessor.currentUser.GetCharacterInfo(this.id);
+			this.info = UserDataAccessor.currentUser.GetCharacterInfo(this.id);
 			LEVEL_DATA levelData = MonoSingleton<DataManager>.Instance.GetLevelData((int)this.info.levelValue);
 			if (this.btnEnter.gameObject.activeSelf)
 			{
@@ -742,7 +742,7 @@ public class CharacterListItem : MonoBehaviour
 		{
 		case CharacterListItem.CharacterUIType.Normal:
 		{
-			this.info = (CharacterInfo)UserDataAccessor.currentUser.GetCharacterInfo(this.id);
+			this.info = UserDataAccessor.currentUser.GetCharacterInfo(this.id);
 			// This value is captured before the level changes. The passive check below compares it
 			// with the new value to find an unlock threshold that was just crossed.
 			int num = Mathf.Max((int)this.info.soulLevelValue, (int)this.info.levelValue);
@@ -787,7 +787,7 @@ public class CharacterListItem : MonoBehaviour
 				for (int i = 0; i < characterData.passiveSkill.Length; i++)
 				{
 					int num2 = Mathf.Max((int)this.info.soulLevelValue, (int)this.info.levelValue);
-					if ((long)characterData.passiveSkill[i] > 0L)
+					if (characterData.passiveSkill[i] > 0)
 					{
 						int num3 = (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("P_Skill" + (i + 1) + "Lv"));
 						if (num < num3 && num2 >= num3)
@@ -798,7 +798,7 @@ public class CharacterListItem : MonoBehaviour
 					}
 				}
 				this.ShowButton10();
-				new LogEventRequest().SetEventKey("gold_level_up").SetEventAttribute("characterID", (long)((ulong)this.id)).Send(delegate(LogEventResponse response)
+				new LogEventRequest().SetEventKey("gold_level_up").SetEventAttribute("characterID", (long)this.id).Send(delegate(LogEventResponse response)
 				{
 					if (!response.HasErrors)
 					{
@@ -860,7 +860,7 @@ public class CharacterListItem : MonoBehaviour
 	public void OnBtn10()
 	{
 		this.showTimer = 0f;
-		this.info = (CharacterInfo)UserDataAccessor.currentUser.GetCharacterInfo(this.id);
+		this.info = UserDataAccessor.currentUser.GetCharacterInfo(this.id);
 		int num = Mathf.Max((int)this.info.soulLevelValue, (int)this.info.levelValue);
 		LEVEL_DATA levelData = MonoSingleton<DataManager>.Instance.GetLevelData((int)this.info.levelValue);
 		if ((int)this.info.levelValue >= (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData(this.info.grade + "GuardianMaxLv")))
@@ -882,7 +882,7 @@ public class CharacterListItem : MonoBehaviour
 			{
 				break;
 			}
-			CharacterListItem.tempAC += (double)levelData2.gold;
+			CharacterListItem.tempAC += levelData2.gold;
 			num2++;
 		}
 		this.text10.text = TextSupport.ToFormatString(CharacterListItem.tempAC);
@@ -909,7 +909,7 @@ public class CharacterListItem : MonoBehaviour
 				for (int j = 0; j < characterData.passiveSkill.Length; j++)
 				{
 					int num3 = Mathf.Max((int)this.info.soulLevelValue, (int)this.info.levelValue);
-					if ((long)characterData.passiveSkill[j] > 0L)
+					if (characterData.passiveSkill[j] > 0)
 					{
 						int num4 = (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("P_Skill" + (j + 1) + "Lv"));
 						if (num < num4 && num3 >= num4)
@@ -919,7 +919,7 @@ public class CharacterListItem : MonoBehaviour
 						}
 					}
 				}
-				new LogEventRequest().SetEventKey("gold_level_up10").SetEventAttribute("characterID", (long)((ulong)this.id)).Send(delegate(LogEventResponse response)
+				new LogEventRequest().SetEventKey("gold_level_up10").SetEventAttribute("characterID", (long)this.id).Send(delegate(LogEventResponse response)
 				{
 					if (!response.HasErrors)
 					{
@@ -1079,15 +1079,15 @@ public class CharacterListItem : MonoBehaviour
 		{
 			return;
 		}
-		this.info.isLock = !(bool)this.info.isLock;
-		this.isLock = (bool)this.info.isLock;
-		this.imageLock.gameObject.SetActive((bool)this.info.isLock);
-		this.imageUnlock.gameObject.SetActive(!(bool)this.info.isLock);
+		this.info.isLock = !this.info.isLock;
+		this.isLock = this.info.isLock;
+		this.imageLock.gameObject.SetActive(this.info.isLock);
+		this.imageUnlock.gameObject.SetActive(!this.info.isLock);
 		if (!this.request)
 		{
 			this.request = true;
 			MonoSingleton<BattleManager>.Instance._battleUI.ShowIndicator(true);
-			new LogEventRequest().SetEventKey("character_lock").SetEventAttribute("characterID", (long)((ulong)this.id)).SetEventAttribute("lock", ((bool)this.info.isLock) ? 1 : 0).Send(delegate(LogEventResponse response)
+			new LogEventRequest().SetEventKey("character_lock").SetEventAttribute("characterID", (long)this.id).SetEventAttribute("lock", this.info.isLock ? 1 : 0).Send(delegate(LogEventResponse response)
 			{
 				if (!response.HasErrors)
 				{
@@ -1096,7 +1096,7 @@ public class CharacterListItem : MonoBehaviour
 					// The confirmed hero record from the server is loaded into the user data.
 					CharacterInfo result = JsonUtility.FromJson<ResponseCharacterLock>(json).Result;
 					result.Load();
-					if ((bool)this.info.isLock)
+					if (this.info.isLock)
 					{
 						this.textLock.text = MonoSingleton<TextManager>.Instance.GetText("Ares_195");
 					}
