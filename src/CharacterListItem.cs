@@ -641,7 +641,7 @@ public class CharacterListItem : MonoBehaviour
 	{
 		this.showTimer = 0f;
 		CharacterListItem.tempAC = 0.0;
-		int num = 0;
+		int levelCount = 0;
 		for (int i = 0; i < 10; i++)
 		{
 			LEVEL_DATA levelData = MonoSingleton<DataManager>.Instance.GetLevelData((int)this.info.levelValue + i);
@@ -654,7 +654,7 @@ public class CharacterListItem : MonoBehaviour
 				break;
 			}
 			CharacterListItem.tempAC += levelData.gold;
-			num++;
+			levelCount++;
 		}
 		this.text10.text = TextSupport.ToFormatString(CharacterListItem.tempAC);
 		if (CharacterListItem.tempAC <= UserDataAccessor.currentUser.gold)
@@ -745,7 +745,7 @@ public class CharacterListItem : MonoBehaviour
 			this.info = UserDataAccessor.currentUser.GetCharacterInfo(this.id);
 			// This value is captured before the level changes. The passive check below compares it
 			// with the new value to find an unlock threshold that was just crossed.
-			int num = Mathf.Max((int)this.info.soulLevelValue, (int)this.info.levelValue);
+			int prevLevel = Mathf.Max((int)this.info.soulLevelValue, (int)this.info.levelValue);
 			LEVEL_DATA levelData = MonoSingleton<DataManager>.Instance.GetLevelData((int)this.info.levelValue);
 			// Nothing happens at max level or when the user cannot afford the cost. No button
 			// sound plays in either case, because both paths return before the end of the method.
@@ -786,11 +786,11 @@ public class CharacterListItem : MonoBehaviour
 				// value of 0 or -1 (an empty cell) means there is no skill.
 				for (int i = 0; i < characterData.passiveSkill.Length; i++)
 				{
-					int num2 = Mathf.Max((int)this.info.soulLevelValue, (int)this.info.levelValue);
+					int currentLevel = Mathf.Max((int)this.info.soulLevelValue, (int)this.info.levelValue);
 					if (characterData.passiveSkill[i] > 0)
 					{
-						int num3 = (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("P_Skill" + (i + 1) + "Lv"));
-						if (num < num3 && num2 >= num3)
+						int unlockLevel = (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("P_Skill" + (i + 1) + "Lv"));
+						if (prevLevel < unlockLevel && currentLevel >= unlockLevel)
 						{
 							MonoSingleton<BattleManager>.Instance._battleUI.popupKnightPassiveOpen.SetPopup(this.info, characterData.passiveSkill[i]);
 							break;
@@ -861,16 +861,16 @@ public class CharacterListItem : MonoBehaviour
 	{
 		this.showTimer = 0f;
 		this.info = UserDataAccessor.currentUser.GetCharacterInfo(this.id);
-		int num = Mathf.Max((int)this.info.soulLevelValue, (int)this.info.levelValue);
+		int prevLevel = Mathf.Max((int)this.info.soulLevelValue, (int)this.info.levelValue);
 		LEVEL_DATA levelData = MonoSingleton<DataManager>.Instance.GetLevelData((int)this.info.levelValue);
 		if ((int)this.info.levelValue >= (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData(this.info.grade + "GuardianMaxLv")))
 		{
 			return;
 		}
 		// This repeats the ShowButton10 sum so that the amount charged matches the levels granted.
-		// num2 is the number of levels actually added.
+		// levelCount is the number of levels actually added.
 		CharacterListItem.tempAC = 0.0;
-		int num2 = 0;
+		int levelCount = 0;
 		for (int i = 0; i < 10; i++)
 		{
 			LEVEL_DATA levelData2 = MonoSingleton<DataManager>.Instance.GetLevelData((int)this.info.levelValue + i);
@@ -883,7 +883,7 @@ public class CharacterListItem : MonoBehaviour
 				break;
 			}
 			CharacterListItem.tempAC += levelData2.gold;
-			num2++;
+			levelCount++;
 		}
 		this.text10.text = TextSupport.ToFormatString(CharacterListItem.tempAC);
 		if (CharacterListItem.tempAC <= UserDataAccessor.currentUser.gold)
@@ -891,7 +891,7 @@ public class CharacterListItem : MonoBehaviour
 			if (!this.request)
 			{
 				// In this method the request flag is cleared only in the error callback.
-				this.info.levelValue = (ObscuredInt)((int)this.info.levelValue + num2);
+				this.info.levelValue = (ObscuredInt)((int)this.info.levelValue + levelCount);
 				UserData user = UserDataAccessor.currentUser;
 				user.gold = (ObscuredDouble)((double)user.gold - CharacterListItem.tempAC);
 				this.Initialize(this.id);
@@ -908,11 +908,11 @@ public class CharacterListItem : MonoBehaviour
 				CHARACTER_DATA characterData = MonoSingleton<DataManager>.Instance.GetCharacterData(this.info.dbNum);
 				for (int j = 0; j < characterData.passiveSkill.Length; j++)
 				{
-					int num3 = Mathf.Max((int)this.info.soulLevelValue, (int)this.info.levelValue);
+					int currentLevel = Mathf.Max((int)this.info.soulLevelValue, (int)this.info.levelValue);
 					if (characterData.passiveSkill[j] > 0)
 					{
-						int num4 = (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("P_Skill" + (j + 1) + "Lv"));
-						if (num < num4 && num3 >= num4)
+						int unlockLevel = (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("P_Skill" + (j + 1) + "Lv"));
+						if (prevLevel < unlockLevel && currentLevel >= unlockLevel)
 						{
 							MonoSingleton<BattleManager>.Instance._battleUI.popupKnightPassiveOpen.SetPopup(this.info, characterData.passiveSkill[j]);
 							break;
