@@ -128,29 +128,29 @@ public class CharacterPromotionUI : MonoBehaviour {
 		// These are snapshot IDs of the list items built on earlier visits. Each ID that is still
 		// in the roster is zeroed below, so a non-zero entry marks an item whose character was not
 		// matched.
-		uint[] array = new uint[characterList.Count];
+		uint[] listedIDs = new uint[characterList.Count];
 
 		for(int i = 0; i < characterList.Count; i++) {
-			array[i] = characterList[i].GetID();
+			listedIDs[i] = characterList[i].GetID();
 		}
 
 		for (int i = 0;i < UserDataAccessor.currentUser.characterList.Count;i++) {
 			CharacterInfo characterInfo = UserDataAccessor.currentUser.characterList[i];
 
-			bool isOccurNew = false;
+			bool isListed = false;
 			// A roster character that already has an item is not given a second one. Zeroing its
 			// slot records that the match was found.
-			for(int j = 0; j < array.Length; j++) {
-				if(array[j] == characterInfo.id) {
-					array[j] = 0;
-					isOccurNew = true;
+			for(int j = 0; j < listedIDs.Length; j++) {
+				if(listedIDs[j] == characterInfo.id) {
+					listedIDs[j] = 0;
+					isListed = true;
 					break;
 				}
 			}
 			// New items are created only for characters that are not the hero, not entered, and
 			// not locked. These rules must match the removal checks below, or items would be
 			// created and then destroyed in the same pass.
-			if (!isOccurNew) {
+			if (!isListed) {
 				if (characterInfo.id == characterID) continue;
 				if (!UserDataAccessor.currentUser.IsCharacterEnter(characterInfo.id) && !characterInfo.isLock)
 				{
@@ -173,7 +173,7 @@ public class CharacterPromotionUI : MonoBehaviour {
 
 			// An item whose character is no longer in the roster, for example one just consumed by
 			// a promotion, is destroyed here.
-			if (array.Length > i && array[i] != 0 && UserDataAccessor.currentUser.GetCharacterInfo(characterList[i].GetID()) == null) {
+			if (listedIDs.Length > i && listedIDs[i] != 0 && UserDataAccessor.currentUser.GetCharacterInfo(characterList[i].GetID()) == null) {
 				Destroy(characterList[i].gameObject);
 				characterList.RemoveAt(i);
 				continue;
@@ -303,9 +303,9 @@ public class CharacterPromotionUI : MonoBehaviour {
 
 			// This check runs before the new character is added. The last accepted pick can
 			// therefore push the total past expNeed, and the overflow is clamped in CalculateExp.
-			int tmpValue = CalculateExp();
+			int selectedExp = CalculateExp();
 
-			int value = Mathf.Min(tmpValue + (int)info.promotionExpValue, expNeed);
+			int value = Mathf.Min(selectedExp + (int)info.promotionExpValue, expNeed);
 			// A gauge that is already full refuses further picks. The bulk-select buttons pass
 			// showToast false so that one pass does not stack several toasts.
 			if (value >= expNeed)
@@ -356,18 +356,18 @@ public class CharacterPromotionUI : MonoBehaviour {
 		// Grade 6 is treated as the top grade, and no experience is counted toward it.
 		if (info.grade == 6) return 0;
 		for (int i = 0; i < selectedList.Count; i++) {
-			CharacterInfo info_ = UserDataAccessor.currentUser.GetCharacterInfo (selectedList [i]);
-			value += (int)float.Parse (MonoSingleton<DataManager>.Instance.GetGameScriptData(info_.grade + "GradeExpAdd"));
+			CharacterInfo selectedInfo = UserDataAccessor.currentUser.GetCharacterInfo (selectedList [i]);
+			value += (int)float.Parse (MonoSingleton<DataManager>.Instance.GetGameScriptData(selectedInfo.grade + "GradeExpAdd"));
 		}
 
 		int expNeed = (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData(info.grade + "GradeUpExp"));
 
-		int temp = (int)info.promotionExpValue;
+		int storedExp = (int)info.promotionExpValue;
 
 		// For example, with an expNeed of 100, a stored value of 30 and two picks worth 20 each,
 		// finalValue is 70. The gauge shows 0.7 and "70%". The percentage uses integer division,
 		// so it rounds down.
-		int finalValue = Mathf.Min(value + temp, expNeed);
+		int finalValue = Mathf.Min(value + storedExp, expNeed);
 
 		expGageUI.SetGageValue((float)finalValue / (float)expNeed, finalValue * 100 / expNeed + "%");
 
@@ -511,10 +511,10 @@ public class CharacterPromotionUI : MonoBehaviour {
 
 							CHARACTER_DATA charData = MonoSingleton<DataManager>.Instance.GetCharacterData(info.dbNum);
 							for (int i = 0; i < charData.passiveSkill.Length; i++) {
-								int cur = Mathf.Max ((int)info.soulLevelValue, (int)info.levelValue);
+								int currentLevel = Mathf.Max ((int)info.soulLevelValue, (int)info.levelValue);
 								if (charData.passiveSkill [i] > 0) {
-									int val = (int)float.Parse (MonoSingleton<DataManager>.Instance.GetGameScriptData ("P_Skill" + (i + 1) + "Lv"));
-									if (prevLevel < val && cur >= val) {
+									int unlockLevel = (int)float.Parse (MonoSingleton<DataManager>.Instance.GetGameScriptData ("P_Skill" + (i + 1) + "Lv"));
+									if (prevLevel < unlockLevel && currentLevel >= unlockLevel) {
 										Debug.Log ("OpenPromotion");
 
 										MonoSingleton<BattleManager>.Instance._battleUI.popupKnightPassiveOpen.SetPopup (info, charData.passiveSkill [i]);
@@ -649,13 +649,13 @@ public class CharacterPromotionUI : MonoBehaviour {
 
 					CHARACTER_DATA charData = MonoSingleton<DataManager>.Instance.GetCharacterData(info.dbNum);
 					for (int i = 0; i < charData.passiveSkill.Length; i++) {
-						int cur = Mathf.Max ((int)info.soulLevelValue, (int)info.levelValue);
+						int currentLevel = Mathf.Max ((int)info.soulLevelValue, (int)info.levelValue);
 						if (charData.passiveSkill [i] > 0) {
-							int val = (int)float.Parse (MonoSingleton<DataManager>.Instance.GetGameScriptData ("P_Skill" + (i + 1) + "Lv"));
+							int unlockLevel = (int)float.Parse (MonoSingleton<DataManager>.Instance.GetGameScriptData ("P_Skill" + (i + 1) + "Lv"));
 							// A popup appears only when a threshold lies between the old and new
 							// level. For example, with a threshold of 10, a prevLevel of 8 and a
-							// cur of 12, the popup shows. With a prevLevel of 10 it does not.
-							if (prevLevel < val && cur >= val) {
+							// currentLevel of 12, the popup shows. With a prevLevel of 10 it does not.
+							if (prevLevel < unlockLevel && currentLevel >= unlockLevel) {
 								Debug.Log ("OpenPromotion");
 
 								MonoSingleton<BattleManager>.Instance._battleUI.popupKnightPassiveOpen.SetPopup (info, charData.passiveSkill [i]);
