@@ -369,7 +369,7 @@ public class CharacterPromotionUI : MonoBehaviour {
 		// so it rounds down.
 		int finalValue = Mathf.Min(value + storedExp, expNeed);
 
-		expGageUI.SetGageValue((float)finalValue / (float)expNeed, finalValue * 100 / expNeed + "%");
+		expGageUI.SetGageValue((float)finalValue / expNeed, finalValue * 100 / expNeed + "%");
 
 		// The stone count turns red when fewer stones are held than the current grade requires.
 		if (GetPromotionItemCount() < GetPromotionItemNeed())
