@@ -392,11 +392,10 @@ public class CharacterUpgradeUI : MonoBehaviour
     {
         CharacterInfo characterInfo = UserDataAccessor.currentUser.GetCharacterInfo(characterID);
 
-        int current = (int)System.Single.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData(characterInfo.grade + "KnightUpPrice"));
+        int price = (int)System.Single.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData(characterInfo.grade + "KnightUpPrice"));
         float mult = System.Single.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("KnightUpPriceMult"));
 
-        var count = current * selectedList.Count;
-        return count;
+        return price * selectedList.Count;
     }
 
     /// <summary>
@@ -489,10 +488,10 @@ public class CharacterUpgradeUI : MonoBehaviour
                 // Server state replaces local state: inventory, equipment and the target hero are
                 // overwritten from the response.
                 string jsonStr = response.ScriptData.JSON;
-                var json2 = JsonUtility.FromJson<ResponseCharacterUpgrade>(jsonStr);
+                var result = JsonUtility.FromJson<ResponseCharacterUpgrade>(jsonStr);
 
-                UserDataAccessor.currentUser.inventory = json2.inventory;
-                UserDataAccessor.currentUser.equipmentList = json2.equipmentList;
+                UserDataAccessor.currentUser.inventory = result.inventory;
+                UserDataAccessor.currentUser.equipmentList = result.equipmentList;
                 for (int i = 0; i < UserDataAccessor.currentUser.equipmentList.Count; ++i)
                 {
                     UserDataAccessor.currentUser.equipmentList[i].Load();
@@ -502,7 +501,7 @@ public class CharacterUpgradeUI : MonoBehaviour
                 {
                     if (UserDataAccessor.currentUser.characterList[i].id == info.id)
                     {
-                        UserDataAccessor.currentUser.characterList[i].CopyValue(json2.characterInfo);
+                        UserDataAccessor.currentUser.characterList[i].CopyValue(result.characterInfo);
                         UserDataAccessor.currentUser.characterList[i].Load();
                         // info now points at the updated roster entry, so the later level
                         // comparison uses post-upgrade values.
@@ -536,7 +535,7 @@ public class CharacterUpgradeUI : MonoBehaviour
                     UserDataAccessor.currentUser.RemoveCharacter(characterInfo);
                 }
 
-                if (json2.success == true)
+                if (result.success == true)
                 {
                     MonoSingleton<SoundManager>.Instance.PlaySound(SoundType.GatchaResult);
                     MonoSingleton<BattleManager>.Instance._battleUI.RefreshCharacterList(info.id);
