@@ -21,8 +21,8 @@ public class EquipmentItem : MonoBehaviour
 
 	public static EquipmentItem Create( EquipmentInfo info, CALLBACK_EQUIPMENT callback_ )
 	{
-		var character = GameObject.Instantiate( MonoSingleton<ResourceLoader>.Instance.LoadPrefab("EquipmentItem") );
-		var item = character.GetComponent<EquipmentItem>();
+		var itemObject = GameObject.Instantiate( MonoSingleton<ResourceLoader>.Instance.LoadPrefab("EquipmentItem") );
+		var item = itemObject.GetComponent<EquipmentItem>();
 
 		item.Initialize( info, callback_ );
 
@@ -33,7 +33,7 @@ public class EquipmentItem : MonoBehaviour
 	{		
 		callback = callback_;
 
-		id = (uint)info.id;
+		id = info.id;
 
 		EQUIPMENT_DATA data = MonoSingleton<DataManager>.Instance.GetEquipmentData((int)info.dbnumValue);
 
