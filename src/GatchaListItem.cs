@@ -216,7 +216,7 @@ public class GatchaListItem : MonoBehaviour
 	/// </summary>
 	TimeSpan GetRemainTime(long time)
 	{
-		DateTime temp = new DateTime (time);
+		DateTime freeTime = new DateTime (time);
 		int addSeconds = 0;
 		if (isElite) {
             // The config value is parsed as a float and then cut to an int, so "3600.9" gives 3600
@@ -226,10 +226,9 @@ public class GatchaListItem : MonoBehaviour
             addSeconds = (int)float.Parse(DataManager.Instance.GetGameScriptData("FreeTime_Nomal_Knight"));
         }
 
-		temp = temp.AddSeconds (addSeconds);
+		freeTime = freeTime.AddSeconds (addSeconds);
 
-		TimeSpan remainTS = TimeSupport.GetTimeSpan (TimeManager.Instance.GetTime (), temp);
-		return remainTS;
+		return TimeSupport.GetTimeSpan (TimeManager.Instance.GetTime (), freeTime);
 	}
 
 	#region event
