@@ -374,12 +374,12 @@ public class GatchaListItem : MonoBehaviour
 
 	/// <summary>
 	/// With an active tutorial it picks only among characters of this grade whose name the user
-	/// does not own yet. If the user owns them all, tempList is empty and indexing it throws.
+	/// does not own yet. If the user owns them all, unownedList is empty and indexing it throws.
 	/// </summary>
 	public CharacterInfo AddCharacter(int grade)
 	{
 		List<CHARACTER_DATA> list = DataManager.Instance.GetCharacterList (grade);
-		List<int> tempList = new List<int>();
+		List<int> unownedList = new List<int>();
 		if (DataManager.Instance.ExistTutorial (UserDataAccessor.currentUser.tutorialIndex))
 		{
 			for (int i = list.Count - 1; i >= 0; --i) {
@@ -392,20 +392,18 @@ public class GatchaListItem : MonoBehaviour
 					}
 				}
 				if (isExist == false) {
-					tempList.Add (list [i].num);
+					unownedList.Add (list [i].num);
 				}
 			}
 
 			// Random.Range with ints excludes the upper bound, so the pick is always a valid index
 			// when the list is not empty.
-			int randomPick = UnityEngine.Random.Range (0, tempList.Count);
-			CharacterInfo info = UserDataAccessor.currentUser.AcquireCharacter (tempList[randomPick]);
-			return info;
+			int randomPick = UnityEngine.Random.Range (0, unownedList.Count);
+			return UserDataAccessor.currentUser.AcquireCharacter (unownedList[randomPick]);
 		} else
 		{
 			int randomPick = UnityEngine.Random.Range (0, list.Count);
-			CharacterInfo info = UserDataAccessor.currentUser.AcquireCharacter (list[randomPick].num);
-			return info;
+			return UserDataAccessor.currentUser.AcquireCharacter (list[randomPick].num);
 		}
 
 	}
