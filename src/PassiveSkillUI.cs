@@ -59,19 +59,19 @@ public class PassiveSkillUI : MonoBehaviour {
                 switch (data.job) 
 				{
 				case EJob.Tanker:
-					textInfoName [i].text = MonoSingleton<TextManager>.Instance.GetText("Ares_70") + " " + (int)level;
+					textInfoName [i].text = MonoSingleton<TextManager>.Instance.GetText("Ares_70") + " " + level;
 					break;
 				case EJob.Warrior:
-                        textInfoName [i].text = MonoSingleton<TextManager>.Instance.GetText("Ares_71") + " " + (int)level;
+                        textInfoName [i].text = MonoSingleton<TextManager>.Instance.GetText("Ares_71") + " " + level;
                     break;
 				case EJob.Mage:
-                        textInfoName [i].text = MonoSingleton<TextManager>.Instance.GetText("Ares_72") + " " + (int)level;
+                        textInfoName [i].text = MonoSingleton<TextManager>.Instance.GetText("Ares_72") + " " + level;
                     break;
 				case EJob.Ranger:
-				    textInfoName[i].text = MonoSingleton<TextManager>.Instance.GetText("Ares_73") + " " + (int)level;
+				    textInfoName[i].text = MonoSingleton<TextManager>.Instance.GetText("Ares_73") + " " + level;
 				        break;
 				case EJob.Priest:
-						textInfoName [i].text = MonoSingleton<TextManager>.Instance.GetText("Ares_74") + " " + (int)level;
+						textInfoName [i].text = MonoSingleton<TextManager>.Instance.GetText("Ares_74") + " " + level;
 					break;
 				}
 			} 
@@ -86,19 +86,19 @@ public class PassiveSkillUI : MonoBehaviour {
                 switch (data.job) 
 				{
 				case EJob.Tanker:
-					textInfoName [i].text = MonoSingleton<TextManager>.Instance.GetText("Ares_70") + " " + (int)0;
+					textInfoName [i].text = MonoSingleton<TextManager>.Instance.GetText("Ares_70") + " " + 0;
 					break;
 				case EJob.Warrior:
-                        textInfoName [i].text = MonoSingleton<TextManager>.Instance.GetText("Ares_71") + " " + (int)0;
+                        textInfoName [i].text = MonoSingleton<TextManager>.Instance.GetText("Ares_71") + " " + 0;
                     break;
 				case EJob.Mage:
-                        textInfoName [i].text = MonoSingleton<TextManager>.Instance.GetText("Ares_72") + " " + (int)0;
+                        textInfoName [i].text = MonoSingleton<TextManager>.Instance.GetText("Ares_72") + " " + 0;
                     break;
 				case EJob.Ranger:
-						textInfoName [i].text = MonoSingleton<TextManager>.Instance.GetText("Ares_73") + " " + (int)0;
+						textInfoName [i].text = MonoSingleton<TextManager>.Instance.GetText("Ares_73") + " " + 0;
 					break;
 				case EJob.Priest:
-						textInfoName [i].text = MonoSingleton<TextManager>.Instance.GetText("Ares_74") + " " + (int)0;
+						textInfoName [i].text = MonoSingleton<TextManager>.Instance.GetText("Ares_74") + " " + 0;
 					break;
 				}
 			}
@@ -159,8 +159,8 @@ public class PassiveSkillUI : MonoBehaviour {
         // Gold percent sums purchase buff, squad passive, player gold rate and relic bonus; each
         // part is truncated to int before adding, so fractions are dropped.
         int gold = (int)(MonoSingleton<BattleManager>.Instance.GetPurchaseBuffValue("GoldUp") + stat.GetValue(ESkillTarget.Squad, ESkillStat.GoldDrop) + MonoSingleton<BattleManager>.Instance.playerData.GetGoldRate())
-            + (int)(stat2.GetValue(ESkillTarget.Squad, ESkillStat.GoldDrop));
-        gold += (int)stat.GetValue(ESkillTarget.Self, ESkillStat.GoldDrop);
+            + stat2.GetValue(ESkillTarget.Squad, ESkillStat.GoldDrop);
+        gold += stat.GetValue(ESkillTarget.Self, ESkillStat.GoldDrop);
         // A nonzero start time is treated as an active gold buff, adding the shop item's count as
         // percent.
         if (UserDataAccessor.currentUser.goldBufStartTimeValue != 0)
@@ -179,7 +179,7 @@ public class PassiveSkillUI : MonoBehaviour {
         if (DataCalculator.Common.GetFeatherLevel() > 0)
         {
             GOD_WING_PSKILL_DATA data = MonoSingleton<DataManager>.Instance.GetGodWingPSkillData(DataCalculator.Common.GetFeatherLevel());
-            magi += (int)data.value;
+            magi += data.value;
         }
         // Magi total mixes the Self passive stat with the Squad relic stat, unlike gold which
         // takes both targets from passives.
