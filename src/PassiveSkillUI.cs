@@ -153,14 +153,14 @@ public class PassiveSkillUI : MonoBehaviour {
         textGold.text = MonoSingleton<TextManager>.Instance.GetText("Ares_84");
         textMagi.text = MonoSingleton<TextManager>.Instance.GetText("Ares_85");
 
-        var stat = DataCalculator.Common.GetTotalPassiveSkillStat();
-        var stat2 = DataCalculator.Common.GetTotalRelicSkillStat();
+        var passiveStat = DataCalculator.Common.GetTotalPassiveSkillStat();
+        var relicStat = DataCalculator.Common.GetTotalRelicSkillStat();
 
         // Gold percent sums purchase buff, squad passive, player gold rate and relic bonus; each
         // part is truncated to int before adding, so fractions are dropped.
-        int gold = (int)(MonoSingleton<BattleManager>.Instance.GetPurchaseBuffValue("GoldUp") + stat.GetValue(ESkillTarget.Squad, ESkillStat.GoldDrop) + MonoSingleton<BattleManager>.Instance.playerData.GetGoldRate())
-            + stat2.GetValue(ESkillTarget.Squad, ESkillStat.GoldDrop);
-        gold += stat.GetValue(ESkillTarget.Self, ESkillStat.GoldDrop);
+        int gold = (int)(MonoSingleton<BattleManager>.Instance.GetPurchaseBuffValue("GoldUp") + passiveStat.GetValue(ESkillTarget.Squad, ESkillStat.GoldDrop) + MonoSingleton<BattleManager>.Instance.playerData.GetGoldRate())
+            + relicStat.GetValue(ESkillTarget.Squad, ESkillStat.GoldDrop);
+        gold += passiveStat.GetValue(ESkillTarget.Self, ESkillStat.GoldDrop);
         // A nonzero start time is treated as an active gold buff, adding the shop item's count as
         // percent.
         if (UserDataAccessor.currentUser.goldBufStartTimeValue != 0)
@@ -183,7 +183,7 @@ public class PassiveSkillUI : MonoBehaviour {
         }
         // Magi total mixes the Self passive stat with the Squad relic stat, unlike gold which
         // takes both targets from passives.
-        float magiTotal = magi + stat.GetValue(ESkillTarget.Self, ESkillStat.Magi) + stat2.GetValue(ESkillTarget.Squad, ESkillStat.Magi);
+        float magiTotal = magi + passiveStat.GetValue(ESkillTarget.Self, ESkillStat.Magi) + relicStat.GetValue(ESkillTarget.Squad, ESkillStat.Magi);
         if (modeData.type == ESkillStat.Magi)
         {
             magiTotal += modeData.value + modeData.ratio * (UserDataAccessor.currentUser.modeLevel - 1);
