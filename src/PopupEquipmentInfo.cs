@@ -210,18 +210,18 @@ public class PopupEquipmentInfo : MonoBehaviour
                 {
                     request = false;
 
-                    string data_ = response.ScriptData.JSON;
+                    string json = response.ScriptData.JSON;
 
-                    ResponseCharacterEquip response_ = JsonUtility.FromJson<ResponseCharacterEquip>(data_);
+                    ResponseCharacterEquip result = JsonUtility.FromJson<ResponseCharacterEquip>(json);
 
                     // Load runs on the deserialized data before it is copied into the live
                     // character, so the copied values are the loaded ones.
-                    response_.characterInfo.Load();
+                    result.characterInfo.Load();
 
-                    UserDataAccessor.currentUser.GetCharacterInfo(characterID).CopyValue(response_.characterInfo);
+                    UserDataAccessor.currentUser.GetCharacterInfo(characterID).CopyValue(result.characterInfo);
                     // The whole equipment list is replaced by the server's list and then each
                     // entry is loaded.
-                    UserDataAccessor.currentUser.equipmentList = response_.equipmentList;
+                    UserDataAccessor.currentUser.equipmentList = result.equipmentList;
 
                     for (int i = 0; i < UserDataAccessor.currentUser.equipmentList.Count; i++)
                     {

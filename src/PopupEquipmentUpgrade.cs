@@ -343,11 +343,11 @@ public class PopupEquipmentUpgrade : MonoBehaviour
                     {
                         request = false;
 
-                        string data_ = response.ScriptData.JSON;
+                        string json = response.ScriptData.JSON;
 
-                        ResponseCharacterEquipUpgrade response_ = JsonUtility.FromJson<ResponseCharacterEquipUpgrade>(data_);
+                        ResponseCharacterEquipUpgrade result = JsonUtility.FromJson<ResponseCharacterEquipUpgrade>(json);
 
-                        if (response_.success)
+                        if (result.success)
                         {
                             textResultFailDescription.gameObject.SetActive(false);
                             // Increments the old local object so the result shows the new level.
@@ -365,7 +365,7 @@ public class PopupEquipmentUpgrade : MonoBehaviour
                             // The fail description is shown only when the server reports the item
                             // was destroyed.
                             textResultFailDescription.gameObject.SetActive(false);
-                            if (response_.destroy)
+                            if (result.destroy)
                                 textResultFailDescription.gameObject.SetActive(true);
 
                             SetResultInfo(info);
@@ -373,13 +373,13 @@ public class PopupEquipmentUpgrade : MonoBehaviour
 
                         // The response may carry no character, for example when the item is not
                         // equipped, so the character copy is skipped.
-                        if (response_.characterInfo != null && UserDataAccessor.currentUser.GetCharacterInfo(response_.characterInfo.id) != null)
+                        if (result.characterInfo != null && UserDataAccessor.currentUser.GetCharacterInfo(result.characterInfo.id) != null)
                         {
-                            response_.characterInfo.Load();
-                            UserDataAccessor.currentUser.GetCharacterInfo(response_.characterInfo.id).CopyValue(response_.characterInfo);
+                            result.characterInfo.Load();
+                            UserDataAccessor.currentUser.GetCharacterInfo(result.characterInfo.id).CopyValue(result.characterInfo);
                         }
 
-                        UserDataAccessor.currentUser.equipmentList = response_.equipmentList;
+                        UserDataAccessor.currentUser.equipmentList = result.equipmentList;
 
                         for (int i = 0; i < UserDataAccessor.currentUser.equipmentList.Count; i++)
                         {
@@ -388,11 +388,11 @@ public class PopupEquipmentUpgrade : MonoBehaviour
 
                         // Cash and the stone item come from the server response rather than being
                         // deducted locally.
-                        UserDataAccessor.currentUser.cashValue = (ObscuredInt)response_.cash;
+                        UserDataAccessor.currentUser.cashValue = (ObscuredInt)result.cash;
                         // GetItemByID is not null-checked here; the stone item has to be present
                         // in local data.
-                        Item item = UserDataAccessor.currentUser.GetItemByID(response_.item.itemID);
-                        item.CopyValue(response_.item);
+                        Item item = UserDataAccessor.currentUser.GetItemByID(result.item.itemID);
+                        item.CopyValue(result.item);
 
                         MonoSingleton<BattleManager>.Instance._battleUI.ShowIndicator(false);
 
