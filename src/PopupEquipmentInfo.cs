@@ -248,7 +248,7 @@ public class PopupEquipmentInfo : MonoBehaviour
 
                     if (response.Errors.GetString("error") != string.Empty)
                     {
-                        foreach (KeyValuePair<string, object> keyValuePair in (IDictionary<string, object>)response.Errors.BaseData)
+                        foreach (KeyValuePair<string, object> keyValuePair in response.Errors.BaseData)
                         {
                             Debug.Log(string.Format("{0} : {1}", keyValuePair.Key, keyValuePair.Value));
                             if (keyValuePair.Key == "error")
