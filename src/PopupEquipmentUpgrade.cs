@@ -297,16 +297,16 @@ public class PopupEquipmentUpgrade : MonoBehaviour
 
         int preventLevel = (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("E_Break"));
 
-        int itemCount = 0;
+        int preventPrice = 0;
 
-        // itemCount here is the protection price in cash, not a stone count. It is nonzero only
+        // The protection is paid in cash. Its price is nonzero only
         // from E_Break up to +8.
         if (info.upgradeValue >= 9)
-            itemCount = 0;
+            preventPrice = 0;
         else if (info.upgradeValue >= preventLevel)
-            itemCount = (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("E_Up" + info.upgradeValue + "_Shield"));
+            preventPrice = (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("E_Up" + info.upgradeValue + "_Shield"));
         else
-            itemCount = 0;
+            preventPrice = 0;
 
         if (GetUpgradeItemCount() <= 0)
         {
@@ -316,7 +316,7 @@ public class PopupEquipmentUpgrade : MonoBehaviour
         {
             MonoSingleton<BattleManager>.Instance.ShowToast(MonoSingleton<TextManager>.Instance.GetText("Ares_308"), 2f);
         }
-        else if (togglePrevent.isOn && (int)UserDataAccessor.currentUser.cashValue < itemCount)
+        else if (togglePrevent.isOn && (int)UserDataAccessor.currentUser.cashValue < preventPrice)
         {
             MonoSingleton<BattleManager>.Instance.ShowToast(MonoSingleton<TextManager>.Instance.GetText("Ares_304"), 2f);
         }
