@@ -47,7 +47,7 @@ public class RelicListItem : MonoBehaviour {
     /// </summary>
     public static RelicListItem Create (Relic relic, PopupRelicReset resetPopup_) {
         GameObject originRelicItemObj = MonoSingleton<ResourceLoader>.Instance.LoadPrefab( "RelicListItem" );
-        GameObject relicItemObj = GameObject.Instantiate( originRelicItemObj ) as GameObject;
+        GameObject relicItemObj = GameObject.Instantiate( originRelicItemObj );
 
         RelicListItem relicItem = relicItemObj.GetComponent<RelicListItem>();
         relicItem.Initialize( relic, resetPopup_ );
