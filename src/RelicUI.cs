@@ -142,7 +142,7 @@ public class RelicUI : MonoBehaviour {
         int userGambleNum = UserDataAccessor.currentUser.relicList.Count;
         RELIC_GAMBLE_DATA gambleData = MonoSingleton<DataManager>.Instance.GetRelicGambleData( userGambleNum );
 
-        List<int> potionNum = new List<int>();
+        List<int> undrawnRelics = new List<int>();
         for( int i = relicList.Count - 1; i >= 0; i-- ) {
             bool existRelic = false;
             for( int j = 0; j < UserDataAccessor.currentUser.relicList.Count; j++ ) {
@@ -153,10 +153,10 @@ public class RelicUI : MonoBehaviour {
             }
 
             if( !existRelic )
-                potionNum.Add( relicList[ i ].num );
+                undrawnRelics.Add( relicList[ i ].num );
         }
 
-        if( potionNum.Count == 0 ) {
+        if( undrawnRelics.Count == 0 ) {
             MonoSingleton<BattleManager>.Instance.ShowToast( MonoSingleton<TextManager>.Instance.GetText( "Ares_205" ), 2f );
             return;
         }
@@ -192,15 +192,15 @@ public class RelicUI : MonoBehaviour {
                     for( int i = 0; i < UserDataAccessor.currentUser.relicList.Count; i++ ) {
                         UserDataAccessor.currentUser.relicList[i].Load();
                         if( UserDataAccessor.currentUser.relicList[ i ].dbNum == result.relic.dbNum ) {
-                            RelicListItem relicItem = RelicListItem.Create( UserDataAccessor.currentUser.relicList[ i ], resetPopup );
-                            relicItem.transform.SetParent( nodeScroll.transform );
-                            relicItem.transform.SetAsFirstSibling();
-                            relicItem.transform.localPosition = Vector3.zero;
-                            relicItem.transform.localScale = Vector3.one;
-                            relicItem.EnableReset( enableReset );
-                            relicItem.SetGamebleAnimation();
+                            RelicListItem item = RelicListItem.Create( UserDataAccessor.currentUser.relicList[ i ], resetPopup );
+                            item.transform.SetParent( nodeScroll.transform );
+                            item.transform.SetAsFirstSibling();
+                            item.transform.localPosition = Vector3.zero;
+                            item.transform.localScale = Vector3.one;
+                            item.EnableReset( enableReset );
+                            item.SetGamebleAnimation();
 
-                            this.relicItem.Add( relicItem );
+                            this.relicItem.Add( item );
 
                             nodeEmpty.gameObject.SetActive( false );
 
