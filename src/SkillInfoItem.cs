@@ -37,7 +37,7 @@ public class SkillInfoItem : MonoBehaviour {
             textName.text = data.name;
 
             // 거머리 스킬일 경우 값 계산 보여주기
-            if(data.skillID == 14)
+            if(data.skillID == (int)ESkillID.Spirit)
             {
                 if(data.skillLevel == 1)
                 {
