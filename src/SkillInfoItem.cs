@@ -64,9 +64,8 @@ public class SkillInfoItem : MonoBehaviour {
         }
         else {
             PASSIVE_DATA data = DataManager.Instance.GetPassiveData(skillDBNum);
-            // Passive ccNum is cast to int before both the check and the lookup.
-            if ((int)data.ccNum != -1) {
-                CC_DATA ccData = DataManager.Instance.GetCCData((int)data.ccNum);
+            if (data.ccNum != -1) {
+                CC_DATA ccData = DataManager.Instance.GetCCData(data.ccNum);
                 textCCDescription.gameObject.SetActive(true);
                 textCCDescription.text = ccData.description;
             } else {
