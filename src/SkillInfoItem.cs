@@ -16,8 +16,8 @@ public class SkillInfoItem : MonoBehaviour {
     public Text textRequireLevel;
 
     public static SkillInfoItem Create(int skillDBNum,  bool isActiveSkill, CharacterInfo info) {
-        GameObject prefab = Instantiate(ResourceLoader.Instance.LoadPrefab("SkillInfoItem"));
-        SkillInfoItem script = prefab.GetComponent<SkillInfoItem>();
+        GameObject itemObject = Instantiate(ResourceLoader.Instance.LoadPrefab("SkillInfoItem"));
+        SkillInfoItem script = itemObject.GetComponent<SkillInfoItem>();
         script.Initialize(skillDBNum, isActiveSkill, info);
         return script;
     }
