@@ -16,8 +16,8 @@ public class SkillInfoItem : MonoBehaviour {
     public Text textRequireLevel;
 
     public static SkillInfoItem Create(int skillDBNum,  bool isActiveSkill, CharacterInfo info) {
-        GameObject prefab = Instantiate(ResourceLoader.Instance.LoadPrefab("SkillInfoItem"));
-        SkillInfoItem script = prefab.GetComponent<SkillInfoItem>();
+        GameObject itemObject = Instantiate(ResourceLoader.Instance.LoadPrefab("SkillInfoItem"));
+        SkillInfoItem script = itemObject.GetComponent<SkillInfoItem>();
         script.Initialize(skillDBNum, isActiveSkill, info);
         return script;
     }
@@ -37,7 +37,7 @@ public class SkillInfoItem : MonoBehaviour {
             textName.text = data.name;
 
             // 거머리 스킬일 경우 값 계산 보여주기
-            if(data.skillID == 14)
+            if(data.skillID == (int)ESkillID.Spirit)
             {
                 if(data.skillLevel == 1)
                 {
@@ -64,9 +64,8 @@ public class SkillInfoItem : MonoBehaviour {
         }
         else {
             PASSIVE_DATA data = DataManager.Instance.GetPassiveData(skillDBNum);
-            // Passive ccNum is cast to int before both the check and the lookup.
-            if ((int)data.ccNum != -1) {
-                CC_DATA ccData = DataManager.Instance.GetCCData((int)data.ccNum);
+            if (data.ccNum != -1) {
+                CC_DATA ccData = DataManager.Instance.GetCCData(data.ccNum);
                 textCCDescription.gameObject.SetActive(true);
                 textCCDescription.text = ccData.description;
             } else {
