@@ -437,36 +437,36 @@ public class OptionUI : MonoBehaviour
                 UserDataAccessor.currentUser.normalTicketValue += (int)data.count;
                 // Tickets are credited twice: once to the ticket counter and once as an inventory
                 // item looked up by its data key.
-                ITEM_DATA itemData = MonoSingleton<DataManager>.Instance.GetItemData("Ticket1");
-                Item item3 = new Item();
-                item3.itemDBNum = itemData.num;
-                item3.count = (int)data.count;
-                UserDataAccessor.currentUser.AcquireItem(item3);
+                ITEM_DATA normalTicketData = MonoSingleton<DataManager>.Instance.GetItemData("Ticket1");
+                Item normalTicketItem = new Item();
+                normalTicketItem.itemDBNum = normalTicketData.num;
+                normalTicketItem.count = (int)data.count;
+                UserDataAccessor.currentUser.AcquireItem(normalTicketItem);
                 break;
             case ShopCostType.EliteTicket:
                 nodeRewardEliteTicket.SetActive(true);
                 UserDataAccessor.currentUser.eliteTicketValue += (int)data.count;
-                ITEM_DATA itemData2 = MonoSingleton<DataManager>.Instance.GetItemData("Ticket2");
-                Item item4 = new Item();
-                item4.itemDBNum = itemData2.num;
-                item4.count = (int)data.count;
-                UserDataAccessor.currentUser.AcquireItem(item4);
+                ITEM_DATA eliteTicketData = MonoSingleton<DataManager>.Instance.GetItemData("Ticket2");
+                Item eliteTicketItem = new Item();
+                eliteTicketItem.itemDBNum = eliteTicketData.num;
+                eliteTicketItem.count = (int)data.count;
+                UserDataAccessor.currentUser.AcquireItem(eliteTicketItem);
                 break;
             case ShopCostType.UpgradeStone:
                 nodeRewardUpStone.SetActive(true);
-                ITEM_DATA itemData4 = MonoSingleton<DataManager>.Instance.GetItemData("UpStone");
-                Item item5 = new Item();
-                item5.itemDBNum = itemData4.num;
-                item5.count = (int)data.count;
-                UserDataAccessor.currentUser.AcquireItem(item5);
+                ITEM_DATA upStoneData = MonoSingleton<DataManager>.Instance.GetItemData("UpStone");
+                Item upStoneItem = new Item();
+                upStoneItem.itemDBNum = upStoneData.num;
+                upStoneItem.count = (int)data.count;
+                UserDataAccessor.currentUser.AcquireItem(upStoneItem);
                 break;
             case ShopCostType.PromotionStone:
                 nodeRewardGradeStone.SetActive(true);
-                ITEM_DATA itemData3 = MonoSingleton<DataManager>.Instance.GetItemData("GradeStone");
-                Item item6 = new Item();
-                item6.itemDBNum = itemData3.num;
-                item6.count = (int)data.count;
-                UserDataAccessor.currentUser.AcquireItem(item6);
+                ITEM_DATA gradeStoneData = MonoSingleton<DataManager>.Instance.GetItemData("GradeStone");
+                Item gradeStoneItem = new Item();
+                gradeStoneItem.itemDBNum = gradeStoneData.num;
+                gradeStoneItem.count = (int)data.count;
+                UserDataAccessor.currentUser.AcquireItem(gradeStoneItem);
                 break;
             // Gold rewards are added to the gold balance.
             case ShopCostType.Gold:
@@ -525,38 +525,38 @@ public class OptionUI : MonoBehaviour
                 nodeRewardNormalTicket.SetActive(true);
                 UserDataAccessor.currentUser.normalTicketValue += (int)count;
 
-                ITEM_DATA itemData = MonoSingleton<DataManager>.Instance.GetItemData("Ticket1");
-                Item item3 = new Item();
-                item3.itemDBNum = itemData.num;
-                item3.count = (int)count;
-                UserDataAccessor.currentUser.AcquireItem(item3);
+                ITEM_DATA normalTicketData = MonoSingleton<DataManager>.Instance.GetItemData("Ticket1");
+                Item normalTicketItem = new Item();
+                normalTicketItem.itemDBNum = normalTicketData.num;
+                normalTicketItem.count = (int)count;
+                UserDataAccessor.currentUser.AcquireItem(normalTicketItem);
 
                 break;
             case ShopCostType.EliteTicket:
                 nodeRewardEliteTicket.SetActive(true);
                 UserDataAccessor.currentUser.eliteTicketValue += (int)count;
 
-                ITEM_DATA itemData2 = MonoSingleton<DataManager>.Instance.GetItemData("Ticket2");
-                Item item4 = new Item();
-                item4.itemDBNum = itemData2.num;
-                item4.count = (int)count;
-                UserDataAccessor.currentUser.AcquireItem(item4);
+                ITEM_DATA eliteTicketData = MonoSingleton<DataManager>.Instance.GetItemData("Ticket2");
+                Item eliteTicketItem = new Item();
+                eliteTicketItem.itemDBNum = eliteTicketData.num;
+                eliteTicketItem.count = (int)count;
+                UserDataAccessor.currentUser.AcquireItem(eliteTicketItem);
                 break;
             case ShopCostType.UpgradeStone:
                 nodeRewardUpStone.SetActive(true);
-                ITEM_DATA itemData4 = MonoSingleton<DataManager>.Instance.GetItemData("UpStone");
-                Item item5 = new Item();
-                item5.itemDBNum = itemData4.num;
-                item5.count = (int)count;
-                UserDataAccessor.currentUser.AcquireItem(item5);
+                ITEM_DATA upStoneData = MonoSingleton<DataManager>.Instance.GetItemData("UpStone");
+                Item upStoneItem = new Item();
+                upStoneItem.itemDBNum = upStoneData.num;
+                upStoneItem.count = (int)count;
+                UserDataAccessor.currentUser.AcquireItem(upStoneItem);
                 break;
             case ShopCostType.PromotionStone:
                 nodeRewardGradeStone.SetActive(true);
-                ITEM_DATA itemData3 = MonoSingleton<DataManager>.Instance.GetItemData("GradeStone");
-                Item item6 = new Item();
-                item6.itemDBNum = itemData3.num;
-                item6.count = (int)count;
-                UserDataAccessor.currentUser.AcquireItem(item6);
+                ITEM_DATA gradeStoneData = MonoSingleton<DataManager>.Instance.GetItemData("GradeStone");
+                Item gradeStoneItem = new Item();
+                gradeStoneItem.itemDBNum = gradeStoneData.num;
+                gradeStoneItem.count = (int)count;
+                UserDataAccessor.currentUser.AcquireItem(gradeStoneItem);
                 break;
             case ShopCostType.Gold:
                 UserDataAccessor.currentUser.gold += count;
