@@ -56,38 +56,38 @@ public class RewardReceivePopup : MonoBehaviour {
                 nodeRewardNormalTicket.SetActive( true );
                 UserDataAccessor.currentUser.normalTicketValue += rewardCount;
 
-                ITEM_DATA itemData = MonoSingleton<DataManager>.Instance.GetItemData( "Ticket1" );
-                Item item = new Item();
-                item.itemDBNum = itemData.num;
-                item.count = rewardCount;
-                UserDataAccessor.currentUser.AcquireItem( item );
+                ITEM_DATA normalTicketData = MonoSingleton<DataManager>.Instance.GetItemData( "Ticket1" );
+                Item normalTicketItem = new Item();
+                normalTicketItem.itemDBNum = normalTicketData.num;
+                normalTicketItem.count = rewardCount;
+                UserDataAccessor.currentUser.AcquireItem( normalTicketItem );
                 break;
             case ShopCostType.EliteTicket:
                 nodeRewardEliteTicket.SetActive( true );
                 UserDataAccessor.currentUser.eliteTicketValue += rewardCount;
 
-                ITEM_DATA itemData2 = MonoSingleton<DataManager>.Instance.GetItemData( "Ticket2" );
-                Item item2 = new Item();
-                item2.itemDBNum = itemData2.num;
-                item2.count = rewardCount;
-                UserDataAccessor.currentUser.AcquireItem( item2 );
+                ITEM_DATA eliteTicketData = MonoSingleton<DataManager>.Instance.GetItemData( "Ticket2" );
+                Item eliteTicketItem = new Item();
+                eliteTicketItem.itemDBNum = eliteTicketData.num;
+                eliteTicketItem.count = rewardCount;
+                UserDataAccessor.currentUser.AcquireItem( eliteTicketItem );
                 break;
             case ShopCostType.UpgradeStone:
                 nodeRewardUpStone.SetActive( true );
 
-                ITEM_DATA itemData3 = MonoSingleton<DataManager>.Instance.GetItemData( "UpStone" );
-                Item item3 = new Item();
-                item3.itemDBNum = itemData3.num;
-                item3.count = rewardCount;
-                UserDataAccessor.currentUser.AcquireItem( item3 );
+                ITEM_DATA upStoneData = MonoSingleton<DataManager>.Instance.GetItemData( "UpStone" );
+                Item upStoneItem = new Item();
+                upStoneItem.itemDBNum = upStoneData.num;
+                upStoneItem.count = rewardCount;
+                UserDataAccessor.currentUser.AcquireItem( upStoneItem );
                 break;
             case ShopCostType.PromotionStone:
                 nodeRewardGradeStone.SetActive( true );
-                ITEM_DATA itemData4 = MonoSingleton<DataManager>.Instance.GetItemData( "GradeStone" );
-                Item item4 = new Item();
-                item4.itemDBNum = itemData4.num;
-                item4.count = rewardCount;
-                UserDataAccessor.currentUser.AcquireItem( item4 );
+                ITEM_DATA gradeStoneData = MonoSingleton<DataManager>.Instance.GetItemData( "GradeStone" );
+                Item gradeStoneItem = new Item();
+                gradeStoneItem.itemDBNum = gradeStoneData.num;
+                gradeStoneItem.count = rewardCount;
+                UserDataAccessor.currentUser.AcquireItem( gradeStoneItem );
                 break;
             case ShopCostType.Gold:
                 UserDataAccessor.currentUser.gold += rewardCount;
