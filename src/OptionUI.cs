@@ -681,19 +681,19 @@ public class OptionUI : MonoBehaviour
         PlayFabClientAPI.GetUserInventory(request, InventorySuccess, InventoryFail);
     }
 
-    void CatalogFail(PlayFabError obj)
+    void CatalogFail(PlayFabError error)
     {
         textCouponDescription.text = MonoSingleton<TextManager>.Instance.GetText("Ares_117");
         nodeLoading.gameObject.SetActive(false);
     }
 
-    void InventoryFail(PlayFabError obj)
+    void InventoryFail(PlayFabError error)
     {
     }
 
-    void InventorySuccess(GetUserInventoryResult obj)
+    void InventorySuccess(GetUserInventoryResult result)
     {
-        inventory = obj.Inventory;
+        inventory = result.Inventory;
     }
 
     /// <summary>
@@ -757,17 +757,17 @@ public class OptionUI : MonoBehaviour
     /// This compares only against the first catalog item's version. An empty catalog counts as a
     /// rejected coupon.
     /// </summary>
-    void CatalogSuccess(GetCatalogItemsResult obj)
+    void CatalogSuccess(GetCatalogItemsResult result)
     {
-        if (obj.Catalog.Count > 0)
+        if (result.Catalog.Count > 0)
         {
             bool existCoupon = false;
 
             for (int i = 0; i < inventory.Count; i++)
             {
-                if (inventory[i].CatalogVersion == obj.Catalog[0].CatalogVersion)
+                if (inventory[i].CatalogVersion == result.Catalog[0].CatalogVersion)
                 {
-                    COUPON_DATA data = MonoSingleton<DataManager>.Instance.GetCouponData(int.Parse(obj.Catalog[0].CatalogVersion));
+                    COUPON_DATA data = MonoSingleton<DataManager>.Instance.GetCouponData(int.Parse(result.Catalog[0].CatalogVersion));
                     if (data.serverCoupon == true)
                     {
                         existCoupon = true;
@@ -782,7 +782,7 @@ public class OptionUI : MonoBehaviour
             }
             else
             {
-                var request = new RedeemCouponRequest { CatalogVersion = obj.Catalog[0].CatalogVersion, CouponCode = couponCode };
+                var request = new RedeemCouponRequest { CatalogVersion = result.Catalog[0].CatalogVersion, CouponCode = couponCode };
                 PlayFabClientAPI.RedeemCoupon(request, LogSuccess, LogFailure);
             }
         }
@@ -799,9 +799,9 @@ public class OptionUI : MonoBehaviour
     /// An invalid code ends the search. Any other error moves on to the next catalog, so a code
     /// valid in a later catalog can still redeem.
     /// </summary>
-    private void LogFailure(PlayFabError obj)
+    private void LogFailure(PlayFabError error)
     {
-        if (obj.Error == PlayFabErrorCode.InvalidCouponCode)
+        if (error.Error == PlayFabErrorCode.InvalidCouponCode)
         {
             nodeLoading.gameObject.SetActive(false);
             textCouponDescription.text = MonoSingleton<TextManager>.Instance.GetText("Ares_117");
@@ -810,16 +810,16 @@ public class OptionUI : MonoBehaviour
         }
         else
         {
-            Debug.Log("CouponFail Already Use or Invalid Coupon " + obj.HttpCode);
+            Debug.Log("CouponFail Already Use or Invalid Coupon " + error.HttpCode);
             catalogIndex++;
             UseCoupon(couponCode);
         }
     }
 
-    private void LogSuccess(RedeemCouponResult obj)
+    private void LogSuccess(RedeemCouponResult result)
     {
         GetInventory();
-        Debug.Log("Success" + obj.CustomData);
+        Debug.Log("Success" + result.CustomData);
         nodeLoading.gameObject.SetActive(false);
         // catalogIndex still points at the catalog that accepted the code, so the reward shown is
         // read from that row.
