@@ -61,16 +61,14 @@ public class ShopRewardPopup : MonoBehaviour
 			case ShopCostType.Ruby:
 				{
 					nodeRewardRuby.SetActive(true);
-					UserData userDataCash = UserDataAccessor.currentUser;
-					userDataCash.cashValue += rewardCount;
+					UserDataAccessor.currentUser.cashValue += rewardCount;
 				}
 				break;
 			case ShopCostType.Magi:
 				{
 					nodeRewardmagi.gameObject.SetActive(true);
 					textCouponRewardCount.text = TextSupport.ToCommaString(rewardCount);
-					UserData userDataCash = UserDataAccessor.currentUser;
-					userDataCash.magi += rewardCount;
+					UserDataAccessor.currentUser.magi += rewardCount;
 				}
 				break;
 			// Tickets raise both the ticket counter and the matching inventory item by the same
@@ -78,8 +76,7 @@ public class ShopRewardPopup : MonoBehaviour
 			case ShopCostType.NormalTicket:
 				{
 					nodeRewardNormalTicket.SetActive(true);
-					var userData = UserDataAccessor.currentUser;
-					userData.normalTicketValue += rewardCount;
+					UserDataAccessor.currentUser.normalTicketValue += rewardCount;
 					var item = MonoSingleton<DataManager>.Instance.GetItemData("Ticket1");
 
 					var acquire = new Item();
@@ -90,8 +87,7 @@ public class ShopRewardPopup : MonoBehaviour
 			case ShopCostType.EliteTicket:
 				{
 					nodeRewardEliteTicket.SetActive(true);
-					var userData = UserDataAccessor.currentUser;
-					userData.eliteTicketValue += rewardCount;
+					UserDataAccessor.currentUser.eliteTicketValue += rewardCount;
 					var item = MonoSingleton<DataManager>.Instance.GetItemData("Ticket2");
 
 					var acquire = new Item();
@@ -122,16 +118,14 @@ public class ShopRewardPopup : MonoBehaviour
 				break;
             case ShopCostType.Gold:
             {
-                UserData userData = UserDataAccessor.currentUser;
-                userData.gold += rewardCount;
+                UserDataAccessor.currentUser.gold += rewardCount;
             }
                 break;
             case ShopCostType.None:
 				break;
 			case ShopCostType.Soul:
 				nodeRewardsoul.gameObject.SetActive(true);
-				UserData userDataSoul = UserDataAccessor.currentUser;
-				userDataSoul.feather += rewardCount;
+				UserDataAccessor.currentUser.feather += rewardCount;
 				break;
 		}
 
