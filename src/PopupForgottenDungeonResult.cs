@@ -72,15 +72,13 @@ public class PopupForgottenDungeonResult : MonoBehaviour
             nodePoint.gameObject.SetActive(false);
         }
 
-        UserData user = UserDataAccessor.currentUser;
         // The grant happens here, before the floor advance and save below, so the save includes
         // it.
-        user.relicPieceValue = user.relicPieceValue + relicPiece;
+        UserDataAccessor.currentUser.relicPieceValue += relicPiece;
         textRelicPiece.text = relicPiece.ToCommaString();
 
 
-        UserData user2 = UserDataAccessor.currentUser;
-        user2.relicPointValue = user2.relicPointValue + point;
+        UserDataAccessor.currentUser.relicPointValue += point;
 
         //최고층 이상이면 업데이트
         if((int)UserDataAccessor.currentUser.forgottenDungeonInfo.maxFloorValue < (int)UserDataAccessor.currentUser.forgottenDungeonInfo.currentFloorValue)
