@@ -78,7 +78,7 @@ public class RaidUI : MonoBehaviour
         this.textRadarLevel.text = radarInfo.radarLevel.ToString();
         
         // Progress toward the next radar level, e.g. 30 of 120 exp gives 0.25 and the label "25%".
-        float ratio = (float)radarInfo.radarExp / (float)(int)radarData.exp;
+        float ratio = (float)radarInfo.radarExp / radarData.exp;
         this.radarExpGage.SetGageValue(ratio, (int)(ratio * 100) + "%");
 
         this.textDescription1.text = MonoSingleton<TextManager>.Instance.GetText("Ares_34");
