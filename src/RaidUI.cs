@@ -177,9 +177,9 @@ public class RaidUI : MonoBehaviour
 
         if (radarInfo.raidStartTime > 0)
         {
-            TimeSpan timeSpan2 = TimeSupport.GetTimeSpan(new DateTime(radarInfo.raidStartTime), TimeManager.Instance.GetTime());
+            TimeSpan elapsed = TimeSupport.GetTimeSpan(new DateTime(radarInfo.raidStartTime), TimeManager.Instance.GetTime());
 
-            this.textRaidStartTime.text = MonoSingleton<TextManager>.Instance.GetText("Ares_32") + string.Format("({0:00}h:{1:00}m:{2:00}s)", timeSpan2.Hours, timeSpan2.Minutes, timeSpan2.Seconds);
+            this.textRaidStartTime.text = MonoSingleton<TextManager>.Instance.GetText("Ares_32") + string.Format("({0:00}h:{1:00}m:{2:00}s)", elapsed.Hours, elapsed.Minutes, elapsed.Seconds);
 
             int findCount = 0;
             for(int i = 0; i < radarInfo.raidBoss.Length; i++)
@@ -202,7 +202,7 @@ public class RaidUI : MonoBehaviour
 
         if (radarInfo.raidStartTime > 0)
         {
-            bool check = false;
+            bool bossDue = false;
             for(int i = 0; i < radarInfo.raidBoss.Length; i++)
             {
                 if(radarInfo.raidBoss[i] != -1)
@@ -216,13 +216,13 @@ public class RaidUI : MonoBehaviour
 
                 if (timeSpan.TotalSeconds >= raidBossTime)
                 {
-                    check = true;
+                    bossDue = true;
                 }
             }
 
             // Keeps firing every frame until the server fills the slot; the request flag stops
             // repeat sends while one is pending.
-            if(check)
+            if(bossDue)
             {
                  RaidUpdateRequest();
             }
