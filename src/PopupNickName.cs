@@ -68,7 +68,7 @@ public class PopupNickName : MonoBehaviour {
                 else
                 {
                     Debug.Log("Error Saving Player Data...");
-                    bool check = false;
+                    bool messageSet = false;
                     if (response.Errors.GetString("error") != string.Empty)
                     {
                         foreach (KeyValuePair<string, object> pair in response.Errors.BaseData)
@@ -79,12 +79,12 @@ public class PopupNickName : MonoBehaviour {
                             // the generic one below.
                             if (int.Parse(pair.Value.ToString()) == 5)
                             {
-                                check = true;
+                                messageSet = true;
                                 textDescription.text = MonoSingleton<TextManager>.Instance.GetText("Ares_147");
                             }
                         }
                     }
-                    if (!check)
+                    if (!messageSet)
                     {
                         textDescription.text = MonoSingleton<TextManager>.Instance.GetText("Ares_149");
                     }
