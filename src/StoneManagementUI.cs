@@ -158,7 +158,7 @@ public class StoneManagementUI : MonoBehaviour
                 float stoneTime = float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("StoneTime"));
                 // Rate per second: a stone of count 600 with StoneTime 3600 yields about 0.1667
                 // magi per second.
-                float x = info.count / stoneTime;
+                float magiRatio = info.count / stoneTime;
 
                 System.TimeSpan timeSpan = TimeSupport.GetTimeSpan(new System.DateTime(info.startTime),TimeManager.Instance.GetTime());
 
@@ -170,7 +170,7 @@ public class StoneManagementUI : MonoBehaviour
                     double elapsedSecond = timeSpan.TotalSeconds - info.elapsedSecond;
 
                     int time = (int)elapsedSecond;
-                    int magiAmount = (int)(time * x);
+                    int magiAmount = (int)(time * magiRatio);
                     if(time >= 1 && magiAmount >= 1)
                     {
                         // The estimate is capped at the stone's remaining currentCount, so a stone
@@ -676,7 +676,7 @@ public class StoneSlotItem : MonoBehaviour
 		if(info.slotIndex != -1)
 		{
             float stoneTime = float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("StoneTime"));
-            float x = info.count / stoneTime;
+            float magiRatio = info.count / stoneTime;
 
             System.TimeSpan timeSpan = TimeSupport.GetTimeSpan(new System.DateTime(info.startTime),TimeManager.Instance.GetTime());
 
@@ -685,7 +685,7 @@ public class StoneSlotItem : MonoBehaviour
                 double elapsed = timeSpan.TotalSeconds - info.elapsedSecond;
 
                 int time = (int)elapsed;
-                int magiAmount = (int)(time * x);
+                int magiAmount = (int)(time * magiRatio);
                 if(time >= 1 && magiAmount >= 1)
                 {
                     elapsedSecond += magiAmount;
