@@ -671,7 +671,7 @@ public class StoneSlotItem : MonoBehaviour
 			return;
 		}
 
-		double elapsedSecond = 0;
+		double producedMagi = 0;
 
 		if(info.slotIndex != -1)
 		{
@@ -688,7 +688,7 @@ public class StoneSlotItem : MonoBehaviour
                 int magiAmount = (int)(time * magiRatio);
                 if(time >= 1 && magiAmount >= 1)
                 {
-                    elapsedSecond += magiAmount;
+                    producedMagi += magiAmount;
                 }
 
                 // Once the full StoneTime has passed, the slot empties itself on the next frame.
@@ -702,9 +702,9 @@ public class StoneSlotItem : MonoBehaviour
 
 		// Remaining amount: count minus the newly produced amount minus what was already taken
 		// (count - currentCount).
-		textCount.text = TextSupport.ToCommaString(info.count - elapsedSecond - (info.count - info.currentCount));
+		textCount.text = TextSupport.ToCommaString(info.count - producedMagi - (info.count - info.currentCount));
 
-		textGage.text = ((info.count - elapsedSecond) / info.count) * 100d + "%";
+		textGage.text = ((info.count - producedMagi) / info.count) * 100d + "%";
 
 		// CalculateTime overwrites the percentage set just above, so the gauge text ends up as the
 		// mm:ss countdown.
