@@ -37,7 +37,7 @@ public class RaidCharacterListItem : MonoBehaviour
 
     static public RaidCharacterListItem Create(uint characterID)
     {
-        GameObject go = GameObject.Instantiate(MonoSingleton<ResourceLoader>.Instance.LoadPrefab("RaidCharacterListItem")) as GameObject;
+        GameObject go = GameObject.Instantiate(MonoSingleton<ResourceLoader>.Instance.LoadPrefab("RaidCharacterListItem"));
         RaidCharacterListItem item = go.GetComponent<RaidCharacterListItem>();
         item.Initialize(characterID);
         return item;
