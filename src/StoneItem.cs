@@ -20,8 +20,8 @@ public class StoneItem : MonoBehaviour {
     StoneInfo info;
 
     public static StoneItem Create(StoneInfo info, CALLBACK_SELECT_STONE callback_) {
-        GameObject prefab = Instantiate(ResourceLoader.Instance.LoadPrefab("StoneItem"));
-        StoneItem script = prefab.GetComponent<StoneItem>();
+        GameObject instance = Instantiate(ResourceLoader.Instance.LoadPrefab("StoneItem"));
+        StoneItem script = instance.GetComponent<StoneItem>();
         script.Initialize(info, callback_);
         return script;
     }
