@@ -332,8 +332,8 @@ public class OptionUI : MonoBehaviour
 
                 // The server script returns the reward as a type name and a count. The string
                 // overload of ShowCouponReward maps that name onto ShopCostType.
-                var JSON = response.ScriptData.JSON;
-                var data = JsonUtility.FromJson<ResponseUseCoupon>(JSON);
+                var json = response.ScriptData.JSON;
+                var data = JsonUtility.FromJson<ResponseUseCoupon>(json);
 
                 ShowCouponReward(data.rewardType, data.rewardCount);
 
@@ -637,8 +637,8 @@ public class OptionUI : MonoBehaviour
         {
             if (!response.HasErrors)
             {
-                var JSON = response.ScriptData.JSON;
-                ResponseSetting data = JsonUtility.FromJson<ResponseSetting>(JSON);
+                var json = response.ScriptData.JSON;
+                ResponseSetting data = JsonUtility.FromJson<ResponseSetting>(json);
                 UserDataAccessor.currentUser.setting = data.setting;
             }
             else
