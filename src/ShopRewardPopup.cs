@@ -27,8 +27,7 @@ public class ShopRewardPopup : MonoBehaviour
 	{
 		var popup = MonoSingleton<ResourceLoader>.Instance.LoadPrefab("ShopRewardPopup");
 		var created = Instantiate(popup);
-		var reward = created.GetComponent<ShopRewardPopup>();
-		return reward;
+		return created.GetComponent<ShopRewardPopup>();
 	}
 
 	/// <summary>
