@@ -205,7 +205,7 @@ public class StoneManagementUI : MonoBehaviour
 			stoneItems[i].nodeSelect.SetActive(false);
 	}
 
-	public int GetStoneInvenCount()
+	public int GetSlottedStoneCount()
 	{
 		RadarInfo radarInfo = UserDataAccessor.currentUser.radarInfo;
 
@@ -213,7 +213,7 @@ public class StoneManagementUI : MonoBehaviour
 		for(int i = 0; i < radarInfo.stoneInventory.Count; ++ i)
 		{
 			StoneInfo info = radarInfo.stoneInventory[i];
-			// Despite the name, this counts stones placed in slots, not stones in storage.
+			// Counts stones placed in slots, not stones in storage.
 			if(info.slotIndex != -1)
 				++ stoneCount;
 		}
