@@ -332,8 +332,8 @@ public class OptionUI : MonoBehaviour
 
                 // The server script returns the reward as a type name and a count. The string
                 // overload of ShowCouponReward maps that name onto ShopCostType.
-                var JSON = response.ScriptData.JSON;
-                var data = JsonUtility.FromJson<ResponseUseCoupon>(JSON);
+                var json = response.ScriptData.JSON;
+                var data = JsonUtility.FromJson<ResponseUseCoupon>(json);
 
                 ShowCouponReward(data.rewardType, data.rewardCount);
 
@@ -437,36 +437,36 @@ public class OptionUI : MonoBehaviour
                 UserDataAccessor.currentUser.normalTicketValue += (int)data.count;
                 // Tickets are credited twice: once to the ticket counter and once as an inventory
                 // item looked up by its data key.
-                ITEM_DATA itemData = MonoSingleton<DataManager>.Instance.GetItemData("Ticket1");
-                Item item3 = new Item();
-                item3.itemDBNum = itemData.num;
-                item3.count = (int)data.count;
-                UserDataAccessor.currentUser.AcquireItem(item3);
+                ITEM_DATA normalTicketData = MonoSingleton<DataManager>.Instance.GetItemData("Ticket1");
+                Item normalTicketItem = new Item();
+                normalTicketItem.itemDBNum = normalTicketData.num;
+                normalTicketItem.count = (int)data.count;
+                UserDataAccessor.currentUser.AcquireItem(normalTicketItem);
                 break;
             case ShopCostType.EliteTicket:
                 nodeRewardEliteTicket.SetActive(true);
                 UserDataAccessor.currentUser.eliteTicketValue += (int)data.count;
-                ITEM_DATA itemData2 = MonoSingleton<DataManager>.Instance.GetItemData("Ticket2");
-                Item item4 = new Item();
-                item4.itemDBNum = itemData2.num;
-                item4.count = (int)data.count;
-                UserDataAccessor.currentUser.AcquireItem(item4);
+                ITEM_DATA eliteTicketData = MonoSingleton<DataManager>.Instance.GetItemData("Ticket2");
+                Item eliteTicketItem = new Item();
+                eliteTicketItem.itemDBNum = eliteTicketData.num;
+                eliteTicketItem.count = (int)data.count;
+                UserDataAccessor.currentUser.AcquireItem(eliteTicketItem);
                 break;
             case ShopCostType.UpgradeStone:
                 nodeRewardUpStone.SetActive(true);
-                ITEM_DATA itemData4 = MonoSingleton<DataManager>.Instance.GetItemData("UpStone");
-                Item item5 = new Item();
-                item5.itemDBNum = itemData4.num;
-                item5.count = (int)data.count;
-                UserDataAccessor.currentUser.AcquireItem(item5);
+                ITEM_DATA upStoneData = MonoSingleton<DataManager>.Instance.GetItemData("UpStone");
+                Item upStoneItem = new Item();
+                upStoneItem.itemDBNum = upStoneData.num;
+                upStoneItem.count = (int)data.count;
+                UserDataAccessor.currentUser.AcquireItem(upStoneItem);
                 break;
             case ShopCostType.PromotionStone:
                 nodeRewardGradeStone.SetActive(true);
-                ITEM_DATA itemData3 = MonoSingleton<DataManager>.Instance.GetItemData("GradeStone");
-                Item item6 = new Item();
-                item6.itemDBNum = itemData3.num;
-                item6.count = (int)data.count;
-                UserDataAccessor.currentUser.AcquireItem(item6);
+                ITEM_DATA gradeStoneData = MonoSingleton<DataManager>.Instance.GetItemData("GradeStone");
+                Item gradeStoneItem = new Item();
+                gradeStoneItem.itemDBNum = gradeStoneData.num;
+                gradeStoneItem.count = (int)data.count;
+                UserDataAccessor.currentUser.AcquireItem(gradeStoneItem);
                 break;
             // Gold rewards are added to the gold balance.
             case ShopCostType.Gold:
@@ -525,38 +525,38 @@ public class OptionUI : MonoBehaviour
                 nodeRewardNormalTicket.SetActive(true);
                 UserDataAccessor.currentUser.normalTicketValue += (int)count;
 
-                ITEM_DATA itemData = MonoSingleton<DataManager>.Instance.GetItemData("Ticket1");
-                Item item3 = new Item();
-                item3.itemDBNum = itemData.num;
-                item3.count = (int)count;
-                UserDataAccessor.currentUser.AcquireItem(item3);
+                ITEM_DATA normalTicketData = MonoSingleton<DataManager>.Instance.GetItemData("Ticket1");
+                Item normalTicketItem = new Item();
+                normalTicketItem.itemDBNum = normalTicketData.num;
+                normalTicketItem.count = (int)count;
+                UserDataAccessor.currentUser.AcquireItem(normalTicketItem);
 
                 break;
             case ShopCostType.EliteTicket:
                 nodeRewardEliteTicket.SetActive(true);
                 UserDataAccessor.currentUser.eliteTicketValue += (int)count;
 
-                ITEM_DATA itemData2 = MonoSingleton<DataManager>.Instance.GetItemData("Ticket2");
-                Item item4 = new Item();
-                item4.itemDBNum = itemData2.num;
-                item4.count = (int)count;
-                UserDataAccessor.currentUser.AcquireItem(item4);
+                ITEM_DATA eliteTicketData = MonoSingleton<DataManager>.Instance.GetItemData("Ticket2");
+                Item eliteTicketItem = new Item();
+                eliteTicketItem.itemDBNum = eliteTicketData.num;
+                eliteTicketItem.count = (int)count;
+                UserDataAccessor.currentUser.AcquireItem(eliteTicketItem);
                 break;
             case ShopCostType.UpgradeStone:
                 nodeRewardUpStone.SetActive(true);
-                ITEM_DATA itemData4 = MonoSingleton<DataManager>.Instance.GetItemData("UpStone");
-                Item item5 = new Item();
-                item5.itemDBNum = itemData4.num;
-                item5.count = (int)count;
-                UserDataAccessor.currentUser.AcquireItem(item5);
+                ITEM_DATA upStoneData = MonoSingleton<DataManager>.Instance.GetItemData("UpStone");
+                Item upStoneItem = new Item();
+                upStoneItem.itemDBNum = upStoneData.num;
+                upStoneItem.count = (int)count;
+                UserDataAccessor.currentUser.AcquireItem(upStoneItem);
                 break;
             case ShopCostType.PromotionStone:
                 nodeRewardGradeStone.SetActive(true);
-                ITEM_DATA itemData3 = MonoSingleton<DataManager>.Instance.GetItemData("GradeStone");
-                Item item6 = new Item();
-                item6.itemDBNum = itemData3.num;
-                item6.count = (int)count;
-                UserDataAccessor.currentUser.AcquireItem(item6);
+                ITEM_DATA gradeStoneData = MonoSingleton<DataManager>.Instance.GetItemData("GradeStone");
+                Item gradeStoneItem = new Item();
+                gradeStoneItem.itemDBNum = gradeStoneData.num;
+                gradeStoneItem.count = (int)count;
+                UserDataAccessor.currentUser.AcquireItem(gradeStoneItem);
                 break;
             case ShopCostType.Gold:
                 UserDataAccessor.currentUser.gold += count;
@@ -637,8 +637,8 @@ public class OptionUI : MonoBehaviour
         {
             if (!response.HasErrors)
             {
-                var JSON = response.ScriptData.JSON;
-                ResponseSetting data = JsonUtility.FromJson<ResponseSetting>(JSON);
+                var json = response.ScriptData.JSON;
+                ResponseSetting data = JsonUtility.FromJson<ResponseSetting>(json);
                 UserDataAccessor.currentUser.setting = data.setting;
             }
             else
@@ -681,19 +681,19 @@ public class OptionUI : MonoBehaviour
         PlayFabClientAPI.GetUserInventory(request, InventorySuccess, InventoryFail);
     }
 
-    void CatalogFail(PlayFabError obj)
+    void CatalogFail(PlayFabError error)
     {
         textCouponDescription.text = MonoSingleton<TextManager>.Instance.GetText("Ares_117");
         nodeLoading.gameObject.SetActive(false);
     }
 
-    void InventoryFail(PlayFabError obj)
+    void InventoryFail(PlayFabError error)
     {
     }
 
-    void InventorySuccess(GetUserInventoryResult obj)
+    void InventorySuccess(GetUserInventoryResult result)
     {
-        inventory = obj.Inventory;
+        inventory = result.Inventory;
     }
 
     /// <summary>
@@ -757,17 +757,17 @@ public class OptionUI : MonoBehaviour
     /// This compares only against the first catalog item's version. An empty catalog counts as a
     /// rejected coupon.
     /// </summary>
-    void CatalogSuccess(GetCatalogItemsResult obj)
+    void CatalogSuccess(GetCatalogItemsResult result)
     {
-        if (obj.Catalog.Count > 0)
+        if (result.Catalog.Count > 0)
         {
             bool existCoupon = false;
 
             for (int i = 0; i < inventory.Count; i++)
             {
-                if (inventory[i].CatalogVersion == obj.Catalog[0].CatalogVersion)
+                if (inventory[i].CatalogVersion == result.Catalog[0].CatalogVersion)
                 {
-                    COUPON_DATA data = MonoSingleton<DataManager>.Instance.GetCouponData(int.Parse(obj.Catalog[0].CatalogVersion));
+                    COUPON_DATA data = MonoSingleton<DataManager>.Instance.GetCouponData(int.Parse(result.Catalog[0].CatalogVersion));
                     if (data.serverCoupon == true)
                     {
                         existCoupon = true;
@@ -782,7 +782,7 @@ public class OptionUI : MonoBehaviour
             }
             else
             {
-                var request = new RedeemCouponRequest { CatalogVersion = obj.Catalog[0].CatalogVersion, CouponCode = couponCode };
+                var request = new RedeemCouponRequest { CatalogVersion = result.Catalog[0].CatalogVersion, CouponCode = couponCode };
                 PlayFabClientAPI.RedeemCoupon(request, LogSuccess, LogFailure);
             }
         }
@@ -799,9 +799,9 @@ public class OptionUI : MonoBehaviour
     /// An invalid code ends the search. Any other error moves on to the next catalog, so a code
     /// valid in a later catalog can still redeem.
     /// </summary>
-    private void LogFailure(PlayFabError obj)
+    private void LogFailure(PlayFabError error)
     {
-        if (obj.Error == PlayFabErrorCode.InvalidCouponCode)
+        if (error.Error == PlayFabErrorCode.InvalidCouponCode)
         {
             nodeLoading.gameObject.SetActive(false);
             textCouponDescription.text = MonoSingleton<TextManager>.Instance.GetText("Ares_117");
@@ -810,16 +810,16 @@ public class OptionUI : MonoBehaviour
         }
         else
         {
-            Debug.Log("CouponFail Already Use or Invalid Coupon " + obj.HttpCode);
+            Debug.Log("CouponFail Already Use or Invalid Coupon " + error.HttpCode);
             catalogIndex++;
             UseCoupon(couponCode);
         }
     }
 
-    private void LogSuccess(RedeemCouponResult obj)
+    private void LogSuccess(RedeemCouponResult result)
     {
         GetInventory();
-        Debug.Log("Success" + obj.CustomData);
+        Debug.Log("Success" + result.CustomData);
         nodeLoading.gameObject.SetActive(false);
         // catalogIndex still points at the catalog that accepted the code, so the reward shown is
         // read from that row.

@@ -158,7 +158,7 @@ public class StoneManagementUI : MonoBehaviour
                 float stoneTime = float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("StoneTime"));
                 // Rate per second: a stone of count 600 with StoneTime 3600 yields about 0.1667
                 // magi per second.
-                float x = info.count / stoneTime;
+                float magiRatio = info.count / stoneTime;
 
                 System.TimeSpan timeSpan = TimeSupport.GetTimeSpan(new System.DateTime(info.startTime),TimeManager.Instance.GetTime());
 
@@ -170,7 +170,7 @@ public class StoneManagementUI : MonoBehaviour
                     double elapsedSecond = timeSpan.TotalSeconds - info.elapsedSecond;
 
                     int time = (int)elapsedSecond;
-                    int magiAmount = (int)(time * x);
+                    int magiAmount = (int)(time * magiRatio);
                     if(time >= 1 && magiAmount >= 1)
                     {
                         // The estimate is capped at the stone's remaining currentCount, so a stone
@@ -205,7 +205,7 @@ public class StoneManagementUI : MonoBehaviour
 			stoneItems[i].nodeSelect.SetActive(false);
 	}
 
-	public int GetStoneInvenCount()
+	public int GetSlottedStoneCount()
 	{
 		RadarInfo radarInfo = UserDataAccessor.currentUser.radarInfo;
 
@@ -213,7 +213,7 @@ public class StoneManagementUI : MonoBehaviour
 		for(int i = 0; i < radarInfo.stoneInventory.Count; ++ i)
 		{
 			StoneInfo info = radarInfo.stoneInventory[i];
-			// Despite the name, this counts stones placed in slots, not stones in storage.
+			// Counts stones placed in slots, not stones in storage.
 			if(info.slotIndex != -1)
 				++ stoneCount;
 		}
@@ -671,12 +671,12 @@ public class StoneSlotItem : MonoBehaviour
 			return;
 		}
 
-		double elapsedSecond = 0;
+		double producedMagi = 0;
 
 		if(info.slotIndex != -1)
 		{
             float stoneTime = float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("StoneTime"));
-            float x = info.count / stoneTime;
+            float magiRatio = info.count / stoneTime;
 
             System.TimeSpan timeSpan = TimeSupport.GetTimeSpan(new System.DateTime(info.startTime),TimeManager.Instance.GetTime());
 
@@ -685,10 +685,10 @@ public class StoneSlotItem : MonoBehaviour
                 double elapsed = timeSpan.TotalSeconds - info.elapsedSecond;
 
                 int time = (int)elapsed;
-                int magiAmount = (int)(time * x);
+                int magiAmount = (int)(time * magiRatio);
                 if(time >= 1 && magiAmount >= 1)
                 {
-                    elapsedSecond += magiAmount;
+                    producedMagi += magiAmount;
                 }
 
                 // Once the full StoneTime has passed, the slot empties itself on the next frame.
@@ -702,9 +702,9 @@ public class StoneSlotItem : MonoBehaviour
 
 		// Remaining amount: count minus the newly produced amount minus what was already taken
 		// (count - currentCount).
-		textCount.text = TextSupport.ToCommaString(info.count - elapsedSecond - (info.count - info.currentCount));
+		textCount.text = TextSupport.ToCommaString(info.count - producedMagi - (info.count - info.currentCount));
 
-		textGage.text = ((info.count - elapsedSecond) / info.count) * 100d + "%";
+		textGage.text = ((info.count - producedMagi) / info.count) * 100d + "%";
 
 		// CalculateTime overwrites the percentage set just above, so the gauge text ends up as the
 		// mm:ss countdown.
