@@ -61,9 +61,9 @@ public class SystemInitializerGameSpark : MonoSingleton<SystemInitializerGameSpa
 
     public void CheckServerAndUpdate()
     {
-        bool test1 = false;
-        bool test2 = false;
-        bool test3 = false;
+        bool update = false;
+        bool checkServer = false;
+        bool existNotice = false;
         string noticeText = string.Empty;
 
         MonoSingleton<CouponManager>.Instance.ingameNotice = false;
@@ -173,7 +173,7 @@ public class SystemInitializerGameSpark : MonoSingleton<SystemInitializerGameSpa
     {
         UserData userData = new UserData();
 
-        string str = JsonUtility.ToJson(userData);
+        string jsonString = JsonUtility.ToJson(userData);
 
         UserDataAccessor.currentUser = userData;
         UserDataAccessor.currentUser.Load();
@@ -440,13 +440,13 @@ public class SystemInitializerGameSpark : MonoSingleton<SystemInitializerGameSpa
                                     Debug.Log(response.ScriptData.GetGSData("player_Data").JSON);
 
                                     // 여기서 json파일로 유저 데이터를 불러온다.
-                                    string str = response.ScriptData.GetGSData("player_Data").JSON;
+                                    string dataJson = response.ScriptData.GetGSData("player_Data").JSON;
                                     // Kept, compressed as the device check reads it.
-                                    serverUserData = GameConfigManager.Compression(str);
+                                    serverUserData = GameConfigManager.Compression(dataJson);
                                     // The profile comes from the player_Data script data; if that
                                     // data is missing, the GetGSData call above it fails before
                                     // any profile is built.
-                                    UserData userData = JsonUtility.FromJson<UserData>(str);
+                                    UserData userData = JsonUtility.FromJson<UserData>(dataJson);
                                     UserDataAccessor.currentUser = userData;
 
                                     Debug.Log(JsonUtility.ToJson(userData));
