@@ -772,8 +772,7 @@ public class SystemInitializer : MonoSingleton<SystemInitializer> {
 		if(serverUserData != string.Empty)
 		{
 			Debug.Log("ExistData " + serverUserData);
-			var data = JsonUtility.FromJson<UserData>(GameConfigManager.DeCompression(serverUserData));
-			UserDataAccessor.currentUser = data;
+			UserDataAccessor.currentUser = JsonUtility.FromJson<UserData>(GameConfigManager.DeCompression(serverUserData));
 			UserDataAccessor.currentUser.Load();
 			
 			Singleton<GameConfigManager>.Instance.SaveCharacterSlot(false);

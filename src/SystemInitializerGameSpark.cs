@@ -333,8 +333,7 @@ public class SystemInitializerGameSpark : MonoSingleton<SystemInitializerGameSpa
         if (serverUserData != string.Empty)
         {
             Debug.Log("ExistData " + serverUserData);
-            UserData userData = JsonUtility.FromJson<UserData>(GameConfigManager.DeCompression(serverUserData));
-            UserDataAccessor.currentUser = userData;
+            UserDataAccessor.currentUser = JsonUtility.FromJson<UserData>(GameConfigManager.DeCompression(serverUserData));
             UserDataAccessor.currentUser.Load();
         }
         else
