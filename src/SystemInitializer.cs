@@ -449,14 +449,14 @@ public class SystemInitializer : MonoSingleton<SystemInitializer> {
 						Debug.Log("Overwrite : " + record.Value.Value);
 						Singleton<GameConfigManager>.Instance.OverwriteCharacterSlot(record.Value.Value);
 
-						var request1 = new UpdateUserDataRequest {
+						var clearOverwriteRequest = new UpdateUserDataRequest {
 							Data = new Dictionary<string, string> {
 								{ "Overwrite", "false" }
 							}
 						};
 						// The Overwrite flag is cleared on the server without waiting for the
 						// result. Loading goes on at once, and a failure is only logged.
-						PlayFabClientAPI.UpdateUserData(request1, dataresult => {
+						PlayFabClientAPI.UpdateUserData(clearOverwriteRequest, dataresult => {
 							Debug.Log("Successfully updated user data");
 						}, error => {
 							Debug.Log("Got error setting user data Ancestor to Arthur");
@@ -582,17 +582,17 @@ public class SystemInitializer : MonoSingleton<SystemInitializer> {
 	}
 
 
-	private void result(GetAccountInfoResult obj)
+	private void OnGetAccountInfo(GetAccountInfoResult result)
 	{
-		Debug.Log("SuccessCheckNickName " + obj.AccountInfo.TitleInfo.DisplayName);
-		if(!String.IsNullOrEmpty(obj.AccountInfo.TitleInfo.DisplayName)){
-			Debug.Log("SuccessCheckNickNameTrue " + obj.AccountInfo.TitleInfo.DisplayName);
-			Debug.Log("SuccessCheckNickNameTrue? " + obj.AccountInfo.TitleInfo.DisplayName.Length);
-			UserDataAccessor.currentUser.nickName = obj.AccountInfo.TitleInfo.DisplayName;
+		Debug.Log("SuccessCheckNickName " + result.AccountInfo.TitleInfo.DisplayName);
+		if(!String.IsNullOrEmpty(result.AccountInfo.TitleInfo.DisplayName)){
+			Debug.Log("SuccessCheckNickNameTrue " + result.AccountInfo.TitleInfo.DisplayName);
+			Debug.Log("SuccessCheckNickNameTrue? " + result.AccountInfo.TitleInfo.DisplayName.Length);
+			UserDataAccessor.currentUser.nickName = result.AccountInfo.TitleInfo.DisplayName;
 			LoadScene();
 		}
 		else{
-			Debug.Log("SuccessCheckNickNameFalse " + obj.AccountInfo.TitleInfo.DisplayName);
+			Debug.Log("SuccessCheckNickNameFalse " + result.AccountInfo.TitleInfo.DisplayName);
 			nicknamePopup.gameObject.SetActive(true);
 			nodeLoading.gameObject.SetActive(false);
 		}
@@ -682,7 +682,7 @@ public class SystemInitializer : MonoSingleton<SystemInitializer> {
 	public void CheckUserDataTimeAndLoad(){
 		Debug.Log("CheckUserDataTimeAndLoad");
 
-			UserData serverUserDataOne = null;
+			UserData serverUser = null;
 			if(serverUserData != string.Empty)
 			{
 				Debug.Log("ExistServerUser");
@@ -690,7 +690,7 @@ public class SystemInitializer : MonoSingleton<SystemInitializer> {
 				// The server copy is stored compressed. It must go through DeCompression before
 				// JsonUtility can parse it. The value was captured earlier by
 				// CheckOverwriteAndInitAndDeviceID.
-				serverUserDataOne = JsonUtility.FromJson<UserData>(GameConfigManager.DeCompression(serverUserData));
+				serverUser = JsonUtility.FromJson<UserData>(GameConfigManager.DeCompression(serverUserData));
 				textLoadingState.text = "Checking Data...";
 			}
 			Debug.Log("ServerUser : " + serverUserData);
@@ -701,11 +701,11 @@ public class SystemInitializer : MonoSingleton<SystemInitializer> {
 				Debug.Log("NotExistSavedData and Create. UseServerUserData");
 				textLoadingState.text = "Checking Data....";
 				try{
-					UserDataAccessor.currentUser = serverUserDataOne;
+					UserDataAccessor.currentUser = serverUser;
 					UserDataAccessor.currentUser.Load();
 				}
 				catch(Exception e){
-					var log1 = new PlayFab.ClientModels.WriteClientPlayerEventRequest(){
+					var logRequest = new PlayFab.ClientModels.WriteClientPlayerEventRequest(){
 						Body = new Dictionary<string, object>(){
 							{"type", "LoginException1"},
 							{"data", e.Message + ":" + e.StackTrace}
@@ -713,7 +713,7 @@ public class SystemInitializer : MonoSingleton<SystemInitializer> {
 						EventName = Singleton<GameConfigManager>.Instance.playFabID
 					};
 					PlayFabClientAPI.WritePlayerEvent(
-						log1,
+						logRequest,
 					result => { },
 					error => {}
 					);
@@ -721,7 +721,7 @@ public class SystemInitializer : MonoSingleton<SystemInitializer> {
 			}
 			else{
 				// playedTime is treated as DateTime ticks, so the save with more play time wins.
-				DateTime serverValue = new DateTime(serverUserDataOne.playedTime);
+				DateTime serverValue = new DateTime(serverUser.playedTime);
 				DateTime localValue = new DateTime(UserDataAccessor.currentUser.playedTime);
 
 				Debug.Log("Compare playedTime" + serverValue.Ticks + ">" + localValue.Ticks);
@@ -732,7 +732,7 @@ public class SystemInitializer : MonoSingleton<SystemInitializer> {
 					if(serverValue.Ticks > localValue.Ticks){
 						textLoadingState.text = "Checking Data.....";
 						Debug.Log("useServerData");
-						UserDataAccessor.currentUser = serverUserDataOne;
+						UserDataAccessor.currentUser = serverUser;
 						UserDataAccessor.currentUser.Load();
 
 						
@@ -747,7 +747,7 @@ public class SystemInitializer : MonoSingleton<SystemInitializer> {
 				}
 				catch(Exception e)
 				{
-					var log1 = new PlayFab.ClientModels.WriteClientPlayerEventRequest(){
+					var logRequest = new PlayFab.ClientModels.WriteClientPlayerEventRequest(){
 						Body = new Dictionary<string, object>(){
 							{"type", "LoginException2"},
 							{"data", e.Message + ":" + e.StackTrace}
@@ -755,7 +755,7 @@ public class SystemInitializer : MonoSingleton<SystemInitializer> {
 						EventName = Singleton<GameConfigManager>.Instance.playFabID
 					};
 					PlayFabClientAPI.WritePlayerEvent(
-						log1,
+						logRequest,
 					result => { },
 					error => {}
 					);
