@@ -204,8 +204,8 @@ public class SystemInitializer : MonoSingleton<SystemInitializer> {
 	}
 
 	public void Init(){
-		// -1 is SleepTimeout.NeverSleep, which keeps the screen on during loading.
-		Screen.sleepTimeout = -1;
+		// Keeps the screen on during loading.
+		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 		Screen.SetResolution(720, 1280, true);
 		Input.multiTouchEnabled = false;
 		Application.targetFrameRate = 60;

@@ -102,11 +102,11 @@ public class SystemInitializerGameSpark : MonoSingleton<SystemInitializerGameSpa
 
     /// <summary>
     /// Entry point for the title flow; the 720x1280 fullscreen size and 60 fps target apply to the
-    /// whole session, and a sleep timeout of -1 keeps the screen from dimming.
+    /// whole session, and SleepTimeout.NeverSleep keeps the screen from dimming.
     /// </summary>
     public void Init()
     {
-        Screen.sleepTimeout = -1;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
         Screen.SetResolution(720, 1280, true);
         Input.multiTouchEnabled = false;
         Application.targetFrameRate = 60;
