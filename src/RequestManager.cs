@@ -131,7 +131,7 @@ public class RequestManager : MonoSingleton<RequestManager>
             {
                 // Numbers that parse but match no case fall through the switch and are ignored
                 // silently.
-                switch ((ErrorCode)int.Parse(errorMessage.ToString()))
+                switch ((ErrorCode)int.Parse(errorMessage))
                 {
                     case ErrorCode.CODE_OK:
                         break;
