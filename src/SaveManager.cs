@@ -22,7 +22,7 @@ public class SaveManager : MonoSingleton<SaveManager>
     const string saveFileName = "userData";
     
     bool isSaving = false;
-    string compress = string.Empty;
+    string pendingSave = string.Empty;
 
     void Awake()
     {
@@ -67,13 +67,13 @@ public class SaveManager : MonoSingleton<SaveManager>
         ((PlayGamesPlatform)Social.Active).SavedGame.OpenWithAutomaticConflictResolution(saveFileName, DataSource.ReadCacheOrNetwork,
             SavedGame.ConflictResolutionStrategy.UseLongestPlaytime, SavedGameOpened);
     }
-    public void Save(string compress_)
+    public void Save(string compressed)
     {
         Debug.Log("Save");
         isSaving = true;
         // The payload is kept in a field because it is only written after the asynchronous open
         // finishes.
-        compress = compress_;
+        pendingSave = compressed;
         ((PlayGamesPlatform)Social.Active).SavedGame.OpenWithAutomaticConflictResolution(saveFileName, DataSource.ReadCacheOrNetwork,
             SavedGame.ConflictResolutionStrategy.UseLongestPlaytime, SavedGameOpened);
     }
@@ -112,7 +112,7 @@ public class SaveManager : MonoSingleton<SaveManager>
             {
                 // Encoding.Default is used both here and in SavedGameLoaded; both sides must use
                 // the same encoding for the bytes to read back the same.
-                byte[] data = System.Text.Encoding.Default.GetBytes(compress);
+                byte[] data = System.Text.Encoding.Default.GetBytes(pendingSave);
                 SavedGameMetadataUpdate updatedMetadata = new SavedGameMetadataUpdate.Builder()
                     .WithUpdatedDescription("Saved at " + DateTime.Now)
                     .Build();
@@ -197,8 +197,7 @@ public class SaveManager : MonoSingleton<SaveManager>
                         Debug.Log("LoadedException : " + e.Message);
                         try
                         {
-                            string cdata = GameConfigManager.DeCompression(data);
-                            UserDataAccessor.currentUser = JsonUtility.FromJson<UserData>(cdata);
+                            UserDataAccessor.currentUser = JsonUtility.FromJson<UserData>(GameConfigManager.DeCompression(data));
                             UserDataAccessor.currentUser.Load();
                         }
                         catch(Exception e2)
