@@ -67,8 +67,8 @@ public class ObjectCopy
         {
             if (circular.ContainsKey(obj)) return circular[obj];
             // Needs a public parameterless constructor; Activator throws otherwise.
-            object toret = Activator.CreateInstance(obj.GetType());
-            circular[obj] = toret; // Keep track of the references to avoid StackOverflowException
+            object objectCopied = Activator.CreateInstance(obj.GetType());
+            circular[obj] = objectCopied; // Keep track of the references to avoid StackOverflowException
             // Each class up the chain lists its own fields, so base classes' private fields are
             // copied too.
             List<FieldInfo> fields = new List<FieldInfo>();
@@ -80,14 +80,14 @@ public class ObjectCopy
                 // Null fields are copied as null, over whatever the constructor set.
                 if (fieldValue == null)
                 {
-                    field.SetValue(toret, null);
+                    field.SetValue(objectCopied, null);
                     continue;
                 }
 
                 object fieldValueCopied = circular.ContainsKey(fieldValue) ? circular[fieldValue] : Process(fieldValue, circular);
-                field.SetValue(toret, fieldValueCopied);
+                field.SetValue(objectCopied, fieldValueCopied);
             }
-            return toret;
+            return objectCopied;
         }
         else
             throw new ArgumentException("Unknown type");
