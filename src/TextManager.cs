@@ -10,12 +10,12 @@ public class TextManager : MonoSingleton<TextManager> {
     public void Initialize()
     {
         DontDestroyOnLoad(this.gameObject);
-        var csv = Resources.Load("Data/Ui_text") as TextAsset;
-        Dictionary<string, object>[] objects = JsonReader.Deserialize<Dictionary<string, object>[]>(DataManager.Decrypt(csv.text, DataManager.key));
+        var textAsset = Resources.Load("Data/Ui_text") as TextAsset;
+        Dictionary<string, object>[] rows = JsonReader.Deserialize<Dictionary<string, object>[]>(DataManager.Decrypt(textAsset.text, DataManager.key));
         _textList.Clear();
-        for (int i = 0; i < objects.Length; i++)
+        for (int i = 0; i < rows.Length; i++)
         {
-            Dictionary<string, object> now = objects[i];
+            Dictionary<string, object> row = rows[i];
             string text = string.Empty;
             // "None" means no language chosen, so the device language is used; Korean is in the
             // "Text" column and every other language falls back to English.
@@ -24,13 +24,13 @@ public class TextManager : MonoSingleton<TextManager> {
                 switch (Application.systemLanguage)
                 {
                     case SystemLanguage.Japanese:
-                        text = now["Japanese"].ToString().Replace("\\n", "\n");
+                        text = row["Japanese"].ToString().Replace("\\n", "\n");
                         break;
                     case SystemLanguage.Korean:
-                        text = now["Text"].ToString().Replace("\\n", "\n");
+                        text = row["Text"].ToString().Replace("\\n", "\n");
                         break;
                     default:
-                        text = now["English"].ToString().Replace("\\n", "\n");
+                        text = row["English"].ToString().Replace("\\n", "\n");
                         break;
                 }
             }
@@ -42,22 +42,22 @@ public class TextManager : MonoSingleton<TextManager> {
                     switch (Enums.GetEnums<SystemLanguage>(Singleton<GameConfigManager>.Instance.GetLanguage()))
                     {
                         case SystemLanguage.Japanese:
-                            text = now["Japanese"].ToString().Replace("\\n", "\n");
+                            text = row["Japanese"].ToString().Replace("\\n", "\n");
                             break;
                         case SystemLanguage.Korean:
-                            text = now["Text"].ToString().Replace("\\n", "\n");
+                            text = row["Text"].ToString().Replace("\\n", "\n");
                             break;
                         default:
-                            text = now["English"].ToString().Replace("\\n", "\n");
+                            text = row["English"].ToString().Replace("\\n", "\n");
                             break;
                     }
                 }
                 catch(System.Exception)
                 {
-                    text = now["English"].ToString().Replace("\\n", "\n");
+                    text = row["English"].ToString().Replace("\\n", "\n");
                 }
             }
-            _textList.Add(now["Index"].ToString(), text);
+            _textList.Add(row["Index"].ToString(), text);
         }
     }
 
