@@ -24,7 +24,7 @@ public class ScreenChangeUI : MonoBehaviour {
         image.color = new Color( 0, 0, 0, 0 );
 
         StopAllCoroutines();
-        StartCoroutine( anim() );
+        StartCoroutine( FadeCoroutine() );
     }
 
     /// <summary>
@@ -47,7 +47,7 @@ public class ScreenChangeUI : MonoBehaviour {
     /// <summary>
     /// Waits 1 s, fades to black over 2 s, then back over 2 s, about 5 s in total.
     /// </summary>
-    IEnumerator anim () {
+    IEnumerator FadeCoroutine () {
         yield return new WaitForSeconds( 1f );
 
         float time = 0;
