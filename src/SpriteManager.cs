@@ -24,10 +24,10 @@ public class SpriteManager : MonoSingleton<SpriteManager>
         {
             _atlas.Add(atlasName, atlas);
         }
-        Sprite getSpr = atlas.GetSprite(spriteName);
+        Sprite sprite = atlas.GetSprite(spriteName);
         // The instance is destroyed even when it has just been cached, so later cached lookups go
         // through an atlas whose GameObject is destroyed.
         Destroy(atlas.gameObject);
-        return getSpr;
+        return sprite;
     }
 }
