@@ -298,8 +298,7 @@ public class UserData
             // 엔딩에서 등급 6을 받고 시작한 유저로서 다이아 수집 액수가 없는 사람중 4 업적이 완료 되지 않은 자
             for (int i = 1; i < featherPassiveLevel; i++)
             {
-                var _data = MonoSingleton<DataManager>.Instance.GetGodWingPSkillData(i);
-                rankUpFeatherValue += _data.exp;
+                rankUpFeatherValue += MonoSingleton<DataManager>.Instance.GetGodWingPSkillData(i).exp;
             }
             rankUpFeatherValue += featherPassiveLevelExp;
             totalAcquireFeatherValue = rankUpFeatherValue;
