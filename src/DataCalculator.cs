@@ -326,7 +326,7 @@ public class DataCalculator
             // The wave ratio is turned into a percentage clamped to 0..100 and then cut to an
             // integer. This keeps an offset that runs past the last wave, or a negative offset,
             // within the thresholds below.
-            int progress = (int)Mathf.Clamp((float)(stageInfo.currentWave + offset) / (float)(int)data.waveCount * 100, 0, 100);
+            int progress = (int)Mathf.Clamp((float)(stageInfo.currentWave + offset) / (int)data.waveCount * 100, 0, 100);
             Debug.Log("Progress " + progress + ", " + stageInfo.currentWave + ", " + offset);
             int dropItemCount = 0;
             // Progress is never below 0 after the clamp, so at least one item always drops.
@@ -677,14 +677,14 @@ public class DataCalculator
             if(data.attackType== EAttackType.AD && jLvWarrior > 0)
             {
                 JOB_SKILL_DATA jobSkillData = MonoSingleton<DataManager>.Instance.GetJobSkillData(EJob.Warrior, jLvWarrior);
-                v_Ratio += (int)jobSkillData.value;
+                v_Ratio += jobSkillData.value;
             }
 
             // The bonus for the current play mode applies only when that mode's skill targets
             // Attack. It grows by ratio for each mode level above 1.
             PLAY_MODE_SKILL_DATA playSkillData = MonoSingleton<DataManager>.Instance.GetPlayModeSkillData(UserDataAccessor.currentUser.modeIndex);
             if(playSkillData.type == ESkillStat.Attack)
-                v_Ratio +=(float)playSkillData.value + (float)playSkillData.ratio * (UserDataAccessor.currentUser.modeLevel - 1);
+                v_Ratio +=playSkillData.value + playSkillData.ratio * (UserDataAccessor.currentUser.modeLevel - 1);
 
             v_Ratio += soulLevel;
             if (UserDataAccessor.currentUser.IsCharacterEnter(info.id))
@@ -729,7 +729,7 @@ public class DataCalculator
 
             #region Skill Attack
 
-            SKILL_DATA skillData = MonoSingleton<DataManager>.Instance.GetSkillData((int)info.activeSkill);
+            SKILL_DATA skillData = MonoSingleton<DataManager>.Instance.GetSkillData(info.activeSkill);
 
             // The Spirit active skill adds kill count times a flat per-level value after the
             // percentages, so that part is not scaled by them. Skill levels other than 1 to 3 add
@@ -791,12 +791,12 @@ public class DataCalculator
             if (data.attackType == EAttackType.MD && jLvMage >0)
             {
                 JOB_SKILL_DATA jobSkillData =MonoSingleton<DataManager>.Instance.GetJobSkillData(EJob.Mage, jLvMage);
-                v_Ratio += (int)jobSkillData.value;
+                v_Ratio += jobSkillData.value;
             }
 
             PLAY_MODE_SKILL_DATA playSkillData = MonoSingleton<DataManager>.Instance.GetPlayModeSkillData(UserDataAccessor.currentUser.modeIndex);
             if (playSkillData.type == ESkillStat.Attack)
-                v_Ratio += (float)playSkillData.value + (float)playSkillData.ratio * (UserDataAccessor.currentUser.modeLevel - 1);
+                v_Ratio += playSkillData.value + playSkillData.ratio * (UserDataAccessor.currentUser.modeLevel - 1);
 
             double soulLevel = DataCalculator.Common.GetSoulLevel() * float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("SoulP.Skill_ValueRatio"));
             v_Ratio += soulLevel;
@@ -841,7 +841,7 @@ public class DataCalculator
 
             #region Skill Attack
 
-            SKILL_DATA skillData = MonoSingleton<DataManager>.Instance.GetSkillData((int)info.activeSkill);
+            SKILL_DATA skillData = MonoSingleton<DataManager>.Instance.GetSkillData(info.activeSkill);
 
             if (skillData.skillID == (int)ESkillID.Spirit)
             {
@@ -1304,7 +1304,7 @@ public class DataCalculator
 
             PLAY_MODE_SKILL_DATA playSkillData = MonoSingleton<DataManager>.Instance.GetPlayModeSkillData(UserDataAccessor.currentUser.modeIndex);
             if (playSkillData.type == ESkillStat.Attack_Speed)
-                value += (float)playSkillData.value + (float)playSkillData.ratio * (UserDataAccessor.currentUser.modeLevel - 1);
+                value += playSkillData.value + playSkillData.ratio * (UserDataAccessor.currentUser.modeLevel - 1);
 
             // Job relics and active buffs count only for an entered hero. The Self bonus, squad
             // bonus, AD/MD relic bonus and play-mode bonus apply to every hero.
