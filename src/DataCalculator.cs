@@ -571,8 +571,7 @@ public class DataCalculator
             es.Init(id);
             // Equipment health is multiplied by the soul level, so a soul level of 0 removes the
             // equipment contribution.
-            double v = es.GetHP() * (int)info.soulLevelValue;
-            value += v;
+            value += es.GetHP() * (int)info.soulLevelValue;
             #endregion
 
             skillStat.Init(info.id);
@@ -662,8 +661,7 @@ public class DataCalculator
             #region Equipment
             EquipmentStat es = new EquipmentStat();
             es.Init(id);
-            double v = es.GetAttack() * (int)info.soulLevelValue;
-            value += v;
+            value += es.GetAttack() * (int)info.soulLevelValue;
             #endregion
 
             skillStat.Init(info.id);
@@ -780,8 +778,7 @@ public class DataCalculator
             #region Equipment
             EquipmentStat es = new EquipmentStat();
             es.Init(id);
-            double v = es.GetAttack() * (int)info.soulLevelValue;
-            value += v;
+            value += es.GetAttack() * (int)info.soulLevelValue;
             #endregion
 
             skillStat.Init(info.id);
@@ -887,8 +884,7 @@ public class DataCalculator
             #region Equipment
             EquipmentStat es = new EquipmentStat();
             es.Init(id);
-            double v = es.GetAC() * (int)info.soulLevelValue;
-            value += v;
+            value += es.GetAC() * (int)info.soulLevelValue;
             
             #endregion
 
@@ -988,8 +984,7 @@ public class DataCalculator
             #region Equipment
             EquipmentStat es = new EquipmentStat();
             es.Init(id);
-            double v = es.GetMR() * (int)info.soulLevelValue;
-            value += v;
+            value += es.GetMR() * (int)info.soulLevelValue;
 
             #endregion
 
