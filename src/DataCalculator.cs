@@ -1133,9 +1133,9 @@ public class DataCalculator
 
         /// <summary>
         /// Damage from one hero hit. It starts from attack plus the skill's added attack plus
-        /// weighted equipment attack. Option slots 8 to 10 then add percentages of that total. The
-        /// enemy's armour is cut by the option[4] percentage and subtracted. Against a boss,
-        /// option[17] adds a further percentage.
+        /// weighted equipment attack. The fire, ice and thunder attack options then add percentages
+        /// of that total. The enemy's armour is cut by the IgnoreDefense percentage and subtracted.
+        /// Against a boss, the BossAttack option adds a further percentage.
         /// </summary>
         public static double GetDamage(BattleModelBase characterModel, BattleModelBase targetEnemyModel, double addedAttack)
         {
@@ -1147,22 +1147,22 @@ public class DataCalculator
 
             EquipmentOption option = GetTotalEquipmentOption(info.id);
             double v = GetAttack(info.id) + addedAttack + option.GetAttack() * (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("EQAtkRatio"));
-            double op1 = v * option.option[8] / 100;
-            double op3 = v * option.option[9] / 100;
-            double op4 = v * option.option[10] / 100;
-            v = v + op1 + op3 + op4;
-            // Armour reduction is a percentage. With enemy armour 200 and option[4] = 25, 150 is
+            double fireAttack = v * option.option[(int)EItemOptionType.FireAttack] / 100;
+            double iceAttack = v * option.option[(int)EItemOptionType.IceAttack] / 100;
+            double thunderAttack = v * option.option[(int)EItemOptionType.ThunderAttack] / 100;
+            v = v + fireAttack + iceAttack + thunderAttack;
+            // Armour reduction is a percentage. With enemy armour 200 and IgnoreDefense = 25, 150 is
             // subtracted.
-            int defValue = (int)(DataCalculator.Enemy.GetAC(targetEnemyModel.DBNum) * (100 - option.option[4]) / 100f);
+            int defValue = (int)(DataCalculator.Enemy.GetAC(targetEnemyModel.DBNum) * (100 - option.option[(int)EItemOptionType.IgnoreDefense]) / 100f);
             double attack = v - defValue;
             if (moData.type == EMonsterType.Boss)
-                attack += (attack * option.option[17] / 100);
+                attack += (attack * option.option[(int)EItemOptionType.BossAttack] / 100);
             
-            // A critical hit scales damage by criticalDamage plus option[6], read as a percentage.
-            // With 150 and 10, damage becomes 1.6 times larger.
+            // A critical hit scales damage by criticalDamage plus IncreaseCriticalDamage, read as a
+            // percentage. With 150 and 10, damage becomes 1.6 times larger.
             if (GetIsCritical(characterModel) == true)
             {
-                return attack * (data.criticalDamage + option.option[6]) / 100;
+                return attack * (data.criticalDamage + option.option[(int)EItemOptionType.IncreaseCriticalDamage]) / 100;
             }
             else
             {
@@ -1208,7 +1208,7 @@ public class DataCalculator
             CHARACTER_DATA data = MonoSingleton<DataManager>.Instance.GetCharacterData(character.DBNum);
             EquipmentOption option = GetTotalEquipmentOption(character.ID);
 
-            if (data.critical + option.option[5] <= UnityEngine.Random.Range(0, 100))
+            if (data.critical + option.option[(int)EItemOptionType.IncreaseCriticalRate] <= UnityEngine.Random.Range(0, 100))
             {
                 return false;
             }
@@ -1431,7 +1431,7 @@ public class DataCalculator
         }
 
         /// <summary>
-        /// Rolls a monster critical. Option slot 7, taken from the equipment of character id 1,
+        /// Rolls a monster critical. IncreaseCriticalResist, from the equipment of character id 1,
         /// lowers the chance point for point against a 0 to 99 roll.
         /// </summary>
         public static bool GetIsCritical(BattleModelBase monster)
@@ -1439,7 +1439,7 @@ public class DataCalculator
             MONSTER_DATA data = MonoSingleton<DataManager>.Instance.GetMonsterData(monster.DBNum);
             EquipmentOption option = DataCalculator.Character.GetTotalEquipmentOption(1);
 
-            if (data.critical - option.option[7] <= UnityEngine.Random.Range(0, 100))
+            if (data.critical - option.option[(int)EItemOptionType.IncreaseCriticalResist] <= UnityEngine.Random.Range(0, 100))
             {
                 return false;
             }
