@@ -209,13 +209,13 @@ public class DataManager : MonoSingleton<DataManager> {
 
     public List<CHARACTER_DATA> GetCharacterList(int grade)
     {
-        List<CHARACTER_DATA> _tmpData = new List<CHARACTER_DATA>();
+        List<CHARACTER_DATA> list = new List<CHARACTER_DATA>();
         for (int i = 0; i < _characterData.GetContainer().Count; i++) {
             if ((int) _characterData.GetContainer()[i].grade == grade)
-                _tmpData.Add(_characterData.GetContainer()[i]);
+                list.Add(_characterData.GetContainer()[i]);
         }
 
-        return _tmpData;
+        return list;
     }
 
     #endregion
@@ -427,14 +427,14 @@ public class DataManager : MonoSingleton<DataManager> {
         return _raidBossData.GetContainer()[num - 1];
     }
     public List<RAID_BOSS_DATA> GetRaidBossDataByGrade(int grade) {
-        List<RAID_BOSS_DATA> tmpList = new List<RAID_BOSS_DATA>();
+        List<RAID_BOSS_DATA> list = new List<RAID_BOSS_DATA>();
         for (int i = 0; i < _raidBossData.GetContainer().Count; i++)
         {
             if (_raidBossData.GetContainer()[i].grade == grade) {
-                tmpList.Add(_raidBossData.GetContainer()[i]);
+                list.Add(_raidBossData.GetContainer()[i]);
             }
         }
-        return tmpList;
+        return list;
     }
 
     #endregion
@@ -564,13 +564,13 @@ public class DataManager : MonoSingleton<DataManager> {
     }
 
     public List<RELIC_DATA> GetRelicDataByGrade(int grade) {
-        List<RELIC_DATA> tmpList = new List<RELIC_DATA>();
+        List<RELIC_DATA> list = new List<RELIC_DATA>();
         for (int i = 0; i < _relicData.GetContainer().Count; i++) {
             if ((int)_relicData.GetContainer()[i].grade == grade) {
-                tmpList.Add(_relicData.GetContainer()[i]);
+                list.Add(_relicData.GetContainer()[i]);
             }
         }
-        return tmpList;
+        return list;
     }
 
     public RELIC_DATA GetRelicData(int id, int grade) {
