@@ -177,9 +177,7 @@ public class DataManager : MonoSingleton<DataManager> {
     /// </summary>
     Dictionary<string, object>[] GetKeyValueSet(string dataFileName) {
         TextAsset text = Resources.Load("Data/" + dataFileName) as TextAsset;
-        Dictionary<string, object>[] data =
-            JsonReader.Deserialize<Dictionary<string, object>[]>(Decrypt(text.text, key));
-        return data;
+        return JsonReader.Deserialize<Dictionary<string, object>[]>(Decrypt(text.text, key));
     }
 
     #region CharacterData
@@ -290,16 +288,14 @@ public class DataManager : MonoSingleton<DataManager> {
     /// Always returns 1 whatever exp is.
     /// </summary>
     public int GetLevelByTotalExp(double exp) {
-        int level = 1;
-        return level;
+        return 1;
     }
     #endregion
 
     #region GameScriptData
 
     public string GetGameScriptData(string key) {
-        string text = _gameScriptData.GetData(key);
-        return text;
+        return _gameScriptData.GetData(key);
     }
 
     #endregion
