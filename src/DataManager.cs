@@ -645,15 +645,15 @@ public class DataManager : MonoSingleton<DataManager> {
     /// </summary>
     public static string Decrypt(string toDecrypt, string key) {
         var keyArray = UTF8Encoding.UTF8.GetBytes(key);
-        var toEncryptArray = Convert.FromBase64String(toDecrypt);
+        var toDecryptArray = Convert.FromBase64String(toDecrypt);
 
-        var rDel = new RijndaelManaged();
-        rDel.Key = keyArray;
-        rDel.Mode = CipherMode.ECB;
-        rDel.Padding = PaddingMode.PKCS7;
+        var rijndael = new RijndaelManaged();
+        rijndael.Key = keyArray;
+        rijndael.Mode = CipherMode.ECB;
+        rijndael.Padding = PaddingMode.PKCS7;
 
-        var cTransform = rDel.CreateDecryptor();
-        var resultArray = cTransform.TransformFinalBlock(toEncryptArray, 0, toEncryptArray.Length);
+        var cTransform = rijndael.CreateDecryptor();
+        var resultArray = cTransform.TransformFinalBlock(toDecryptArray, 0, toDecryptArray.Length);
 
         return UTF8Encoding.UTF8.GetString(resultArray);
     }
