@@ -26,7 +26,7 @@ public class BifBossData : Data<BIF_BOSS_DATA>
 			Data.grade = GetInt (dicData ["Grade"]);
 			Data.regist = MonoSingleton<TextManager>.Instance.GetText (dicData ["Reg"].ToString());
 			Data.description = MonoSingleton<TextManager>.Instance.GetText (dicData ["Ex"].ToString());
-			Data.type = Enums.GetEnums<EMonsterType> (dicData ["Type"].ToString().ToString());
+			Data.type = Enums.GetEnums<EMonsterType> (dicData ["Type"].ToString());
 
 			Data.sex = Enums.GetEnums<ESex> (dicData ["Sex"].ToString());
 			Data.level = GetInt (dicData ["Lv"]);
