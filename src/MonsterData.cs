@@ -30,8 +30,7 @@ public class MonsterData : Data<MONSTER_DATA>
 			tempStructure.attackType = Enums.GetEnums<EAttackType>(dicTemp["Attack_Type"].ToString());
 			// Attack goes through double and is formatted as "0", so a value like 1234.6 becomes
 			// "1235" before long.Parse, and large values stay whole numbers beyond the int range.
-			string strTemp = double.Parse(dicTemp["Attack"].ToString()).ToString("0");
-			tempStructure.attack = long.Parse(strTemp);
+			tempStructure.attack = long.Parse(double.Parse(dicTemp["Attack"].ToString()).ToString("0"));
 			tempStructure.attackRatio = GetFloat(dicTemp["AttackRatio"]);
 			tempStructure.ac = (int)GetFloat(dicTemp["Ac"]);
 			tempStructure.acRatio = GetFloat(dicTemp["AcRatio"]);
