@@ -101,7 +101,7 @@ public class SkillStat
     private void AddPassive(int passiveDBNum)
     {
         PASSIVE_DATA pd = MonoSingleton<DataManager>.Instance.GetPassiveData(passiveDBNum);
-        _value[(int)pd.target, (int)pd.skillStat] += (int)pd.value;
+        _value[(int)pd.target, (int)pd.skillStat] += pd.value;
     }
 
     private void Clear()
