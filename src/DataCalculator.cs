@@ -326,7 +326,7 @@ public class DataCalculator
             // The wave ratio is turned into a percentage clamped to 0..100 and then cut to an
             // integer. This keeps an offset that runs past the last wave, or a negative offset,
             // within the thresholds below.
-            int progress = (int)Mathf.Clamp((float)(stageInfo.currentWave + offset) / (float)(int)data.waveCount * 100, 0, 100);
+            int progress = (int)Mathf.Clamp((float)(stageInfo.currentWave + offset) / (int)data.waveCount * 100, 0, 100);
             Debug.Log("Progress " + progress + ", " + stageInfo.currentWave + ", " + offset);
             int dropItemCount = 0;
             // Progress is never below 0 after the clamp, so at least one item always drops.
@@ -571,8 +571,7 @@ public class DataCalculator
             es.Init(id);
             // Equipment health is multiplied by the soul level, so a soul level of 0 removes the
             // equipment contribution.
-            double v = es.GetHP() * (int)info.soulLevelValue;
-            value += v;
+            value += es.GetHP() * (int)info.soulLevelValue;
             #endregion
 
             skillStat.Init(info.id);
@@ -662,8 +661,7 @@ public class DataCalculator
             #region Equipment
             EquipmentStat es = new EquipmentStat();
             es.Init(id);
-            double v = es.GetAttack() * (int)info.soulLevelValue;
-            value += v;
+            value += es.GetAttack() * (int)info.soulLevelValue;
             #endregion
 
             skillStat.Init(info.id);
@@ -677,14 +675,14 @@ public class DataCalculator
             if(data.attackType== EAttackType.AD && jLvWarrior > 0)
             {
                 JOB_SKILL_DATA jobSkillData = MonoSingleton<DataManager>.Instance.GetJobSkillData(EJob.Warrior, jLvWarrior);
-                v_Ratio += (int)jobSkillData.value;
+                v_Ratio += jobSkillData.value;
             }
 
             // The bonus for the current play mode applies only when that mode's skill targets
             // Attack. It grows by ratio for each mode level above 1.
             PLAY_MODE_SKILL_DATA playSkillData = MonoSingleton<DataManager>.Instance.GetPlayModeSkillData(UserDataAccessor.currentUser.modeIndex);
             if(playSkillData.type == ESkillStat.Attack)
-                v_Ratio +=(float)playSkillData.value + (float)playSkillData.ratio * (UserDataAccessor.currentUser.modeLevel - 1);
+                v_Ratio +=playSkillData.value + playSkillData.ratio * (UserDataAccessor.currentUser.modeLevel - 1);
 
             v_Ratio += soulLevel;
             if (UserDataAccessor.currentUser.IsCharacterEnter(info.id))
@@ -729,7 +727,7 @@ public class DataCalculator
 
             #region Skill Attack
 
-            SKILL_DATA skillData = MonoSingleton<DataManager>.Instance.GetSkillData((int)info.activeSkill);
+            SKILL_DATA skillData = MonoSingleton<DataManager>.Instance.GetSkillData(info.activeSkill);
 
             // The Spirit active skill adds kill count times a flat per-level value after the
             // percentages, so that part is not scaled by them. Skill levels other than 1 to 3 add
@@ -780,8 +778,7 @@ public class DataCalculator
             #region Equipment
             EquipmentStat es = new EquipmentStat();
             es.Init(id);
-            double v = es.GetAttack() * (int)info.soulLevelValue;
-            value += v;
+            value += es.GetAttack() * (int)info.soulLevelValue;
             #endregion
 
             skillStat.Init(info.id);
@@ -791,12 +788,12 @@ public class DataCalculator
             if (data.attackType == EAttackType.MD && jLvMage >0)
             {
                 JOB_SKILL_DATA jobSkillData =MonoSingleton<DataManager>.Instance.GetJobSkillData(EJob.Mage, jLvMage);
-                v_Ratio += (int)jobSkillData.value;
+                v_Ratio += jobSkillData.value;
             }
 
             PLAY_MODE_SKILL_DATA playSkillData = MonoSingleton<DataManager>.Instance.GetPlayModeSkillData(UserDataAccessor.currentUser.modeIndex);
             if (playSkillData.type == ESkillStat.Attack)
-                v_Ratio += (float)playSkillData.value + (float)playSkillData.ratio * (UserDataAccessor.currentUser.modeLevel - 1);
+                v_Ratio += playSkillData.value + playSkillData.ratio * (UserDataAccessor.currentUser.modeLevel - 1);
 
             double soulLevel = DataCalculator.Common.GetSoulLevel() * float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("SoulP.Skill_ValueRatio"));
             v_Ratio += soulLevel;
@@ -841,7 +838,7 @@ public class DataCalculator
 
             #region Skill Attack
 
-            SKILL_DATA skillData = MonoSingleton<DataManager>.Instance.GetSkillData((int)info.activeSkill);
+            SKILL_DATA skillData = MonoSingleton<DataManager>.Instance.GetSkillData(info.activeSkill);
 
             if (skillData.skillID == (int)ESkillID.Spirit)
             {
@@ -887,8 +884,7 @@ public class DataCalculator
             #region Equipment
             EquipmentStat es = new EquipmentStat();
             es.Init(id);
-            double v = es.GetAC() * (int)info.soulLevelValue;
-            value += v;
+            value += es.GetAC() * (int)info.soulLevelValue;
             
             #endregion
 
@@ -988,8 +984,7 @@ public class DataCalculator
             #region Equipment
             EquipmentStat es = new EquipmentStat();
             es.Init(id);
-            double v = es.GetMR() * (int)info.soulLevelValue;
-            value += v;
+            value += es.GetMR() * (int)info.soulLevelValue;
 
             #endregion
 
@@ -1138,9 +1133,9 @@ public class DataCalculator
 
         /// <summary>
         /// Damage from one hero hit. It starts from attack plus the skill's added attack plus
-        /// weighted equipment attack. Option slots 8 to 10 then add percentages of that total. The
-        /// enemy's armour is cut by the option[4] percentage and subtracted. Against a boss,
-        /// option[17] adds a further percentage.
+        /// weighted equipment attack. The fire, ice and thunder attack options then add percentages
+        /// of that total. The enemy's armour is cut by the IgnoreDefense percentage and subtracted.
+        /// Against a boss, the BossAttack option adds a further percentage.
         /// </summary>
         public static double GetDamage(BattleModelBase characterModel, BattleModelBase targetEnemyModel, double addedAttack)
         {
@@ -1152,22 +1147,22 @@ public class DataCalculator
 
             EquipmentOption option = GetTotalEquipmentOption(info.id);
             double v = GetAttack(info.id) + addedAttack + option.GetAttack() * (int)float.Parse(MonoSingleton<DataManager>.Instance.GetGameScriptData("EQAtkRatio"));
-            double op1 = v * option.option[8] / 100;
-            double op3 = v * option.option[9] / 100;
-            double op4 = v * option.option[10] / 100;
-            v = v + op1 + op3 + op4;
-            // Armour reduction is a percentage. With enemy armour 200 and option[4] = 25, 150 is
+            double fireAttack = v * option.option[(int)EItemOptionType.FireAttack] / 100;
+            double iceAttack = v * option.option[(int)EItemOptionType.IceAttack] / 100;
+            double thunderAttack = v * option.option[(int)EItemOptionType.ThunderAttack] / 100;
+            v = v + fireAttack + iceAttack + thunderAttack;
+            // Armour reduction is a percentage. With enemy armour 200 and IgnoreDefense = 25, 150 is
             // subtracted.
-            int defValue = (int)(DataCalculator.Enemy.GetAC(targetEnemyModel.DBNum) * (100 - option.option[4]) / 100f);
+            int defValue = (int)(DataCalculator.Enemy.GetAC(targetEnemyModel.DBNum) * (100 - option.option[(int)EItemOptionType.IgnoreDefense]) / 100f);
             double attack = v - defValue;
             if (moData.type == EMonsterType.Boss)
-                attack += (attack * option.option[17] / 100);
+                attack += (attack * option.option[(int)EItemOptionType.BossAttack] / 100);
             
-            // A critical hit scales damage by criticalDamage plus option[6], read as a percentage.
-            // With 150 and 10, damage becomes 1.6 times larger.
+            // A critical hit scales damage by criticalDamage plus IncreaseCriticalDamage, read as a
+            // percentage. With 150 and 10, damage becomes 1.6 times larger.
             if (GetIsCritical(characterModel) == true)
             {
-                return attack * (data.criticalDamage + option.option[6]) / 100;
+                return attack * (data.criticalDamage + option.option[(int)EItemOptionType.IncreaseCriticalDamage]) / 100;
             }
             else
             {
@@ -1213,7 +1208,7 @@ public class DataCalculator
             CHARACTER_DATA data = MonoSingleton<DataManager>.Instance.GetCharacterData(character.DBNum);
             EquipmentOption option = GetTotalEquipmentOption(character.ID);
 
-            if (data.critical + option.option[5] <= UnityEngine.Random.Range(0, 100))
+            if (data.critical + option.option[(int)EItemOptionType.IncreaseCriticalRate] <= UnityEngine.Random.Range(0, 100))
             {
                 return false;
             }
@@ -1304,7 +1299,7 @@ public class DataCalculator
 
             PLAY_MODE_SKILL_DATA playSkillData = MonoSingleton<DataManager>.Instance.GetPlayModeSkillData(UserDataAccessor.currentUser.modeIndex);
             if (playSkillData.type == ESkillStat.Attack_Speed)
-                value += (float)playSkillData.value + (float)playSkillData.ratio * (UserDataAccessor.currentUser.modeLevel - 1);
+                value += playSkillData.value + playSkillData.ratio * (UserDataAccessor.currentUser.modeLevel - 1);
 
             // Job relics and active buffs count only for an entered hero. The Self bonus, squad
             // bonus, AD/MD relic bonus and play-mode bonus apply to every hero.
@@ -1436,7 +1431,7 @@ public class DataCalculator
         }
 
         /// <summary>
-        /// Rolls a monster critical. Option slot 7, taken from the equipment of character id 1,
+        /// Rolls a monster critical. IncreaseCriticalResist, from the equipment of character id 1,
         /// lowers the chance point for point against a 0 to 99 roll.
         /// </summary>
         public static bool GetIsCritical(BattleModelBase monster)
@@ -1444,7 +1439,7 @@ public class DataCalculator
             MONSTER_DATA data = MonoSingleton<DataManager>.Instance.GetMonsterData(monster.DBNum);
             EquipmentOption option = DataCalculator.Character.GetTotalEquipmentOption(1);
 
-            if (data.critical - option.option[7] <= UnityEngine.Random.Range(0, 100))
+            if (data.critical - option.option[(int)EItemOptionType.IncreaseCriticalResist] <= UnityEngine.Random.Range(0, 100))
             {
                 return false;
             }

@@ -177,9 +177,7 @@ public class DataManager : MonoSingleton<DataManager> {
     /// </summary>
     Dictionary<string, object>[] GetKeyValueSet(string dataFileName) {
         TextAsset text = Resources.Load("Data/" + dataFileName) as TextAsset;
-        Dictionary<string, object>[] data =
-            JsonReader.Deserialize<Dictionary<string, object>[]>(Decrypt(text.text, key));
-        return data;
+        return JsonReader.Deserialize<Dictionary<string, object>[]>(Decrypt(text.text, key));
     }
 
     #region CharacterData
@@ -209,13 +207,13 @@ public class DataManager : MonoSingleton<DataManager> {
 
     public List<CHARACTER_DATA> GetCharacterList(int grade)
     {
-        List<CHARACTER_DATA> _tmpData = new List<CHARACTER_DATA>();
+        List<CHARACTER_DATA> list = new List<CHARACTER_DATA>();
         for (int i = 0; i < _characterData.GetContainer().Count; i++) {
             if ((int) _characterData.GetContainer()[i].grade == grade)
-                _tmpData.Add(_characterData.GetContainer()[i]);
+                list.Add(_characterData.GetContainer()[i]);
         }
 
-        return _tmpData;
+        return list;
     }
 
     #endregion
@@ -290,16 +288,14 @@ public class DataManager : MonoSingleton<DataManager> {
     /// Always returns 1 whatever exp is.
     /// </summary>
     public int GetLevelByTotalExp(double exp) {
-        int level = 1;
-        return level;
+        return 1;
     }
     #endregion
 
     #region GameScriptData
 
     public string GetGameScriptData(string key) {
-        string text = _gameScriptData.GetData(key);
-        return text;
+        return _gameScriptData.GetData(key);
     }
 
     #endregion
@@ -427,14 +423,14 @@ public class DataManager : MonoSingleton<DataManager> {
         return _raidBossData.GetContainer()[num - 1];
     }
     public List<RAID_BOSS_DATA> GetRaidBossDataByGrade(int grade) {
-        List<RAID_BOSS_DATA> tmpList = new List<RAID_BOSS_DATA>();
+        List<RAID_BOSS_DATA> list = new List<RAID_BOSS_DATA>();
         for (int i = 0; i < _raidBossData.GetContainer().Count; i++)
         {
             if (_raidBossData.GetContainer()[i].grade == grade) {
-                tmpList.Add(_raidBossData.GetContainer()[i]);
+                list.Add(_raidBossData.GetContainer()[i]);
             }
         }
-        return tmpList;
+        return list;
     }
 
     #endregion
@@ -564,13 +560,13 @@ public class DataManager : MonoSingleton<DataManager> {
     }
 
     public List<RELIC_DATA> GetRelicDataByGrade(int grade) {
-        List<RELIC_DATA> tmpList = new List<RELIC_DATA>();
+        List<RELIC_DATA> list = new List<RELIC_DATA>();
         for (int i = 0; i < _relicData.GetContainer().Count; i++) {
             if ((int)_relicData.GetContainer()[i].grade == grade) {
-                tmpList.Add(_relicData.GetContainer()[i]);
+                list.Add(_relicData.GetContainer()[i]);
             }
         }
-        return tmpList;
+        return list;
     }
 
     public RELIC_DATA GetRelicData(int id, int grade) {
@@ -649,15 +645,15 @@ public class DataManager : MonoSingleton<DataManager> {
     /// </summary>
     public static string Decrypt(string toDecrypt, string key) {
         var keyArray = UTF8Encoding.UTF8.GetBytes(key);
-        var toEncryptArray = Convert.FromBase64String(toDecrypt);
+        var toDecryptArray = Convert.FromBase64String(toDecrypt);
 
-        var rDel = new RijndaelManaged();
-        rDel.Key = keyArray;
-        rDel.Mode = CipherMode.ECB;
-        rDel.Padding = PaddingMode.PKCS7;
+        var rijndael = new RijndaelManaged();
+        rijndael.Key = keyArray;
+        rijndael.Mode = CipherMode.ECB;
+        rijndael.Padding = PaddingMode.PKCS7;
 
-        var cTransform = rDel.CreateDecryptor();
-        var resultArray = cTransform.TransformFinalBlock(toEncryptArray, 0, toEncryptArray.Length);
+        var cTransform = rijndael.CreateDecryptor();
+        var resultArray = cTransform.TransformFinalBlock(toDecryptArray, 0, toDecryptArray.Length);
 
         return UTF8Encoding.UTF8.GetString(resultArray);
     }
