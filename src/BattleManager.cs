@@ -2415,11 +2415,11 @@ public class BattleManager : MonoSingleton<BattleManager> {
         double gold = 0;
 
         if (UserDataAccessor.currentUser.currentWave == fd.waveCount)
-            gold = fd.bossGoldValue + fd.bossGoldValue * DataCalculator.Common.GetTotalEquipmentOption().option[20] * 100 / 10000.0;
+            gold = fd.bossGoldValue + fd.bossGoldValue * DataCalculator.Common.GetTotalEquipmentOption().option[(int)EItemOptionType.GainGold] * 100 / 10000.0;
         else if (UserDataAccessor.currentUser.currentStageValue % 10 > 5)
-            gold = fd.gold2Value + fd.gold2Value * DataCalculator.Common.GetTotalEquipmentOption().option[20] * 100 / 10000.0;
+            gold = fd.gold2Value + fd.gold2Value * DataCalculator.Common.GetTotalEquipmentOption().option[(int)EItemOptionType.GainGold] * 100 / 10000.0;
         else
-            gold = fd.gold1Value + fd.gold1Value * DataCalculator.Common.GetTotalEquipmentOption().option[20] * 100 / 10000.0;
+            gold = fd.gold1Value + fd.gold1Value * DataCalculator.Common.GetTotalEquipmentOption().option[(int)EItemOptionType.GainGold] * 100 / 10000.0;
 
         int goldRate = (int)(MonoSingleton<BattleManager>.Instance.GetPurchaseBuffValue ("GoldUp") + totalStat.GetValue(ESkillTarget.Squad, ESkillStat.GoldDrop) + MonoSingleton<BattleManager>.Instance.playerData.GetGoldRate()) + relicStat.GetValue(ESkillTarget.Squad, ESkillStat.GoldDrop);
 
@@ -2822,11 +2822,11 @@ public class BattleManager : MonoSingleton<BattleManager> {
             Debug.LogError("Not ApplySkill Check!!!!!!!!!!!!!!");
         }
 
-        // A kill with skill 14 adds to the caster's kill count. Its id is then sent with the next
+        // A kill with the Spirit skill adds to the caster's kill count. Its id is then sent with the next
         // next_wave request.
         if (enemy != null && enemy.IsDead())
         {
-            if (skillData.skillID == 14)
+            if (skillData.skillID == (int)ESkillID.Spirit)
             {
                 c.killCountValue = c.killCountValue + 1;
                 killCharacterID = c.id;

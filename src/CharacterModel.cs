@@ -85,7 +85,7 @@ public class CharacterModel : BattleModelBase
     public override void bloodSucking(int damage)
     {
         EquipmentOption option = DataCalculator.Character.GetTotalEquipmentOption(id);
-        if(option.option[25] > 0)
+        if(option.option[(int)EItemOptionType.BloodSucking] > 0)
         {
         }
     }
