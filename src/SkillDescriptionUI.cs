@@ -40,7 +40,7 @@ public class SkillDescriptionUI : MonoBehaviour {
         textSkillName.text = data.name;
 
         // 거머리 스킬 증가값
-        if(data.skillID == 14)
+        if(data.skillID == (int)ESkillID.Spirit)
         {
             if (data.skillLevel == 1)
             {
